@@ -5,9 +5,8 @@ using System.Security.Cryptography.X509Certificates;
 using System.Xml;
 using System.IO;
 using System.Runtime.InteropServices;
-using NordeRio;
 using System.Security.Cryptography;
-using ICSharpCode.SharpZipLib.Checksums;
+using ICSharpCode.SharpZipLib.Checksum;
 using ICSharpCode.SharpZipLib.Zip;
 using ICSharpCode.SharpZipLib.Core;
 

@@ -38,14 +38,14 @@ namespace BriroZa
             string Attribute = Utils.GetXMLForStringAttribute("Id", "TS-" + this.Id);
             // The XAdES 1.4.1 namespace is always declared here, because the element itself uses
             // that prefix.
-            string str2 = Utils.GetXMLForStringAttribute("xmlns:" + XObject.XAdES141_Prefix, XObject.NS_Xades141);
+            string str2 = Utils.GetXMLForStringAttribute("xmlns:" + XAdES141_Prefix, XObject.NS_Xades141);
             string str3 = Attribute + " " + str2;
             if (bIncludeNS)
             {
-                str3 = str3 + " " + Utils.GetXMLForStringAttribute("xmlns:" + XObject.XAdES_Prefix, XObject.NS_Xades132);
-                str3 = str3 + " " + Utils.GetXMLForStringAttribute("xmlns:" + XObject.Prefix, XObject.NS_XmlDSig);
+                str3 = str3 + " " + Utils.GetXMLForStringAttribute("xmlns:" + XAdES_Prefix, XObject.NS_Xades132);
+                str3 = str3 + " " + Utils.GetXMLForStringAttribute("xmlns:" + Prefix, XObject.NS_XmlDSig);
             }
-            builder.Append(Utils.GetXMLForKeyWord(XObject.XAdES141_Prefix, "ArchiveTimeStamp", true, str3));
+            builder.Append(Utils.GetXMLForKeyWord(XAdES141_Prefix, "ArchiveTimeStamp", true, str3));
             // Child order is canonicalization method, then time stamp. Absent children are skipped
             // rather than written empty.
             if (this.CNMethod != null)
@@ -56,7 +56,7 @@ namespace BriroZa
             {
                 builder.Append(this.EncTSP.GetXML());
             }
-            builder.Append(Utils.GetXMLForKeyWord(XObject.XAdES141_Prefix, "ArchiveTimeStamp", false));
+            builder.Append(Utils.GetXMLForKeyWord(XAdES141_Prefix, "ArchiveTimeStamp", false));
             return builder.ToString();
         }
 

@@ -113,7 +113,7 @@ namespace BriroZa
 			Asn1EncodableVector pkv = new Asn1EncodableVector();
 			Asn1EncodableVector pkv2 = new Asn1EncodableVector();
 
-			X509Certificate sigCert = SignCertificate.BCSignCertificate;
+			Org.BouncyCastle.X509.X509Certificate sigCert = SignCertificate.BCSignCertificate;
 			Asn1Object seq = Asn1Object.FromByteArray(sigCert.IssuerDN.GetDerEncoded());
 			DerTaggedObject to = new DerTaggedObject(4,seq);
 			pkv2.Add(to);

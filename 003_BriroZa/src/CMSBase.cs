@@ -223,7 +223,7 @@ namespace BriroZa {
                 }
                 else {
                     foreach (SignerInformation signer in signers.GetSigners()) {
-                        foreach (X509Certificate cert in certList.GetMatches(signer.SignerID)) {
+                        foreach (Org.BouncyCastle.X509.X509Certificate cert in certList.GetMatches(signer.SignerID)) {
                             bResult = signer.Verify(cert);
                             if (!bResult) {
                                 VerificationStatus = "Weryfikacja w oparciu o certyfikat podpisu dała wynik negatywny.";
@@ -424,7 +424,7 @@ namespace BriroZa {
                     throw new NGCException("Błąd walidacji znacznika czasu. Brak informacji o podpisie.");
                 }
                 foreach (SignerInformation signer in signers.GetSigners()) {
-                    foreach (X509Certificate cert in certList.GetMatches(signer.SignerID)) {
+                    foreach (Org.BouncyCastle.X509.X509Certificate cert in certList.GetMatches(signer.SignerID)) {
                         if (!signer.Verify(cert)) {
                             if (asnbuf != null) { asnbuf.Close(); }
                             throw new NGCException("Błąd walidacji znacznika czasu. Weryfikacja w oparciu o certyfikat podpisu dała wynik negatywny.");
@@ -518,7 +518,7 @@ namespace BriroZa {
 
         private DerSequence GetSignerIdent() {
             Asn1EncodableVector vecSeq = new Asn1EncodableVector();
-            X509Certificate cert = SignCertificate.BCSignCertificate;
+            Org.BouncyCastle.X509.X509Certificate cert = SignCertificate.BCSignCertificate;
             Asn1Object der = Asn1Object.FromByteArray(cert.IssuerDN.GetDerEncoded());
             vecSeq.Add(der);
             DerInteger seri = new DerInteger(cert.SerialNumber);

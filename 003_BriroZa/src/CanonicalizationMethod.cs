@@ -24,7 +24,7 @@ namespace BriroZa
 
         public string GetXML()
         {
-            return Utils.GetXMLForKeyWordSolo(XObject.Prefix, "CanonicalizationMethod", Utils.GetXMLForStringAttribute("Algorithm", this.Algorithm));
+            return Utils.GetXMLForKeyWordSolo(Prefix, "CanonicalizationMethod", Utils.GetXMLForStringAttribute("Algorithm", this.Algorithm));
         }
 
         /// <summary>

@@ -20,7 +20,7 @@ namespace BriroZa
         public string GetXML()
         {
             StringBuilder builder = new StringBuilder();
-            builder.Append(Utils.GetXMLForKeyWord(XObject.XAdES_Prefix, "Cert", true));
+            builder.Append(Utils.GetXMLForKeyWord(XAdES_Prefix, "Cert", true));
             if (this.cDig != null)
             {
                 builder.Append(this.cDig.GetXML());
@@ -29,7 +29,7 @@ namespace BriroZa
             {
                 builder.Append(this.isSer.GetXML());
             }
-            builder.Append(Utils.GetXMLForKeyWord(XObject.XAdES_Prefix, "Cert", false));
+            builder.Append(Utils.GetXMLForKeyWord(XAdES_Prefix, "Cert", false));
             return builder.ToString();
         }
 

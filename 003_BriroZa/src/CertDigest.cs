@@ -30,7 +30,7 @@ namespace BriroZa
             // DigestMethod is written before DigestValue. Readers that depend on the schema order
             // rely on this sequence.
             StringBuilder builder = new StringBuilder();
-            builder.Append(Utils.GetXMLForKeyWord(XObject.XAdES_Prefix, "CertDigest", true));
+            builder.Append(Utils.GetXMLForKeyWord(XAdES_Prefix, "CertDigest", true));
             if (this.Method != null)
             {
                 builder.Append(this.Method.GetXML());
@@ -39,7 +39,7 @@ namespace BriroZa
             {
                 builder.Append(this.DValue.GetXML());
             }
-            builder.Append(Utils.GetXMLForKeyWord(XObject.XAdES_Prefix, "CertDigest", false));
+            builder.Append(Utils.GetXMLForKeyWord(XAdES_Prefix, "CertDigest", false));
             return builder.ToString();
         }
 

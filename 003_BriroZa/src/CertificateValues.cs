@@ -40,11 +40,11 @@ namespace BriroZa
             StringBuilder builder = new StringBuilder();
             if (!bIncludeNS)
             {
-                builder.Append(Utils.GetXMLForKeyWord(XObject.XAdES_Prefix, "CertificateValues", true));
+                builder.Append(Utils.GetXMLForKeyWord(XAdES_Prefix, "CertificateValues", true));
             }
             else
             {
-                builder.Append(Utils.GetXMLForKeyWord(XObject.XAdES_Prefix, "CertificateValues", true, Utils.GetXMLForStringAttribute("xmlns:" + XObject.XAdES_Prefix, XObject.NS_Xades132)));
+                builder.Append(Utils.GetXMLForKeyWord(XAdES_Prefix, "CertificateValues", true, Utils.GetXMLForStringAttribute("xmlns:" + XAdES_Prefix, XObject.NS_Xades132)));
             }
             // With no certificates, an empty CertificateValues element is still written.
             if (this.lstCertificateValues != null)
@@ -54,7 +54,7 @@ namespace BriroZa
                     builder.Append(certificate.GetXML());
                 }
             }
-            builder.Append(Utils.GetXMLForKeyWord(XObject.XAdES_Prefix, "CertificateValues", false));
+            builder.Append(Utils.GetXMLForKeyWord(XAdES_Prefix, "CertificateValues", false));
             return builder.ToString();
         }
 

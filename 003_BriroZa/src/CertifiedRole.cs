@@ -23,14 +23,14 @@ namespace BriroZa
         public string GetXML()
         {
             StringBuilder builder = new StringBuilder();
-            builder.Append(Utils.GetXMLForKeyWord(XObject.XAdES_Prefix, "CertifiedRole", true));
+            builder.Append(Utils.GetXMLForKeyWord(XAdES_Prefix, "CertifiedRole", true));
             // The role text is appended as it stands, with no escaping, so characters such as '<'
             // or '&' in it become markup. A null or empty role gives an empty element.
             if (!string.IsNullOrEmpty(this.Role))
             {
                 builder.Append(this.Role);
             }
-            builder.Append(Utils.GetXMLForKeyWord(XObject.XAdES_Prefix, "CertifiedRole", false));
+            builder.Append(Utils.GetXMLForKeyWord(XAdES_Prefix, "CertifiedRole", false));
             return builder.ToString();
         }
 

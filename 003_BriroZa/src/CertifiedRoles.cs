@@ -44,7 +44,7 @@ namespace BriroZa
         public string GetXML()
         {
             StringBuilder builder = new StringBuilder();
-            builder.Append(Utils.GetXMLForKeyWord(XObject.XAdES_Prefix, "CertifiedRoles", true));
+            builder.Append(Utils.GetXMLForKeyWord(XAdES_Prefix, "CertifiedRoles", true));
             // With no roles, an empty CertifiedRoles element is written.
             if (this.clmRoleList != null)
             {
@@ -53,7 +53,7 @@ namespace BriroZa
                     builder.Append(role.GetXML());
                 }
             }
-            builder.Append(Utils.GetXMLForKeyWord(XObject.XAdES_Prefix, "CertifiedRoles", false));
+            builder.Append(Utils.GetXMLForKeyWord(XAdES_Prefix, "CertifiedRoles", false));
             return builder.ToString();
         }
 

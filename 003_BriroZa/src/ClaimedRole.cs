@@ -23,14 +23,14 @@ namespace BriroZa
         public string GetXML()
         {
             StringBuilder builder = new StringBuilder();
-            builder.Append(Utils.GetXMLForKeyWord(XObject.XAdES_Prefix, "ClaimedRole", true));
+            builder.Append(Utils.GetXMLForKeyWord(XAdES_Prefix, "ClaimedRole", true));
             // The role text is written without escaping. A null or empty role produces an empty
             // element.
             if (!string.IsNullOrEmpty(this.Role))
             {
                 builder.Append(this.Role);
             }
-            builder.Append(Utils.GetXMLForKeyWord(XObject.XAdES_Prefix, "ClaimedRole", false));
+            builder.Append(Utils.GetXMLForKeyWord(XAdES_Prefix, "ClaimedRole", false));
             return builder.ToString();
         }
 

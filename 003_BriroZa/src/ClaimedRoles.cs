@@ -44,7 +44,7 @@ namespace BriroZa
         public string GetXML()
         {
             StringBuilder builder = new StringBuilder();
-            builder.Append(Utils.GetXMLForKeyWord(XObject.XAdES_Prefix, "ClaimedRoles", true));
+            builder.Append(Utils.GetXMLForKeyWord(XAdES_Prefix, "ClaimedRoles", true));
             if (this.clmRoleList != null)
             {
                 foreach (ClaimedRole role in this.clmRoleList)
@@ -52,7 +52,7 @@ namespace BriroZa
                     builder.Append(role.GetXML());
                 }
             }
-            builder.Append(Utils.GetXMLForKeyWord(XObject.XAdES_Prefix, "ClaimedRoles", false));
+            builder.Append(Utils.GetXMLForKeyWord(XAdES_Prefix, "ClaimedRoles", false));
             return builder.ToString();
         }
 

@@ -33,11 +33,11 @@ namespace BriroZa
             // ObjectReference must match the Id of a ds:Reference in the signature. It is written
             // with the leading '#' already included.
             string Attribute = Utils.GetXMLForStringAttribute("ObjectReference", this.sObjectReference);
-            sBuilder.Append(Utils.GetXMLForKeyWord(XObject.XAdES_Prefix, "DataObjectFormat", true, Attribute));
+            sBuilder.Append(Utils.GetXMLForKeyWord(XAdES_Prefix, "DataObjectFormat", true, Attribute));
             // GetXML calls MIMEtype without a null check, so a MIME type must be set before it
             // runs.
             sBuilder.Append(this.MIMEtype.GetXML());
-            sBuilder.Append(Utils.GetXMLForKeyWord(XObject.XAdES_Prefix, "DataObjectFormat", false));
+            sBuilder.Append(Utils.GetXMLForKeyWord(XAdES_Prefix, "DataObjectFormat", false));
             return sBuilder.ToString();
         }
 

@@ -144,7 +144,7 @@ namespace BriroZa
             // attribute was written, so the attribute string may start with a space.
             if (bIncludeNS)
             {
-                xmlParams = xmlParams + " " + Utils.GetXMLForStringAttribute("xmlns:" + this.Prefix, this.NS_XmlDSig);
+                xmlParams = xmlParams + " " + Utils.GetXMLForStringAttribute("xmlns:" + this.Prefix, NS_XmlDSig);
             }
 
             sb.Append(Utils.GetXMLForKeyWord(this.Prefix, Reference.Keyword, true, xmlParams));

@@ -76,8 +76,8 @@ namespace BriroZa
             {
                 // With namespaces included, both the ds and the XAdES prefixes are declared,
                 // because the children can use either one.
-                sId = sId + " " + Utils.GetXMLForStringAttribute("xmlns:" + this.Prefix, this.NS_XmlDSig) + " ";
-                sId = sId + Utils.GetXMLForStringAttribute("xmlns:" + this.XAdES_Prefix, this.NS_Xades132);
+                sId = sId + " " + Utils.GetXMLForStringAttribute("xmlns:" + this.Prefix, NS_XmlDSig) + " ";
+                sId = sId + Utils.GetXMLForStringAttribute("xmlns:" + this.XAdES_Prefix, NS_Xades132);
             }
             
             

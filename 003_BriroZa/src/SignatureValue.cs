@@ -59,7 +59,7 @@ namespace BriroZa
                 xDoc.PreserveWhitespace = true;
                 xDoc.LoadXml(SignatureXML + REST + SIGNATURE);
                 XmlNamespaceManager xmlnspace = new XmlNamespaceManager(xDoc.NameTable);
-                xmlnspace.AddNamespace("ds", this.NS_XmlDSig);
+                xmlnspace.AddNamespace("ds", NS_XmlDSig);
 
                 // sProd to jest postać niekanoniczna !!!!!!!!!!!
                 XmlNode sProd;

@@ -51,7 +51,7 @@ namespace BriroZa
             StringBuilder sb = new StringBuilder();
 
             // Only the XAdES namespace is declared here, even when bIncludeNS is set.
-            string Xmls = Utils.GetXMLForStringAttribute("xmlns:" + this.XAdES_Prefix, this.NS_Xades132);
+            string Xmls = Utils.GetXMLForStringAttribute("xmlns:" + this.XAdES_Prefix, NS_Xades132);
 
             if (!bIncludeNS)
             {

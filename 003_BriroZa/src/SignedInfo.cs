@@ -152,7 +152,7 @@ namespace BriroZa
             }
             else
             {
-                string sNS = Utils.GetXMLForStringAttribute("xmlns:" + this.Prefix, this.NS_XmlDSig);
+                string sNS = Utils.GetXMLForStringAttribute("xmlns:" + this.Prefix, NS_XmlDSig);
                 sb.Append(Utils.GetXMLForKeyWord(this.Prefix, 
                                 SignedInfo.Keyword, true, sNS));
             }

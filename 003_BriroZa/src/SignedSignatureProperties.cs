@@ -103,8 +103,8 @@ namespace BriroZa
             StringBuilder sb = new StringBuilder();
             // Both the ds and XAdES namespaces are declared when bIncludeNS is set, because the
             // children use elements from both.
-            string NSxades = Utils.GetXMLForStringAttribute("xmlns:" + this.XAdES_Prefix, this.NS_Xades132);
-            string NSds = Utils.GetXMLForStringAttribute("xmlns:" + this.Prefix, this.NS_XmlDSig);
+            string NSxades = Utils.GetXMLForStringAttribute("xmlns:" + this.XAdES_Prefix, NS_Xades132);
+            string NSds = Utils.GetXMLForStringAttribute("xmlns:" + this.Prefix, NS_XmlDSig);
             if (!bIncludeNS)
             {
                 sb.Append(Utils.GetXMLForKeyWord(this.XAdES_Prefix, SignedSignatureProperties.Keyword, true));

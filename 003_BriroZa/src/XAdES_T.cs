@@ -237,7 +237,7 @@ namespace BriroZa
 		{
 			// Points the SignedInfo reference at the SignedProperties element by its Id, which
 			// binds the signer's certificate data and roles into the signature value.
-			Reference r = new Reference(null, this.IdXades, this.NS_SignedProperties);
+			Reference r = new Reference(null, this.IdXades, NS_SignedProperties);
 			r.SetDigest(new DigestMethod(this.Algorithm), new DigestValue(this.SHash));
 			// The canonicalization named here must match what GetSignedHash applied, otherwise
 			// verifiers will compute a different digest.

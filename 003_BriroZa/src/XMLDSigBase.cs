@@ -987,7 +987,7 @@ namespace BriroZa
                                 }
                                 else
                                 {
-                                    if (refV.RefType == this.NS_SignedProperties)
+                                    if (refV.RefType == NS_SignedProperties)
                                     {
                                         XmlNode signedPNode = this.SignatureNode.SelectSingleNode("//ds:Object/xades:QualifyingProperties/xades:SignedProperties", XMLNs);
                                         if (signedPNode == null)
