@@ -1026,7 +1026,7 @@ namespace BriroZa
                             }
 
                             byte[] docHash = null;
-                            if (bBinary == false)
+                            if (bBinary == false && string.IsNullOrEmpty(ReferenceHashValue))
                             {
                                 byte[] CanDoc = this.CanonizeDocument(CanAlg);
                                 docHash = DigestAlorithms.ComputeHash(this.Algorithm, CanDoc);

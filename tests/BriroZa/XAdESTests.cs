@@ -1,11 +1,25 @@
+using System;
 using System.IO;
+using System.Xml;
 using BriroZa;
 using Xunit;
 
 namespace Security.Tests.BriroZa
 {
+    [Collection("BriroZa")]
     public class XAdESTests
     {
+        readonly Srodowisko s;
+        public XAdESTests(Srodowisko s) { this.s = s; }
+
+        /// Verifies a saved signature as a caller does; a refusal may come as false or as NGCException.
+        internal static bool Weryfikuj(XMLDSigBase v, string podpis)
+        {
+            v.Load(podpis);
+            try { return v is XAdES_LTA a ? a.Verify() : v is XAdES_LT l ? l.Verify() : v is XAdES_T t ? t.Verify() : v is XAdES_B b ? b.Verify() : v.Verify(); }
+            catch (NGCException) { return false; }
+        }
+
         [Fact]
         public void XAdES_B_enveloped_signs_and_XMLDSigBase_verifies()
         {
@@ -25,6 +39,46 @@ namespace Security.Tests.BriroZa
             var v = new XMLDSigBase();
             v.Load(signed);
             Assert.True(v.Verify());
+        }
+
+        [Theory]
+        [InlineData(false, "dok.xml")]
+        [InlineData(true, "dok.xml")]
+        [InlineData(true, "dok.bin")]
+        public void XAdES_B_verifies_and_refuses_a_changed_document(bool odlaczony, string nazwa)
+        {
+            string doc = s.Plik(nazwa);
+            var x = new XAdES_B(odlaczony);
+            x.SetSigningCertificate(s.RsaPfx, "1234");
+            x.SetAlgorithms(DigestAlorithms.DigestAlgorithm.SHA256, CryptAlgorithm.RSA);
+            x.Load(doc);
+            x.Sign();
+            string podpis = doc + ".xades.xml";
+            x.Save(podpis);
+            Assert.True(Weryfikuj(new XAdES_B(), podpis));
+
+            string zmieniany = odlaczony ? doc : podpis;
+            File.WriteAllText(zmieniany, File.ReadAllText(zmieniany).Replace("wartość", "wartosc").Replace("PDF", "PDG"));
+            Assert.False(Weryfikuj(new XAdES_B(), podpis));
+        }
+
+        [Theory]
+        [InlineData(typeof(XAdES_T))]
+        [InlineData(typeof(XAdES_LT))]
+        [InlineData(typeof(XAdES_LTA))]
+        public void XAdES_with_time_stamps_from_the_TSA_verify(Type typ)
+        {
+            string doc = s.Plik("dok.xml");
+            var x = (XMLDSigBase)Activator.CreateInstance(typ);
+            x.SetSigningCertificate(s.RsaPfx, "1234");
+            x.SetAlgorithms(DigestAlorithms.DigestAlgorithm.SHA256, CryptAlgorithm.RSA);
+            x.SetTSPAddress(s.Tsa.Adres);
+            x.Load(doc);
+            typ.GetMethod("Sign").Invoke(x, null);
+            string podpis = doc + ".xades.xml";
+            x.Save(podpis);
+            Assert.Contains("EncapsulatedTimeStamp", File.ReadAllText(podpis));
+            Assert.True(Weryfikuj((XMLDSigBase)Activator.CreateInstance(typ), podpis));
         }
     }
 }
