@@ -693,6 +693,7 @@ namespace BriroZa
             SigDocument = new XmlDocument();
             SigDocument.PreserveWhitespace = true;
             SigDocument.LoadXml(Document.OuterXml);
+            if (GenerateArchMaterial == null) GenerateArchMaterial = GenerateDefArchMaterial;
 
             bool bResult = base.Verify();
             if (bResult)

@@ -80,5 +80,26 @@ namespace Security.Tests.BriroZa
             Assert.Contains("EncapsulatedTimeStamp", File.ReadAllText(podpis));
             Assert.True(Weryfikuj((XMLDSigBase)Activator.CreateInstance(typ), podpis));
         }
+
+        [Fact]
+        public void XAdES_LTA_refuses_a_changed_archived_property()
+        {
+            string doc = s.Plik("dok.xml");
+            var x = new XAdES_LTA();
+            x.SetSigningCertificate(s.RsaPfx, "1234");
+            x.SetTSPAddress(s.Tsa.Adres);
+            x.Load(doc);
+            x.Sign();
+            string podpis = doc + ".xades.xml";
+            x.Save(podpis);
+
+            // the TSA certificate in CertificateValues is covered only by the archive time stamp
+            var xml = new XmlDocument { PreserveWhitespace = true };
+            xml.Load(podpis);
+            XmlNode cert = xml.SelectSingleNode("//*[local-name()='CertificateValues']/*");
+            cert.ParentNode.RemoveChild(cert);
+            xml.Save(podpis);
+            Assert.False(Weryfikuj(new XAdES_LTA(), podpis));
+        }
     }
 }
