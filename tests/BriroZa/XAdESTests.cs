@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Security.Cryptography.X509Certificates;
 using System.Xml;
 using BriroZa;
 using Xunit;
@@ -100,6 +102,47 @@ namespace Security.Tests.BriroZa
             cert.ParentNode.RemoveChild(cert);
             xml.Save(podpis);
             Assert.False(Weryfikuj(new XAdES_LTA(), podpis));
+        }
+
+        [Fact]
+        public void A_TSA_that_does_not_answer_gives_NGCException()
+        {
+            var l = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            l.Start();
+            string adres = "http://127.0.0.1:" + ((System.Net.IPEndPoint)l.LocalEndpoint).Port + "/";
+            l.Stop();
+            string doc = s.Plik("dok.xml");
+
+            var x = new XAdES_T();
+            x.SetSigningCertificate(s.RsaPfx, "1234");
+            x.SetTSPAddress(adres);
+            x.Load(doc);
+            Assert.Throws<NGCException>(() => x.Sign());
+
+            var c = new CAdES_T();
+            c.SetSigningCertificate(s.RsaPfx, "1234");
+            c.SetTSPAddress(adres);
+            c.Load(doc);
+            Assert.Throws<NGCException>(() => c.Sign());
+        }
+
+        [Fact]
+        public void XAdES_B_refuses_KeyInfo_without_a_certificate_named_in_SigningCertificate()
+        {
+            string doc = s.Plik("dok.xml");
+            var x = new XAdES_B();
+            x.SetSigningCertificate(s.RsaPfx, "1234");
+            x.SetCertificateChain(new List<X509Certificate2> { s.Rsa.Cert2, s.Ca.Cert2 });
+            x.Load(doc);
+            x.Sign();
+            string podpis = doc + ".xades.xml";
+            x.Save(podpis);
+            Assert.True(Weryfikuj(new XAdES_B(), podpis));
+
+            // KeyInfo lies outside SignedInfo: swap the CA certificate for another one
+            string ca = Convert.ToBase64String(s.Ca.Cert.GetEncoded());
+            File.WriteAllText(podpis, File.ReadAllText(podpis).Replace(ca, Convert.ToBase64String(s.Ec.Cert.GetEncoded())));
+            Assert.False(Weryfikuj(new XAdES_B(), podpis));
         }
     }
 }
