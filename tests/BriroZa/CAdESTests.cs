@@ -1,0 +1,45 @@
+using System.IO;
+using BriroZa;
+using Xunit;
+
+namespace Security.Tests.BriroZa
+{
+    [Collection("BriroZa")]
+    public class CAdESTests
+    {
+        readonly Srodowisko s;
+        public CAdESTests(Srodowisko s) { this.s = s; }
+
+        internal static CMSBase Nowy(bool znacznik, bool odlaczony) =>
+            znacznik ? (CMSBase)new CAdES_T(odlaczony) : new CAdES_B(odlaczony);
+
+        [Theory]
+        [InlineData(false, false)]
+        [InlineData(false, true)]
+        [InlineData(true, false)]
+        [InlineData(true, true)]
+        public void CAdES_signs_and_verifies(bool znacznik, bool odlaczony)
+        {
+            string doc = s.Plik("dok.bin");
+            CMSBase c = Nowy(znacznik, odlaczony);
+            c.SetSigningCertificate(s.RsaPfx, "1234");
+            c.SetMessageDigestAlgorithm(DigestAlorithms.DigestAlgorithm.SHA256);
+            c.SetTSPAddress(s.Tsa.Adres);
+            c.Load(doc);
+            c.Sign();
+            string p7s = doc + ".p7s";
+            c.Save(p7s);
+
+            CMSBase v = Nowy(znacznik, odlaczony);
+            v.Load(p7s);
+            Assert.True(v.Verify(doc), v.GetVerificationStatusInfo());
+            if (odlaczony)
+            {
+                File.AppendAllText(doc, "x");
+                v = Nowy(znacznik, odlaczony);
+                v.Load(p7s);
+                Assert.False(v.Verify(doc));
+            }
+        }
+    }
+}
