@@ -73,11 +73,7 @@ namespace BriroZa {
 
         byte[] IPodpisKrokowy.Podpis(byte[] szyfrogram)
         {
-            this.szyfrogram = szyfrogram;
-            if (this.CrAlgorithm == CryptAlgorithm.ECDSA)
-            {
-                this.szyfrogram = KeyAccess.DecodeECDSA(this.szyfrogram);
-            }
+            this.szyfrogram = szyfrogram; // ECDSA w CMS zostaje w postaci DER
             this.Sign();
             return this.GetEnvelope();
         }

@@ -587,6 +587,7 @@ namespace BriroZa
 					}
 					else if (calg == CryptAlgorithm.ECDSA)
 					{
+						if (bNoDec) doutputs = EncodeECDSA(frm.SignedOutput); else
 						try
 						{
 							doutputs = DecodeECDSA(frm.SignedOutput);
@@ -608,7 +609,15 @@ namespace BriroZa
 
 
 
-		public static byte[] DecodeECDSA(byte[] doutputs)
+		/// <summary>
+		/// Rozmiar (w bajtach) r i s dla klucza EC.
+		/// </summary>
+		public static int RozmiarEC(AsymmetricKeyParameter klucz)
+		{
+			return (((ECKeyParameters)klucz).Parameters.N.BitLength + 7) / 8;
+		}
+
+		public static byte[] DecodeECDSA(byte[] doutputs, int iRozmiar = 0)
 		{
 			// The decoded object is wrapped once more and then unwrapped through seq2[0]. Input
 			// that is not a DER SEQUENCE makes the cast or the read throw, and callers catch that
@@ -650,6 +659,13 @@ namespace BriroZa
 										// fixing this one - https://stackoverflow.com/questions/26106005/ecdsa-signature-in-jwt-konvert-to-c-sharp
 										byte[] temp = new byte[part.Length - 1];
 										Array.Copy(part, 1, temp, 0, part.Length - 1);
+										part = temp;
+									}
+									// r i s dopełnione zerami do rozmiaru klucza
+									if (part.Length < iRozmiar)
+									{
+										byte[] temp = new byte[iRozmiar];
+										Array.Copy(part, 0, temp, iRozmiar - part.Length, part.Length);
 										part = temp;
 									}
 
@@ -829,7 +845,7 @@ namespace BriroZa
 			else
 			{
 
-				return DecodeECDSA(signature);
+				return DecodeECDSA(signature, RozmiarEC(privKey));
 			}
 		}
 

@@ -280,7 +280,7 @@ namespace BriroZa
         {
             if (this.CrAlgorithm == CryptAlgorithm.ECDSA)
             {
-                szyfrogram = KeyAccess.DecodeECDSA(szyfrogram);
+                szyfrogram = KeyAccess.DecodeECDSA(szyfrogram, KeyAccess.RozmiarEC(this.SignCertificate.BCSignCertificate.GetPublicKey()));
             }
 
 
