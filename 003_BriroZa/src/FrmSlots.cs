@@ -555,6 +555,7 @@ namespace BriroZa
                     // Specify attributes that have to be matched by searched object
                     List<ObjectAttribute> publicKeySearchTemplate = new List<ObjectAttribute>()
 				    {
+                        new ObjectAttribute(CKA.CKA_CLASS, CKO.CKO_CERTIFICATE),
                         new ObjectAttribute(CKA.CKA_TOKEN, true),
 				    };
 

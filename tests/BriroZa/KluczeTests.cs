@@ -1,0 +1,127 @@
+using System;
+using System.Diagnostics;
+using System.Windows.Forms;
+using BriroZa;
+using Xunit;
+
+namespace Security.Tests.BriroZa
+{
+    [Collection("BriroZa")]
+    public class KluczeTests : IDisposable
+    {
+        readonly Srodowisko s;
+        readonly Karta karta = new Karta();
+        public KluczeTests(Srodowisko s)
+        {
+            this.s = s;
+            KeyAccess.sPkcs11LibPath = Karta.Modul;
+            KeyAccess.ModeRSA = KeyAccess.KeyAccessMode.PKCS11;
+            KeyAccess.ModeECDSA = KeyAccess.KeyAccessMode.PKCS11;
+        }
+        public void Dispose() { Srodowisko.Domyslne(); karta.Dispose(); }
+
+        static readonly DigestAlorithms.DigestAlgorithm Sha256 = DigestAlorithms.DigestAlgorithm.SHA256;
+
+        static System.Security.SecureString Pin(string pin)
+        {
+            var p = new System.Security.SecureString();
+            foreach (char c in pin) p.AppendChar(c);
+            return p;
+        }
+
+        string XAdES(Action<XAdES_B> klucz, CryptAlgorithm alg)
+        {
+            string doc = s.Plik("dok.xml");
+            var x = new XAdES_B();
+            klucz(x);
+            x.SetAlgorithms(Sha256, alg);
+            x.Load(doc);
+            x.Sign();
+            x.Save(doc + ".xades.xml");
+            return doc + ".xades.xml";
+        }
+
+        bool CAdES(Action<CAdES_B> klucz)
+        {
+            string doc = s.Plik("dok.bin");
+            var c = new CAdES_B(true);
+            klucz(c);
+            c.SetSignatureAlgorithm(CryptAlgorithm.ECDSA);
+            c.SetMessageDigestAlgorithm(Sha256);
+            c.Load(doc);
+            c.Sign();
+            c.Save(doc + ".p7s");
+            var v = new CAdES_B(true);
+            v.Load(doc + ".p7s");
+            return v.Verify(doc);
+        }
+
+        [Fact]
+        public void ECDSA_key_from_PKCS12_signs_XAdES_and_CAdES()
+        {
+            KeyAccess.ModeECDSA = KeyAccess.KeyAccessMode.PKCS12;
+            for (int i = 0; i < 3; i++)
+                Assert.True(XAdESTests.Weryfikuj(new XAdES_B(), XAdES(x => x.SetP12Key(s.EcPfx, "1234"), CryptAlgorithm.ECDSA)));
+            Assert.True(CAdES(c => c.SetP12Key(s.EcPfx, "1234")));
+        }
+
+        [Fact]
+        public void RSA_key_on_the_token_signs_with_the_PIN_from_the_PIN_dialog()
+        {
+            karta.Wloz(s.Rsa, "01");
+            string podpis = null;
+            Karta.ZOknami(() => podpis = XAdES(x => x.SetSigningCertificate(s.Rsa.Cert2), CryptAlgorithm.RSA), f =>
+            {
+                if (!(f is PIN p)) return false;
+                p.txPIN.Text = "1234";
+                p.AcceptButton.PerformClick();
+                return true;
+            });
+            Assert.True(XAdESTests.Weryfikuj(new XAdES_B(), podpis));
+        }
+
+        [Fact]
+        public void ECDSA_key_on_the_token_signs_XAdES_and_CAdES_with_the_PIN_from_sPIN()
+        {
+            karta.Wloz(s.Ec, "02");
+            KeyAccess.sPIN = Pin("1234");
+            Assert.True(XAdESTests.Weryfikuj(new XAdES_B(), XAdES(x => x.SetSigningCertificate(s.Ec.Cert2), CryptAlgorithm.ECDSA)));
+            Assert.True(CAdES(c => c.SetSigningCertificate(s.Ec.Cert2)));
+        }
+
+        [Fact]
+        public void FrmSlots_signs_once_the_card_with_the_certificate_is_inserted()
+        {
+            // The card's public-key objects (SoftHSM lists objects in no fixed order) must not hide its certificate.
+            TestKey k = TestPki.Issue("CN=Karta EC", s.Ca, keys: TestPki.Ec());
+            karta.Wloz(s.Rsa, "01", 12);
+            KeyAccess.sPIN = Pin("1234");
+            bool wlozona = false, klik = false, ok = false;
+            var czas = Stopwatch.StartNew();
+            Karta.ZOknami(() => ok = CAdES(c => c.SetSigningCertificate(k.Cert2)), f =>
+            {
+                // Under Mono, Close() in button1_Click fires FormClosed at once, which frees the library
+                // before the handler's own Logout: the error box that follows is closed here.
+                if (f.GetType().Name == "MessageBoxForm") { f.Close(); return true; }
+                if (!(f is FrmSlots)) return false;
+                var podpisz = (Button)f.Controls["button1"];
+                if (!wlozona) { karta.Wloz(k, "03", 12); wlozona = true; czas.Restart(); }
+                // the dialog looks at the slots again every 2 s
+                else if (podpisz.Enabled && !klik) { klik = true; f.BeginInvoke(new Action(podpisz.PerformClick)); }
+                else if (!klik && czas.Elapsed.TotalSeconds > 5) ((Button)f.Controls["button3"]).PerformClick();
+                return true;
+            });
+            Assert.True(wlozona);
+            Assert.True(ok);
+        }
+
+        [Fact]
+        public void A_wrong_PIN_is_reported()
+        {
+            karta.Wloz(s.Rsa, "01");
+            KeyAccess.sPIN = Pin("9999");
+            var e = Assert.ThrowsAny<Exception>(() => XAdES(x => x.SetSigningCertificate(s.Rsa.Cert2), CryptAlgorithm.RSA));
+            Assert.Equal("Podany kod PIN jest błędny.", e.Message);
+        }
+    }
+}
