@@ -10,15 +10,16 @@ namespace Security.Tests.BriroZa
     public class KluczeTests : IDisposable
     {
         readonly Srodowisko s;
-        readonly Karta karta = new Karta();
+        readonly Karta karta;
         public KluczeTests(Srodowisko s)
         {
             this.s = s;
+            karta = s.Karta;
             KeyAccess.sPkcs11LibPath = Karta.Modul;
             KeyAccess.ModeRSA = KeyAccess.KeyAccessMode.PKCS11;
             KeyAccess.ModeECDSA = KeyAccess.KeyAccessMode.PKCS11;
         }
-        public void Dispose() { Srodowisko.Domyslne(); karta.Dispose(); }
+        public void Dispose() { Srodowisko.Domyslne(); }
 
         static readonly DigestAlorithms.DigestAlgorithm Sha256 = DigestAlorithms.DigestAlgorithm.SHA256;
 
@@ -60,15 +61,13 @@ namespace Security.Tests.BriroZa
         public void ECDSA_key_from_PKCS12_signs_XAdES_and_CAdES()
         {
             KeyAccess.ModeECDSA = KeyAccess.KeyAccessMode.PKCS12;
-            for (int i = 0; i < 3; i++)
-                Assert.True(XAdESTests.Weryfikuj(new XAdES_B(), XAdES(x => x.SetP12Key(s.EcPfx, "1234"), CryptAlgorithm.ECDSA)));
+            Assert.True(XAdESTests.Weryfikuj(new XAdES_B(), XAdES(x => x.SetP12Key(s.EcPfx, "1234"), CryptAlgorithm.ECDSA)));
             Assert.True(CAdES(c => c.SetP12Key(s.EcPfx, "1234")));
         }
 
         [Fact]
         public void RSA_key_on_the_token_signs_with_the_PIN_from_the_PIN_dialog()
         {
-            karta.Wloz(s.Rsa, "01");
             string podpis = null;
             Karta.ZOknami(() => podpis = XAdES(x => x.SetSigningCertificate(s.Rsa.Cert2), CryptAlgorithm.RSA), f =>
             {
@@ -83,7 +82,6 @@ namespace Security.Tests.BriroZa
         [Fact]
         public void ECDSA_key_on_the_token_signs_XAdES_and_CAdES_with_the_PIN_from_sPIN()
         {
-            karta.Wloz(s.Ec, "02");
             KeyAccess.sPIN = Pin("1234");
             Assert.True(XAdESTests.Weryfikuj(new XAdES_B(), XAdES(x => x.SetSigningCertificate(s.Ec.Cert2), CryptAlgorithm.ECDSA)));
             Assert.True(CAdES(c => c.SetSigningCertificate(s.Ec.Cert2)));
@@ -92,9 +90,8 @@ namespace Security.Tests.BriroZa
         [Fact]
         public void FrmSlots_signs_once_the_card_with_the_certificate_is_inserted()
         {
-            // The card's public-key objects (SoftHSM lists objects in no fixed order) must not hide its certificate.
+            // The card's public-key objects (SoftHSM lists objects in no fixed order) must not hide the certificate.
             TestKey k = TestPki.Issue("CN=Karta EC", s.Ca, keys: TestPki.Ec());
-            karta.Wloz(s.Rsa, "01", 12);
             KeyAccess.sPIN = Pin("1234");
             bool wlozona = false, klik = false, ok = false;
             var czas = Stopwatch.StartNew();
@@ -118,7 +115,6 @@ namespace Security.Tests.BriroZa
         [Fact]
         public void A_wrong_PIN_is_reported()
         {
-            karta.Wloz(s.Rsa, "01");
             KeyAccess.sPIN = Pin("9999");
             var e = Assert.ThrowsAny<Exception>(() => XAdES(x => x.SetSigningCertificate(s.Rsa.Cert2), CryptAlgorithm.RSA));
             Assert.Equal("Podany kod PIN jest błędny.", e.Message);

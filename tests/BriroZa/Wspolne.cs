@@ -18,6 +18,21 @@ namespace Security.Tests.BriroZa
         public readonly TestKey Rsa, Ec;
         public readonly string RsaPfx, EcPfx;
         public readonly Zaslepki.SerwerTSP Tsa = new Zaslepki.SerwerTSP();
+        Karta karta;
+
+        /// One token for the whole run (a library left loaded after a failed login keeps its first SOFTHSM2_CONF):
+        /// the RSA key under CKA_ID 01, with public-key objects beside it, and the EC key under 02.
+        public Karta Karta
+        {
+            get
+            {
+                if (karta != null) return karta;
+                karta = new Karta();
+                karta.Wloz(Rsa, "01", 12);
+                karta.Wloz(Ec, "02");
+                return karta;
+            }
+        }
 
         public Srodowisko()
         {
@@ -48,6 +63,7 @@ namespace Security.Tests.BriroZa
         public void Dispose()
         {
             Tsa.Dispose();
+            karta?.Dispose();
             Domyslne();
             try { Directory.Delete(Dir, true); } catch { }
         }
