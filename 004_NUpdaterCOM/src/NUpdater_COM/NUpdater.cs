@@ -12,6 +12,7 @@ using System.Security.Cryptography;
 
 using ICSharpCode.SharpZipLib.Core;
 using ICSharpCode.SharpZipLib.Zip;
+using ZipFile = ICSharpCode.SharpZipLib.Zip.ZipFile;
 
 
 namespace NUpdater_COM
@@ -500,7 +501,7 @@ namespace NUpdater_COM
                 if (pub == null)
                 {
                     KomunikatBladu = "Nie można utworzyć obiektu klienta Web.";
-                    NUpdater_COM.eLog.kLog.WriteError(eLog.kLog.kTyp.LOCAL, "DajMetryke", m_KomunikatBladu);
+                    NUpdater_COM.eLog.kLog.WriteError(eLog.kLog.kTyp.LOCAL, "DajMetryke", KomunikatBladu);
                     NUpdater_COM.eLog.kLog.WriteStop(eLog.kLog.kTyp.LOCAL, "DajMetryke");
                     return false;
                 }
@@ -522,8 +523,8 @@ namespace NUpdater_COM
                         pub = GenerujKlientaWEB();
                     if (pub == null)
                     {
-                        m_KomunikatBladu = "Nie można utworzyć obiektu klienta Web.";
-                        NUpdater_COM.eLog.kLog.WriteError(eLog.kLog.kTyp.LOCAL, "DajMetryke", m_KomunikatBladu);
+                        KomunikatBladu = "Nie można utworzyć obiektu klienta Web.";
+                        NUpdater_COM.eLog.kLog.WriteError(eLog.kLog.kTyp.LOCAL, "DajMetryke", KomunikatBladu);
                         NUpdater_COM.eLog.kLog.WriteStop(eLog.kLog.kTyp.LOCAL, "DajMetryke");
                         return false;
                     }
@@ -1801,10 +1802,10 @@ namespace NUpdater_COM
                     m_Downer.DoWork += new DoWorkEventHandler(m_Downer_DoWork);
                     m_Downer.WorkerSupportsCancellation = true;
                     m_Downer.RunWorkerCompleted += new RunWorkerCompletedEventHandler(m_Downer_RunWorkerCompleted);
-                    m_Downer.RunWorkerAsync();
                     m_bPobieranie = true;
                     m_bComplete = false;
                     m_bAbort = false;
+                    m_Downer.RunWorkerAsync();
                 }
                 else
                 {
@@ -2107,12 +2108,13 @@ namespace NUpdater_COM
                                 // m_ListaPlikow. Entry names containing ".." or a rooted path
                                 // resolve outside folderDocelowy and are rejected before any file
                                 // is created.
-                                path = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(path), entryFileName);
+                                path = System.IO.Path.Combine(folderDocelowy, entryFileName);
                                 string pelnaSciezka = System.IO.Path.GetFullPath(path);
                                 if (!pelnaSciezka.StartsWith(folderDocelowy, StringComparison.OrdinalIgnoreCase))
                                     throw new Exception("Element archiwum " + entryFileName + " wskazuje lokalizację poza folderem docelowym.");
 
                                 // Create the file on disk
+                                Directory.CreateDirectory(System.IO.Path.GetDirectoryName(path));
                                 using (FileStream streamWriter = File.Create(path))
                                 {
                                     StreamUtils.Copy(zipStream, streamWriter, buffer);
