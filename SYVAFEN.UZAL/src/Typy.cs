@@ -4,7 +4,6 @@ using System.IO;
 using System.Security;
 using System.Security.Cryptography.X509Certificates;
 using System.Xml;
-using System.Xml.Serialization;
 
 namespace SYVAFEN.UZAL
 {
@@ -143,7 +142,6 @@ namespace SYVAFEN.UZAL
     /// <summary>
     /// Parametry lokalne modułu (treść pliku konfiguracji).
     /// </summary>
-    [XmlRoot("UZAL")]
     public class ParametryLokalne
     {
         public List<AlgorytmProgramu> ListaAlgorytmowProgramu;
