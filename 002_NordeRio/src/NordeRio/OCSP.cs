@@ -139,7 +139,7 @@ namespace NordeRio
 
             switch (ocspResp.Status)
             {
-                case OcspRespGenerator.Successful:
+                case OCSPRespGenerator.Successful:
                     {
                         var basicOcspResp = (BasicOcspResp)ocspResp.GetResponseObject();
                         VerifyResponseSignature(basicOcspResp, issuerCert);
@@ -164,15 +164,15 @@ namespace NordeRio
 
                         break;
                     }
-                case OcspRespGenerator.InternalError:
+                case OCSPRespGenerator.InternalError:
                     throw new Exception("Status odpowiedzi - błąd wewnętrzny.");
-                case OcspRespGenerator.MalformedRequest:
+                case OCSPRespGenerator.MalformedRequest:
                     throw new Exception("Status odpowiedzi - błędne żądanie.");
-                case OcspRespGenerator.SigRequired:
+                case OCSPRespGenerator.SigRequired:
                     throw new Exception("Status odpowiedzi - wymagany podpis.");
-                case OcspRespGenerator.TryLater:
+                case OCSPRespGenerator.TryLater:
                     throw new Exception("Status odpowiedzi - spróbuj później.");
-                case OcspRespGenerator.Unauthorised:
+                case OcspRespStatus.Unauthorized:
                     throw new Exception("Status odpowiedzi - nieautoryzowany dostęp.");
                 default:
                     throw new Exception("Status odpowiedzi - nieokreślony.");

@@ -116,7 +116,7 @@ namespace NordeRio
             bCancel = false;
         }
 
-        public static bool TrustAllCertificateCallback(Object sender, X509Certificate cert, X509Chain chain, System.Net.Security.SslPolicyErrors errors)
+        public static bool TrustAllCertificateCallback(Object sender, System.Security.Cryptography.X509Certificates.X509Certificate cert, X509Chain chain, System.Net.Security.SslPolicyErrors errors)
         {
             String Message = "Wystąpił problem z certyfikatem zabezpieczeń.";
             if (errors != System.Net.Security.SslPolicyErrors.RemoteCertificateNotAvailable)
@@ -1325,7 +1325,7 @@ namespace NordeRio
             {
                 foreach (X509InfoElement y in col)
                 {
-                    if (m >= 0 && y.Cert.Issuer.Equals(cchain[m].Issuer))
+                    if (m >= 0 && y.Cert.Issuer.Equals(cchain[i].Issuer))
                     {
                         if (y.TypQC == "http://uri.etsi.org/TrstSvc/Svctype/Certstatus/OCSP/QC")
                         {
