@@ -80,7 +80,7 @@ namespace UslugiPUB
         /// Podpisana metryka repozytorium; podpisywana na nowo tylko po zmianie plików, więc niezmienione
         /// repozytorium daje te same bajty.
         /// </summary>
-        public byte[] DajMetryke()
+        public virtual byte[] DajMetryke()
         {
             lock (this)
             {
