@@ -732,7 +732,7 @@ namespace BriroZa
 						var key = new RSACryptoServiceProvider().CspKeyContainerInfo;
 						RSAp = new RSACryptoServiceProvider(new CspParameters(key.ProviderType, key.ProviderName, RSAp.CspKeyContainerInfo.KeyContainerName));
 					}
-					else if (sPIN != null)
+					else if (sPIN != null && !string.IsNullOrEmpty(RSAp.CspKeyContainerInfo.KeyContainerName))
 					{
 						CspParameters cspParams = new CspParameters();
 

@@ -5,6 +5,8 @@ using System.Security;
 using System.Security.Cryptography.X509Certificates;
 using System.Xml;
 
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("Security.Tests")]
+
 namespace SYVAFEN.UZAL
 {
     /// <summary>

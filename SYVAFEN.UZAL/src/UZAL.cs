@@ -1,14 +1,14 @@
 using System;
 using System.IO;
-using System.Security.Cryptography.X509Certificates;
 using System.Xml.Serialization;
 using BriroZa;
+using NordeRio;
 
 namespace SYVAFEN.UZAL
 {
     /// <summary>
     /// Moduł UZAL: skróty, podpis i weryfikacja dokumentów XAdES (BriroZa) oraz weryfikacja
-    /// certyfikatów, skonfigurowany plikiem XML (UZAL.xml / uzal.xml, konfiguracja.xml).
+    /// certyfikatów (NordeRio), skonfigurowany plikiem XML (UZAL.xml / uzal.xml, konfiguracja.xml).
     /// </summary>
     public class UZAL
     {
@@ -90,7 +90,7 @@ namespace SYVAFEN.UZAL
             try
             {
                 string blad;
-                bool poprawny = WeryfikujLancuch(certyfikat.Cert, polityka.SprawdzCRL, polityka.SprawdzOCSP, DataWeryfikacjiCertyfikatu, out blad);
+                bool poprawny = NordeRioX509.VerifyCertificateChain(certyfikat.Cert, polityka.SprawdzCRL, polityka.SprawdzOCSP, null, DataWeryfikacjiCertyfikatu, out blad);
                 raport.WynikOperacji = new Wynik(true, "");
                 raport.OgolnyWynikWalidacji = new Wynik(poprawny, poprawny ? "" : "Certyfikat podpisu jest niepoprawny. " + blad);
             }
@@ -177,22 +177,6 @@ namespace SYVAFEN.UZAL
                 podpis.Load(dok.DokumentXML);
             else
                 throw new Exception("Dokument nie zawiera danych (tryb wymiany danych: " + dok.TrybWymianyDanych + ").");
-        }
-
-        /// <summary>
-        /// Łańcuch certyfikatu do zaufanego wystawcy na chwilę weryfikacji.
-        /// </summary>
-        private static bool WeryfikujLancuch(X509Certificate2 cert, bool crl, bool ocsp, DateTime data, out string blad)
-        {
-            X509Chain lancuch = new X509Chain();
-            lancuch.ChainPolicy.RevocationMode = crl || ocsp ? X509RevocationMode.Online : X509RevocationMode.NoCheck;
-            if (data > DateTime.MinValue)
-                lancuch.ChainPolicy.VerificationTime = data;
-            bool poprawny = lancuch.Build(cert);
-            blad = "";
-            foreach (X509ChainStatus st in lancuch.ChainStatus)
-                blad += st.Status + ": " + st.StatusInformation + " ";
-            return poprawny && lancuch.ChainStatus.Length == 0;
         }
 
         private static DigestAlorithms.DigestAlgorithm Skrot(AlgorytmSkrotu alg)
