@@ -1,7 +1,8 @@
 // Stand-in (stubs/): the PUBPKT update service (POST /PUBPKT/PUBPKT/PUBPKT.svc) that NUpdater_COM calls, which
 // can't be had here. CheckTransmision echoes its data; DajMetryke_X returns the metryka of the repository folder
-// (<repozytorium>/<aplikacja>/<typ>/<plik>; a "*.zip" file is a packed component), signed XAdES (enveloped) with a
-// test key by the program's own signing code (003 BriroZa); GET serves the files of that folder.
+// (<repozytorium>/<aplikacja>/<typ>/<plik>; a "*.zip" file is a packed component), signed XAdES-BES (enveloped), or
+// XAdES-T when a time-stamp authority is given, with a test key by the program's own signing code (003 BriroZa);
+// GET serves the files of that folder.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -20,24 +21,28 @@ namespace UslugiPUB
         private readonly string m_Repozytorium;
         private readonly string m_Klucz;
         private readonly string m_Pin;
+        private readonly string m_TSA;
         private string m_Stan;
         private byte[] m_Metryka;
 
         /// <summary>
-        /// repozytorium - folder komponentów, klucz/pin - plik PKCS#12 podpisującego metrykę.
+        /// repozytorium - folder komponentów, klucz/pin - plik PKCS#12 podpisującego metrykę,
+        /// tsa - adres serwera znaczników czasu (podpis XAdES-T) albo null (XAdES-BES).
         /// </summary>
-        public PUBPKT(string repozytorium, string klucz, string pin)
+        public PUBPKT(string repozytorium, string klucz, string pin, string tsa = null)
         {
+            m_TSA = tsa;
             m_Repozytorium = Path.GetFullPath(repozytorium);
             m_Klucz = klucz;
             m_Pin = pin;
         }
 
-        /// <summary>PUBPKT &lt;port&gt; &lt;folder repozytorium&gt; &lt;klucz.p12&gt; &lt;pin&gt;</summary>
+        /// <summary>PUBPKT &lt;port&gt; &lt;folder repozytorium&gt; &lt;klucz.p12&gt; &lt;pin&gt; [&lt;adres TSA http://...&gt;]</summary>
         public static UslugaSoap Utworz(Queue<string> a, out int port)
         {
             port = Convert.ToInt32(a.Dequeue());
-            return new PUBPKT(a.Dequeue(), a.Dequeue(), a.Dequeue());
+            string repozytorium = a.Dequeue(), klucz = a.Dequeue(), pin = a.Dequeue();
+            return new PUBPKT(repozytorium, klucz, pin, a.Count > 0 && a.Peek().StartsWith("http") ? a.Dequeue() : null);
         }
 
         protected override string Sciezka { get { return "/PUBPKT/PUBPKT/PUBPKT.svc"; } }
@@ -140,11 +145,25 @@ namespace UslugiPUB
         {
             MemoryStream ms = new MemoryStream();
             doc.Save(ms);
-            BriroZa.XAdES_B podpis = new BriroZa.XAdES_B(false);
+            BriroZa.XMLDSigBase podpis;
+            Action podpisz;
+            if (m_TSA != null)
+            {
+                BriroZa.XAdES_T t = new BriroZa.XAdES_T(false);
+                t.SetTSPAddress(m_TSA);
+                podpis = t;
+                podpisz = t.Sign;
+            }
+            else
+            {
+                BriroZa.XAdES_B b = new BriroZa.XAdES_B(false);
+                podpis = b;
+                podpisz = b.Sign;
+            }
             podpis.SetSigningCertificate(m_Klucz, m_Pin);
             podpis.SetAlgorithms(BriroZa.DigestAlorithms.DigestAlgorithm.SHA256, BriroZa.CryptAlgorithm.RSA);
             podpis.Load(ms.ToArray(), "metryka_x.xml");
-            podpis.Sign();
+            podpisz();
             byte[] wynik;
             podpis.Save(out wynik);
             return wynik;

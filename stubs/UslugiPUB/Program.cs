@@ -1,5 +1,5 @@
 // Stand-in (stubs/): the program that hosts the stand-in web services (PUBPKT, PUBWEB) on 127.0.0.1.
-//   mono UslugiPUB.exe PUBPKT <port> <folder repozytorium> <klucz.p12> <pin> [<USŁUGA> <parametry>...]
+//   mono UslugiPUB.exe PUBPKT <port> <folder repozytorium> <klucz.p12> <pin> [<adres TSA>] [<USŁUGA> <parametry>...]
 // Each service is a subclass of UslugaSoap in its own file with a static Utworz(Queue<string>, out int port) that
 // takes its parameters; port 0 picks a free port. The program runs until it is stopped (Ctrl+C).
 using System;
@@ -35,12 +35,12 @@ namespace UslugiPUB
             {
                 Exception e = ex is TargetInvocationException ? ex.InnerException : ex;
                 Console.Error.WriteLine("BŁĄD: " + (e is InvalidOperationException ? "za mało parametrów" : e.Message));
-                Console.Error.WriteLine("UslugiPUB.exe PUBPKT <port> <folder repozytorium> <klucz.p12> <pin> [<USŁUGA> <parametry>...]");
+                Console.Error.WriteLine("UslugiPUB.exe PUBPKT <port> <folder repozytorium> <klucz.p12> <pin> [<adres TSA>] [<USŁUGA> <parametry>...]");
                 return 2;
             }
             if (uslugi.Count == 0)
             {
-                Console.Error.WriteLine("UslugiPUB.exe PUBPKT <port> <folder repozytorium> <klucz.p12> <pin> [<USŁUGA> <parametry>...]");
+                Console.Error.WriteLine("UslugiPUB.exe PUBPKT <port> <folder repozytorium> <klucz.p12> <pin> [<adres TSA>] [<USŁUGA> <parametry>...]");
                 return 2;
             }
             Console.Out.Flush();
