@@ -128,12 +128,18 @@ namespace Security.Tests.NUpdater
                 var timer = new System.Windows.Forms.Timer { Interval = 300 };
                 timer.Tick += (o, e) =>
                 {
-                    var f = System.Windows.Forms.Application.OpenForms.Cast<System.Windows.Forms.Form>().LastOrDefault();
-                    if (f == null) return;
-                    timer.Stop();
-                    var w = Kontrolki(f).ToList();
-                    w.OfType<System.Windows.Forms.ComboBox>().First(c => c.Text == "metryka_X.xml").Text = plik;
-                    w.OfType<System.Windows.Forms.Button>().First(b => b.Text == "Open").PerformClick();
+                    foreach (var f in System.Windows.Forms.Application.OpenForms.Cast<System.Windows.Forms.Form>().ToList())
+                    {
+                        var w = Kontrolki(f).ToList();
+                        var nazwa = w.OfType<System.Windows.Forms.ComboBox>().FirstOrDefault(c => c.Text == "metryka_X.xml");
+                        if (nazwa == null) continue;
+                        timer.Stop();
+                        // the dialog opens in the folder it last used (~/.mono/mwf_config), which may be gone: start from the home folder
+                        typeof(System.Windows.Forms.Control).GetMethod("OnClick", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                            .Invoke(w.First(c => c.Text == "Personal"), new object[] { EventArgs.Empty });
+                        nazwa.Text = plik;
+                        w.OfType<System.Windows.Forms.Button>().First(b => b.Text == "Open").PerformClick();
+                    }
                 };
                 timer.Start();
                 akcja();
