@@ -293,6 +293,7 @@ namespace SYVAFEN.RAPORTER
                                 SkoroszytDokumentJednaTabela(dtnDokument, sNazwa, pck, nazwa[0].ToString(), nazwa[1].ToString());
                             dtnDokument.Dispose();                           
                         }
+                        SkoroszytZestawMiedzyFormularzowe(sNazwa, pck, ID);
                         dtZestaw1.Clear();
                         dtDokum1.Clear();
                         ilosc.Clear();
@@ -322,6 +323,7 @@ namespace SYVAFEN.RAPORTER
                 // The fallback name is the requested name with ".XML" appended, for example
                 // "raport.xlsx" becomes "raport.xlsx.XML".
                 System.IO.FileInfo fi = new FileInfo(Path.Combine(Katalog, NazwaPliku + ".XML"));
+                if (dtZestaw.DataSet != null) dtZestaw.DataSet.Tables.Clear();
                 DataSet dsTmp = new DataSet("RAPORT");
                 dsTmp.Tables.Add(dtZestaw);
                 dsTmp.Tables.Add(dtDokument);

@@ -7,7 +7,6 @@ using System.Runtime.InteropServices;
 
 using OfficeOpenXml;
 
-using SlownikiX;
 #endregion U¿ycia ...
 
 namespace SYVAFEN.RAPORTER

@@ -15,7 +15,6 @@ using System.Runtime.InteropServices;
 
 namespace SYVAFEN.RAPORTER
 {
-    [ComVisible(true), Guid("E577BEC0-608A-4069-9216-0BD3153192B3"), ComDefaultInterface(typeof(IRaporter))]
     public partial class Raporter : IRaporter
     {
 
@@ -178,6 +177,10 @@ namespace SYVAFEN.RAPORTER
             else if (msAccess)
             {
                 factory = System.Data.OleDb.OleDbFactory.Instance;
+            }
+            else
+            {
+                factory = Mono.Data.Sqlite.SqliteFactory.Instance;
             }
 
             providerFactory = factory as DbProviderFactory;
