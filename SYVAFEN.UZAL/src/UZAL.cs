@@ -119,7 +119,6 @@ namespace SYVAFEN.UZAL
                 XMLDSigBase podpis = Podpis(parametry.Format, parametry.RodzajPodpisu == TypPodpisu.Zewnetrzny, out _, out podpisz);
                 podpis.SetAlgorithms(Skrot(parametry.Skrot), CryptAlgorithm.RSA);
                 podpis.SetSigningCertificate(parametry.CertyfikatDoPodpisu.Cert);
-                KeyAccess.ModeRSA = KeyAccess.KeyAccessMode.MSCAPI;
                 KeyAccess.sPIN = parametry.TrybCichy ? parametry.PIN : null;
                 Wczytaj(podpis, dokument);
                 podpisz();
@@ -181,7 +180,9 @@ namespace SYVAFEN.UZAL
 
         private static DigestAlorithms.DigestAlgorithm Skrot(AlgorytmSkrotu alg)
         {
-            return DigestAlorithms.DigestAlgorithm.SHA256;
+            if (alg == AlgorytmSkrotu.SHA256)
+                return DigestAlorithms.DigestAlgorithm.SHA256;
+            throw new Exception("Nieobsługiwany algorytm skrótu: " + alg + ".");
         }
 
         private static string ZnajdzPlik(string sciezka)
