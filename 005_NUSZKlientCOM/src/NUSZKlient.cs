@@ -525,7 +525,7 @@ namespace NUSZKlient_COM
 									WektorUbezpieczonych[i] = new PUBWEB_Ref.Ubezpieczeni();
 									WektorUbezpieczonych[i].Identyfikator = this.m_WektorUbezpieczonych[i].Identyfikator;
 									WektorUbezpieczonych[i].ZnacznikCzasu = this.m_WektorUbezpieczonych[i].ZnacznikCzasu;
-									WektorUbezpieczonych[i].Imie = this.m_WektorUbezpieczonych[i].IMIEPIERWSZE;
+									WektorUbezpieczonych[i].IMPIERWSZE = this.m_WektorUbezpieczonych[i].IMIEPIERWSZE;
 									WektorUbezpieczonych[i].Nazwisko = this.m_WektorUbezpieczonych[i].NAZWISKO;
 									WektorUbezpieczonych[i].NIP = this.m_WektorUbezpieczonych[i].NIP;
 									WektorUbezpieczonych[i].PESEL = this.m_WektorUbezpieczonych[i].PESEL;
@@ -715,7 +715,7 @@ namespace NUSZKlient_COM
 				{
 					foreach (System.ServiceModel.Description.OperationDescription op in pubclient.Endpoint.Contract.Operations)
 					{
-						System.ServiceModel.Description.DataContractSerializerOperationBehavior dataContractBehavior = op.Behaviors[typeof(System.ServiceModel.Description.DataContractSerializerOperationBehavior)] as System.ServiceModel.Description.DataContractSerializerOperationBehavior;
+						System.ServiceModel.Description.DataContractSerializerOperationBehavior dataContractBehavior = op.Behaviors.Find<System.ServiceModel.Description.DataContractSerializerOperationBehavior>();
 
 						if (dataContractBehavior != null && dataContractBehavior.MaxItemsInObjectGraph < int.MaxValue)
 						{
@@ -884,7 +884,7 @@ namespace NUSZKlient_COM
 									WektorUbezpieczonych[i] = new PUBWEB_Ref.Ubezpieczeni();
 									WektorUbezpieczonych[i].Identyfikator = this.m_WektorUbezpieczonych[i].Identyfikator;
 									WektorUbezpieczonych[i].ZnacznikCzasu = this.m_WektorUbezpieczonych[i].ZnacznikCzasu;
-									WektorUbezpieczonych[i].Imie = this.m_WektorUbezpieczonych[i].IMIEPIERWSZE;
+									WektorUbezpieczonych[i].IMPIERWSZE = this.m_WektorUbezpieczonych[i].IMIEPIERWSZE;
 									WektorUbezpieczonych[i].Nazwisko = this.m_WektorUbezpieczonych[i].NAZWISKO;
 									WektorUbezpieczonych[i].NIP = this.m_WektorUbezpieczonych[i].NIP;
 									WektorUbezpieczonych[i].PESEL = this.m_WektorUbezpieczonych[i].PESEL;
@@ -1505,6 +1505,7 @@ namespace NUSZKlient_COM
 			{
 				eLog.kLog.WriteError(eLog.kLog.kTyp.DEBUG, "DajMetrykeDanych", "Przekazane oświadczenie jest puste.");
 			}
+			this.m_Oswiadczenie = Oswiadczenie;
 
 			if (this.m_Uzal == null)
 			{
@@ -1936,9 +1937,9 @@ namespace NUSZKlient_COM
 				this.m_Downer = new BackgroundWorker();
 				this.m_Downer.DoWork += new DoWorkEventHandler(this.m_Downer_DoWork);
 				this.m_Downer.WorkerSupportsCancellation = true;
-				this.m_Downer.RunWorkerAsync();
 				this.m_bPobieranie = true;
 				this.m_bComplete = false;
+				this.m_Downer.RunWorkerAsync();
 				eLog.kLog.WriteStop(eLog.kLog.kTyp.DEBUG, "RozpocznijPobieranie");
 				return true;
 			}
@@ -2079,6 +2080,12 @@ namespace NUSZKlient_COM
 
 				foreach (ElementMetrykaDanych elem in this.m_ListaMetrykaDanych)
 				{
+					if (this.m_bAbort)
+					{
+						pack.Close();
+						File.Delete(packName);
+						throw new Exception("Pobieranie przerwane przez użytkownika.");
+					}
 					this.m_IdPaczki = elem.identyfikator;
 					DajPaczke(elem.identyfikator, elem.skrot, packName, pack);
 					n2++;
@@ -2112,6 +2119,7 @@ namespace NUSZKlient_COM
 									throw new Exception("Niepoprawna nazwa pliku w archiwum: " + name);
 								}
 								string dirname = Path.GetDirectoryName(filename);
+								Directory.CreateDirectory(dirname);
 
 								using (FileStream streamWriter = File.Create(filename))
 								{

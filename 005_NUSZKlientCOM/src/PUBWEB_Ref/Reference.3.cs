@@ -30,7 +30,7 @@ namespace NUSZKlient_COM.PUBWEB_Ref {
         private string dATAURODZField;
         
         /// <remarks/>
-        public string Idntyfikator {
+        public string Identyfikator {
             get {
                 return this.idntyfikatorField;
             }
@@ -85,7 +85,7 @@ namespace NUSZKlient_COM.PUBWEB_Ref {
         }
         
         /// <remarks/>
-        public string DOKSERNR {
+        public string SeriaiNumerDokumentu {
             get {
                 return this.dOKSERNRField;
             }
@@ -124,7 +124,7 @@ namespace NUSZKlient_COM.PUBWEB_Ref {
         }
 
         /// <remarks/>
-        public string NAZWISKO {
+        public string Nazwisko {
             get {
                 return this.nAZWISKOField;
             }
@@ -233,7 +233,7 @@ namespace NUSZKlient_COM.PUBWEB_Ref {
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.ComponentModel.DesignerCategoryAttribute("code")]
     [System.Xml.Serialization.XmlTypeAttribute(Namespace="www.zus.pl/uszczelka")]
-    public partial class ArrayOfString : object, System.ComponentModel.INotifyPropertyChanged {
+    public partial class ArrayOfString : System.Collections.Generic.List<string>, System.ComponentModel.INotifyPropertyChanged {
         
         private string[] stringField;
         
@@ -326,7 +326,7 @@ namespace NUSZKlient_COM.PUBWEB_Ref {
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.ComponentModel.DesignerCategoryAttribute("code")]
     [System.Xml.Serialization.XmlTypeAttribute(Namespace="www.zus.pl/uszczelka")]
-    public partial class ArrayOfLong : object, System.ComponentModel.INotifyPropertyChanged {
+    public partial class ArrayOfLong : System.Collections.Generic.List<long>, System.ComponentModel.INotifyPropertyChanged {
         
         private long[] longField;
         
