@@ -1167,7 +1167,7 @@ namespace NUSZKlient_COM
 			}
 			try
 			{
-				X509Store x509 = new X509Store("MY", StoreLocation.CurrentUser);
+				X509Store x509 = new X509Store("My", StoreLocation.CurrentUser);
 				x509.Open(OpenFlags.OpenExistingOnly);
 				X509Certificate2Collection Certs = x509.Certificates.Find(X509FindType.FindByTimeValid, DateTime.Now, false);
 				X509Certificate2 Sigcert = null;
@@ -1290,7 +1290,7 @@ namespace NUSZKlient_COM
 			}
 			try
 			{
-				X509Store x509 = new X509Store("MY", StoreLocation.CurrentUser);
+				X509Store x509 = new X509Store("My", StoreLocation.CurrentUser);
 				x509.Open(OpenFlags.OpenExistingOnly);
 				X509Certificate2Collection Certs = x509.Certificates.Find(X509FindType.FindByTimeValid, DateTime.Now, false);
 				X509Certificate2 Sigcert = null;

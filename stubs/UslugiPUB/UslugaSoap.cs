@@ -59,12 +59,18 @@ namespace UslugiPUB
         public int Start(int port = 0)
         {
             Port = port > 0 ? port : WolnyPort();
-            m_Listener = new HttpListener();
+            m_Listener = NowyListener();
             m_Listener.Prefixes.Add(Schemat + "://127.0.0.1:" + Port + "/");
             m_Listener.Start();
             m_Watek = new Thread(Petla) { IsBackground = true, Name = GetType().Name };
             m_Watek.Start();
             return Port;
+        }
+
+        /// <summary>Nowy listener; usługa HTTPS podaje w nim swój certyfikat.</summary>
+        protected virtual HttpListener NowyListener()
+        {
+            return new HttpListener();
         }
 
         public static int WolnyPort()
@@ -223,6 +229,8 @@ namespace UslugiPUB
         {
             if (w is byte[])
                 return Convert.ToBase64String((byte[])w);
+            if (w is XmlNode)
+                return ((XmlNode)w).InnerXml;
             if (w is bool)
                 return (bool)w ? "true" : "false";
             if (w is IFormattable)
