@@ -357,6 +357,8 @@ namespace P2Start
             ProcessStartInfo ps = new ProcessStartInfo();
             Assembly assembly = System.Reflection.Assembly.GetExecutingAssembly();
             string assemblyFile = System.IO.Path.GetDirectoryName(assembly.CodeBase);
+            if (!System.IO.Path.IsPathRooted(assemblyFile))
+                assemblyFile = assemblyFile.Replace("file:\\", "").Replace("file:", "");
             ps.FileName = System.IO.Path.Combine(assemblyFile, "p2.exe");
             ps.Arguments = "/updated";
             ps.WindowStyle = ProcessWindowStyle.Normal;

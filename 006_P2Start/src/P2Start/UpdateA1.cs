@@ -115,7 +115,7 @@ namespace P2Start
 			if (System.Environment.OSVersion.Version.Major >= 6) {	// Vista i wyzej
 				return true;
 			}
-			if ((System.Environment.OSVersion.Version.Major == 5) && (System.Environment.OSVersion.Version.MajorRevision == 2)) {
+			if ((System.Environment.OSVersion.Version.Major == 5) && (System.Environment.OSVersion.Version.Minor == 2)) {
 				string productName = WindowsProductName();
 				if (!productName.ToUpper().Contains("XP")) {		// 2003 x64
 					return true;
@@ -145,7 +145,7 @@ namespace P2Start
 					proxyPort = ust.ProxyPort;
 				} else {
 					// pobierz jako alternatywa z systemu
-					Uri systemProxy = new SYVAFEN.AKTUALIZUJ.PP.Proxy().Get(adresUslug);
+					Uri systemProxy = new Proxy().Get(adresUslug);
 					// When the database does not enable a proxy, the system proxy for the service
 					// address is used instead, and a null result means a direct connection.
 					proxy = systemProxy != null;
@@ -255,7 +255,7 @@ namespace P2Start
 										// cancelled) and 3 (no component files) all count as
 										// failure. Any other value is used as the metadata status
 										// below.
-										blad = statusMetryki < 0;
+										blad = statusMetryki < 0 || statusMetryki == 4;
 										if (statusMetryki == 2) {
 											blad = true;
 											komunikatBledu = "Anulowano wskazanie pliku metryki.";
@@ -274,6 +274,8 @@ namespace P2Start
 						log.WriteEntry(eErr);
 						throw eErr;
 					}
+					// Offline 0: the picked metryka is the current one, so there is nothing to update.
+					if (metrykaByte == null) return false;
 				}
 
 				// A nonzero status means an update is available. The user is asked only when the
