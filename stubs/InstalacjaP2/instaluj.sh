@@ -20,6 +20,10 @@ mkdir -p "$cel/Program" "$cel/Slowniki" "$cel/Dane"
 cel="$(cd "$cel" && pwd)"
 cp -r "$zbudowany"/. "$cel/Program/"
 rm -f "$cel/Program/p2.log"
+adresy="KEDU;127.0.0.1;-1;PUBPKT;$pubpkt;-1;PUBWEB;127.0.0.1;-1"
+# Under Mono OleDb is not implemented, so UstawieniaZBazyA1 stops before the registry and the
+# default; the address configured in P2Start.exe.config (OpcjeAdresHttpEWD) is set first and kept.
+sed -i '/name="OpcjeAdresHttpEWD"/{n;s|<value */>|<value>'"$adresy"'</value>|}' "$cel/Program/P2Start.exe.config"
 
 # uzal.init.xml: the UZAL configuration shipped by SYVAFEN.UZAL; the installer also leaves a copy
 # as the program's own configuration (UZAL.xml), which UpdateA1 uses until uzal.xml exists.
@@ -39,6 +43,6 @@ XML
 narzedzie="$(mktemp -d)"
 mcs -out:"$narzedzie/Rejestr.exe" "$tu/Rejestr.cs" >/dev/null
 P2_PROGRAM="$cel/Program" P2_SLOWNIKI="$cel/Slowniki" P2_DANE="$cel/Dane" \
-P2_ADRESY="KEDU;127.0.0.1;-1;PUBPKT;$pubpkt;-1;PUBWEB;127.0.0.1;-1" mono "$narzedzie/Rejestr.exe"
+P2_ADRESY="$adresy" mono "$narzedzie/Rejestr.exe"
 rm -rf "$narzedzie"
 echo "Zainstalowano w $cel (PUBPKT: $pubpkt)"
