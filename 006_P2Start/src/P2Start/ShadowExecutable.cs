@@ -26,8 +26,6 @@ namespace P2Start
             // Set up AppDomain
             setup = new AppDomainSetup();
             setup.ShadowCopyFiles = "True";
-            // the exe's .config, as .NET gives a new domain by default (Mono gives it none)
-            setup.ConfigurationFile = AppDomain.CurrentDomain.SetupInformation.ConfigurationFile;
 
             // Create a new domain.
             domain = AppDomain.CreateDomain("P2Start_Shadow", AppDomain.CurrentDomain.Evidence, setup);
