@@ -10,7 +10,10 @@
 set -e
 tu="$(cd "$(dirname "$0")" && pwd)"
 repo="$(cd "$tu/../.." && pwd)"
-if [ -z "$DISPLAY" ]; then P2START_XVFB=1 exec xvfb-run -a "$0" "$@"; fi
+if [ -z "$DISPLAY" ]; then
+  command -v xdotool >/dev/null || { echo "brak xdotool (apt-get install xdotool): bez ekranu nikt nie odpowie na pytanie" >&2; exit 2; }
+  P2START_XVFB=1 exec xvfb-run -a "$0" "$@"
+fi
 cel="${P2START_FOLDER:-/tmp/P2Start}"
 rm -rf "$cel"; mkdir -p "$cel/Dom" "$cel/Tmp" "$cel/PKI" "$cel/Repozytorium/A1/P" "$cel/Repozytorium/WRFSL/S"
 cel="$(cd "$cel" && pwd)"
