@@ -33,11 +33,12 @@ cp "$init" "$cel/Program/UZAL.xml"
 
 cat > "$cel/Slowniki/slU_EWDIPP.xml" <<XML
 <?xml version="1.0" encoding="utf-8"?>
-<slU_EWDIPP>
+<slownik>
+  <kolumny k1="USLUGA" k2="ADRES" k3="WAGA" />
   <w k1="KEDU" k2="127.0.0.1" k3="-1" />
   <w k1="PUBPKT" k2="$pubpkt" k3="-1" />
   <w k1="PUBWEB" k2="127.0.0.1" k3="-1" />
-</slU_EWDIPP>
+</slownik>
 XML
 
 narzedzie="$(mktemp -d)"

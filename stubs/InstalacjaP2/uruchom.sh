@@ -44,7 +44,7 @@ pubpkt="$(sed -n 's/^PUBPKT: //p' "$cel/usluga.log")"
 
 "$tu/instaluj.sh" "$cel" "$pubpkt"
 # the newer dictionary: the same addresses, another file
-sed 's|<slU_EWDIPP>|<slU_EWDIPP wersja="2">|' "$cel/Slowniki/slU_EWDIPP.xml" > "$cel/Repozytorium/WRFSL/S/slU_EWDIPP.xml"
+sed 's|<slownik>|<slownik><!-- wersja 2 -->|' "$cel/Slowniki/slU_EWDIPP.xml" > "$cel/Repozytorium/WRFSL/S/slU_EWDIPP.xml"
 
 if [ -n "$P2START_XVFB" ]; then
   ( while sleep 0.5; do

@@ -46,8 +46,8 @@ namespace Security.Tests.P2Start
         public void UstawRejestr_joins_each_service_with_its_address_pairs()
         {
             string plik = Path.Combine(dir, "slU_EWDIPP.xml");
-            File.WriteAllText(plik, "<slU_EWDIPP><w k1=\"KEDU\" k2=\"a\" k3=\"1\"/><w k1=\"PUBPKT\" k2=\"c\"/>" +
-                "<w k1=\"KEDU\" k2=\"b\" k3=\"2\"/><w k1=\"INNE\" k2=\"z\" k3=\"9\"/><w/></slU_EWDIPP>");
+            File.WriteAllText(plik, "<slownik><kolumny k1=\"USLUGA\" k2=\"ADRES\" k3=\"WAGA\"/><w k1=\"KEDU\" k2=\"a\" k3=\"1\"/><w k1=\"PUBPKT\" k2=\"c\"/>" +
+                "<w k1=\"KEDU\" k2=\"b\" k3=\"2\"/><w k1=\"INNE\" k2=\"z\" k3=\"9\"/><w/></slownik>");
 
             Program.UstawRejestr(plik);
 

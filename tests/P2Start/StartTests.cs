@@ -67,7 +67,7 @@ namespace Security.Tests.P2Start
 
             File.WriteAllBytes(Path.Combine(inst, "Slowniki", "pub_metryka.xml"), s.Usluga.DajMetryke());
             string slownik = Path.Combine(inst, "Slowniki", "slU_EWDIPP.xml");
-            File.WriteAllText(slownik, File.ReadAllText(slownik).Replace("</slU_EWDIPP>", "<w k1=\"PUBWEB\" k2=\"127.0.0.1:2\" k3=\"1\" /></slU_EWDIPP>"));
+            File.WriteAllText(slownik, File.ReadAllText(slownik).Replace("</slownik>", "<w k1=\"PUBWEB\" k2=\"127.0.0.1:2\" k3=\"1\" /></slownik>"));
         }
 
         int Uruchom(string plik, string argumenty, string dziennik)
