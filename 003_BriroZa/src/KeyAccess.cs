@@ -653,7 +653,7 @@ namespace BriroZa
 									// DER integers carry a leading 0x00 when the top bit is set;
 									// for example a 33-byte value 00 8F ... becomes the 32-byte 8F
 									// ... here. Other leading zeros are kept as they are, so each
-									// part is not padded or trimmed to a fixed width.
+									// part is only padded below, to iRozmiar when given.
 									if (part[0] == 0x00)
 									{
 										// fixing this one - https://stackoverflow.com/questions/26106005/ecdsa-signature-in-jwt-konvert-to-c-sharp
