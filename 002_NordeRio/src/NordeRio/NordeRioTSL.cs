@@ -503,6 +503,7 @@ namespace NordeRio
             // Status text from the builder is routed into this component's log. The delegate is
             // static on TSL, so the last instance to assign it receives every message.
             TSL.GetInfoStatus = new TSL.InfoStatus(TSL_GetInfoStatus);
+            TSL.GetInfoProgress = new TSL.InfoProgressOTSL(TSL_GetInfoProgress);
 
             bool bMsgSet = false;
 
