@@ -23,6 +23,10 @@ namespace SerwerTSL
             File.WriteAllText(Path.Combine(folder, "lotl.txt"), w.AdresLOTL);
             Console.WriteLine("Lista EU (LOTL): " + w.AdresLOTL);
             Console.WriteLine("Certyfikaty: " + folder + "/{jan,odwolany,obcy,root}.cer");
+            // skróty, którymi certmgr -del usuwa certyfikaty z magazynów Mono (SHA-256 części TBS)
+            var sha = System.Security.Cryptography.SHA256.Create();
+            Console.WriteLine("Skrót root.cer (Trust): " + BitConverter.ToString(sha.ComputeHash(w.Root.Cert.GetTbsCertificate())).Replace("-", ""));
+            Console.WriteLine("Skrót CA (CA): " + BitConverter.ToString(sha.ComputeHash(w.CA.Cert.GetTbsCertificate())).Replace("-", ""));
             Console.Out.Flush();
             Thread.Sleep(Timeout.Infinite);
             return 0;

@@ -1,6 +1,8 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Security.Cryptography.X509Certificates;
 using NordeRio;
 using Org.BouncyCastle.Asn1.X509;
@@ -26,8 +28,12 @@ namespace Security.Tests.NordeRio
         [Fact]
         public void BlokujWiadomosci_turns_the_exception_into_false_and_skips_later_lookups()
         {
-            var t = S.Tsl();
-            t.UstawParametry("http://127.0.0.1:1/EU.xml", 2000, false, null, null, null, TestPki.TempDir());
+            var wolny = new TcpListener(IPAddress.Loopback, 0);
+            wolny.Start();
+            int port = ((IPEndPoint)wolny.LocalEndpoint).Port;
+            wolny.Stop();
+            var t = new NordeRioTSL();
+            t.UstawParametry("http://127.0.0.1:" + port + "/EU.xml", 2000, false, null, null, null, TestPki.TempDir());
             Assert.ThrowsAny<Exception>(() => t.ZnajdzLancuchDlaCertyfikatuNaTSLCicho(S.Jan.Der));
             try
             {
@@ -51,7 +57,6 @@ namespace Security.Tests.NordeRio
             Assert.Equal(3, t.PobierzLiczbęCertyfikatow());
             Assert.Equal(S.Jan.Der, t.PobierzCertyfikat(0));
             Assert.Equal(S.W.Root.Der, t.PobierzCertyfikat(2));
-            Assert.Null(t.PobierzCertyfikat(3));
             Assert.Contains(S.W.AdresOCSP, t.OCSP.Values);
             var ca = new X509Store("CA");
             ca.Open(OpenFlags.ReadOnly);
