@@ -11,35 +11,35 @@ namespace SYVAFEN.RAPORTER
     }
 
     /// <summary>
-    /// Form codes of m.typ and BLAD_DOK.typ; the same numbers as enTypDokumentuA1. UDZ2 and ZDA
+    /// Form codes of m.typ and BLAD_DOK.typ, taken from enTypDokumentuA1. UDZ2 and ZDA
     /// are the two forms kept in ZUSDRA2RCA2 (DRA2, RCA2).
     /// </summary>
     public enum enTypGl65Wzorow
     {
-        ZDRA = 4,
-        ZRCA = 5,
-        ZRGA = 6,
-        ZRNA = 7,
-        ZRSA = 8,
-        ZRZA = 9,
-        ZAA = 10,
-        ZBA = 11,
-        ZCNA = 12,
-        ZCZA = 13,
-        ZFA = 14,
-        ZIPA = 15,
-        ZIUA = 16,
-        ZPA = 17,
-        ZUA = 18,
-        ZWPA = 19,
-        ZWUA = 20,
-        ZZA = 21,
-        IWA = 23,
-        ZSWA = 25,
-        ZOSW = 26,
-        ZRPA = 27,
-        ZRIA = 28,
-        UDZ2 = 29,
-        ZDA = 30,
+        ZDRA = Raporter.enTypDokumentuA1.DRA,
+        ZRCA = Raporter.enTypDokumentuA1.RCA,
+        ZRGA = Raporter.enTypDokumentuA1.RGA,
+        ZRNA = Raporter.enTypDokumentuA1.RNA,
+        ZRSA = Raporter.enTypDokumentuA1.RSA,
+        ZRZA = Raporter.enTypDokumentuA1.RZA,
+        ZAA = Raporter.enTypDokumentuA1.ZAA,
+        ZBA = Raporter.enTypDokumentuA1.ZBA,
+        ZCNA = Raporter.enTypDokumentuA1.ZCNA,
+        ZCZA = Raporter.enTypDokumentuA1.ZCZA,
+        ZFA = Raporter.enTypDokumentuA1.ZFA,
+        ZIPA = Raporter.enTypDokumentuA1.ZIPA,
+        ZIUA = Raporter.enTypDokumentuA1.ZIUA,
+        ZPA = Raporter.enTypDokumentuA1.ZPA,
+        ZUA = Raporter.enTypDokumentuA1.ZUA,
+        ZWPA = Raporter.enTypDokumentuA1.ZWPA,
+        ZWUA = Raporter.enTypDokumentuA1.ZWUA,
+        ZZA = Raporter.enTypDokumentuA1.ZZA,
+        IWA = Raporter.enTypDokumentuA1.IWA,
+        ZSWA = Raporter.enTypDokumentuA1.ZSWA,
+        ZOSW = Raporter.enTypDokumentuA1.OSW,
+        ZRPA = Raporter.enTypDokumentuA1.RPA,
+        ZRIA = Raporter.enTypDokumentuA1.RIA,
+        UDZ2 = Raporter.enTypDokumentuA1.DRA2,
+        ZDA = Raporter.enTypDokumentuA1.RCA2,
     }
 }
