@@ -51,6 +51,10 @@ namespace Example
                 Sql(c, "INSERT INTO BLAD_MIEDZY(ID,ID_ZESTAW,ID_PLATNIK,NUMER,KLASA,TYP,INSERT_TMP) VALUES (@p0,7,1,@p1,@p2,0,0)", 2, 65009902, 2);
                 Sql(c, "INSERT INTO miejsce(ID_DOKUMENT,ID_BLOK,ID_BLAD,TYP) VALUES (@p0,0,@p1,@p2)", 101, 1, 5);
                 Sql(c, "INSERT INTO miejsce(ID_DOKUMENT,ID_BLOK,ID_BLAD,TYP) VALUES (@p0,0,@p1,@p2)", 102, 2, 18);
+                // A cross-form error placed in the payer register (miejsce typ 1 on a Platn_ident row).
+                Sql(c, "INSERT INTO Platn_ident(ID_PLATNIK,NIP,NAZWASKR,STATUS_DANE) VALUES (@p0,@p1,@p2,'K')", 1, "5250001009", "FIRMA");
+                Sql(c, "INSERT INTO BLAD_MIEDZY(ID,ID_ZESTAW,ID_PLATNIK,NUMER,KLASA,TYP,INSERT_TMP) VALUES (@p0,7,1,@p1,@p2,0,0)", 3, 65009903, 1);
+                Sql(c, "INSERT INTO miejsce(ID_DOKUMENT,ID_BLOK,ID_BLAD,TYP) VALUES (@p0,0,@p1,@p2)", 1, 3, 1);
             }
 
             // The dictionaries folder, as the host names it to the report.
@@ -60,7 +64,8 @@ namespace Example
                 new[] { "41000101", "Numer raportu nie jest kolejnym numerem", "Popraw numer" },
                 new[] { "41000202", "Brak daty urodzenia ubezpieczonego", "Uzupełnij datę" },
                 new[] { "65009901", "Raport nie ma deklaracji w zestawie", "Dodaj deklarację" },
-                new[] { "65009902", "Zgłoszenie bez raportu w zestawie", "Sprawdź zestaw" });
+                new[] { "65009902", "Zgłoszenie bez raportu w zestawie", "Sprawdź zestaw" },
+                new[] { "65009903", "Kartoteka: brak zgłoszenia", "Sprawdź kartotekę" });
             Slownik(slowniki, "slU_StatusBledu", new[] { "NUMER", "NAZWA" },
                 new[] { "1", "Błąd krytyczny" }, new[] { "2", "Ostrzeżenie" });
             Slownik(slowniki, "slU_WER_WYSTAPIENIA_BLEDY_MIEJSCA", new[] { "DOKUMENT", "NRBLOKU", "NRPOLA", "KODBLEDU", "WYSTAPIENIE" },

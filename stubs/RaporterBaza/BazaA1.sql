@@ -3,10 +3,12 @@
 -- Raporter.5.cs) reads, as SQLite DDL. The host builds a SQLite file from it and passes
 -- "Data Source=<file>.sqlite" to RAPORT. On SQLite, + adds numbers instead of joining text, so the
 -- joined codes (Kod tytułu ubezpieczenia, Identyfikator) come out as sums.
+-- DOKUMENT.ID_ODDZIAL is TEXT: the report's union gives the register rows '' in the same column (ODDZIAL),
+-- which SQL Server converts; Mono.Data.Sqlite types the column from its values and can't store '' in an integer one.
 CREATE TABLE Zestaw (ID INTEGER, NAZWA TEXT);
 CREATE TABLE Lista_Oddzial (ID INTEGER, NAZWAODDZIAL TEXT);
 CREATE TABLE ZESTAW_DOKUM (ID_DOKUMENT INTEGER, ID_ZESTAW INTEGER);
-CREATE TABLE DOKUMENT (id_dokument INTEGER, IDRAPS TEXT, ID_ODDZIAL INTEGER, ID_PLATNIK INTEGER, ID_DOK_NAD INTEGER, Data DATE, OKRROZL TEXT, TYP INTEGER);
+CREATE TABLE DOKUMENT (id_dokument INTEGER, IDRAPS TEXT, ID_ODDZIAL TEXT, ID_PLATNIK INTEGER, ID_DOK_NAD INTEGER, Data DATE, OKRROZL TEXT, TYP INTEGER);
 CREATE TABLE BLAD_DOK (ID_OBIEKT INTEGER, ID_BLOK_BLW INTEGER, ID_PLATNIK INTEGER, NUMER INTEGER, typ INTEGER, KLASA INTEGER, BLOK INTEGER, POLE INTEGER, SEGMENT INTEGER);
 CREATE TABLE BLAD_MIEDZY (ID INTEGER, ID_ZESTAW INTEGER, ID_PLATNIK INTEGER, NUMER INTEGER, KLASA INTEGER, TYP INTEGER, INSERT_TMP INTEGER);
 CREATE TABLE MIEJSCE (ID_dokument INTEGER, ID_blok INTEGER, id_blad INTEGER, typ INTEGER);

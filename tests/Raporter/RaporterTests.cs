@@ -41,6 +41,11 @@ namespace Security.Tests.Raporter
                 Sql(c, "INSERT INTO BLAD_DOK(ID_OBIEKT,ID_BLOK_BLW,ID_PLATNIK,NUMER,TYP,KLASA,BLOK,POLE,SEGMENT) VALUES (101,-1,1,41000101,5,1,2,3,0),(102,-1,1,41000202,18,2,3,1,0)");
                 Sql(c, "INSERT INTO BLAD_MIEDZY(ID,ID_ZESTAW,ID_PLATNIK,NUMER,KLASA,TYP,INSERT_TMP) VALUES (1,7,1,65009901,1,0,0),(2,7,1,65009902,2,0,0)");
                 Sql(c, "INSERT INTO miejsce(ID_DOKUMENT,ID_BLOK,ID_BLAD,TYP) VALUES (101,0,1,5),(102,0,2,18)");
+                // Set 8: one cross-form error placed on document 101, one in the payer register (m.typ 1).
+                Sql(c, "INSERT INTO Zestaw(ID,NAZWA) VALUES (8,@p0)", "Zestaw 02/2024");
+                Sql(c, "INSERT INTO Platn_ident(ID_PLATNIK,NIP,STATUS_DANE) VALUES (1,@p0,'K')", "5250001009");
+                Sql(c, "INSERT INTO BLAD_MIEDZY(ID,ID_ZESTAW,ID_PLATNIK,NUMER,KLASA,TYP,INSERT_TMP) VALUES (3,8,1,65009901,1,0,0),(4,8,1,65009903,1,0,0)");
+                Sql(c, "INSERT INTO miejsce(ID_DOKUMENT,ID_BLOK,ID_BLAD,TYP) VALUES (101,0,3,5),(1,0,4,1)");
             }
             string slowniki = Path.Combine(Katalog, "Slowniki");
             Directory.CreateDirectory(slowniki);
@@ -117,6 +122,23 @@ namespace Security.Tests.Raporter
                 Assert.Contains("Opis 65009901", miedzy);
                 Assert.Contains("ZUS RCA", miedzy);
                 Assert.Contains("ZUS ZUA", miedzy);
+            }
+        }
+
+        [Fact]
+        public void Set_with_document_and_register_places_is_written()
+        {
+            string plik;
+            Assert.Equal("", b.Raport("raport.xlsx", 8, out plik));
+            using (var pck = new ExcelPackage(new FileInfo(plik)))
+            {
+                var zbiorcza = Teksty(pck.Workbook.Worksheets["Zestaw Zbiorcza"]);
+                Assert.Contains("KARTOTEKA PL", zbiorcza);
+                Assert.Contains("KOWALSKI", zbiorcza);
+                var oddzial = Teksty(pck.Workbook.Worksheets["Zestaw Warszawa"]);
+                Assert.Contains("KOWALSKI", oddzial);
+                Assert.DoesNotContain("KARTOTEKA PL", oddzial);
+                Assert.Contains("ZUS RCA", Teksty(pck.Workbook.Worksheets.Last()));
             }
         }
 
