@@ -1,4 +1,4 @@
-// 005 NUSZKlient_COM: część gospodarza (Płatnika) - parametry połączenia z usługą PUBWEB, aktualność danych, formularz
+// 005 NUSZKlient_COM: część gospodarza (programu głównego) - parametry połączenia z usługą PUBWEB, aktualność danych, formularz
 // dostępu, oświadczenie podpisane certyfikatem z magazynu MY, metryka danych i pobranie paczek; rejestr PESEL i statusy.
 using System;
 using System.Security.Cryptography.X509Certificates;
@@ -23,11 +23,11 @@ namespace Example
             NUSZKlient k = Klient(a[0], a[1]);
             k.InitUbezpieczeni(0);
             k.InitKomplety(0);
-            int ret = k.SprawdzAktualnoscDanych("Producent", "Płatnik", "1.0", a[2], "", "", "", "", "", 0, "", "", a[3], 0);
+            int ret = k.SprawdzAktualnoscDanych("Producent", "A1", "1.0", a[2], "", "", "", "", "", 0, "", "", a[3], 0);
             Console.WriteLine("SprawdzAktualnoscDanych: " + ret + " " + k.OstatniKomunikatBladu());
 
             byte[] formularz = null;
-            ret = k.DajFormularzDostepu("Producent", "Płatnik", "1.0", a[2], "", "", "", "", "", 0, "", "", a[3], 0, ref formularz);
+            ret = k.DajFormularzDostepu("Producent", "A1", "1.0", a[2], "", "", "", "", "", 0, "", "", a[3], 0, ref formularz);
             Console.WriteLine("DajFormularzDostepu: " + ret + " " + k.OstatniKomunikatBladu());
             if (ret != 0) return 1;
             k.PobierzWartosc(out string opis, out string wskazanie);
@@ -45,11 +45,11 @@ namespace Example
             { Console.WriteLine("Oświadczenie: " + k.OstatniKomunikatBladu()); return 1; }
             Console.WriteLine("Oświadczenie podpisane: " + oswiadczenie.Length + " B");
 
-            ret = k.DajMetrykeDanych("Producent", "Płatnik", "1.0", oswiadczenie, a[3], ref metryka);
+            ret = k.DajMetrykeDanych("Producent", "A1", "1.0", oswiadczenie, a[3], ref metryka);
             Console.WriteLine("DajMetrykeDanych: " + ret + " " + k.OstatniKomunikatBladu());
             if (ret != 1) return 1;
 
-            if (!k.RozpocznijPobieranie("Producent", "Płatnik", "1.0", a[7], metryka, out string kom)) { Console.WriteLine("RozpocznijPobieranie: " + kom); return 1; }
+            if (!k.RozpocznijPobieranie("Producent", "A1", "1.0", a[7], metryka, out string kom)) { Console.WriteLine("RozpocznijPobieranie: " + kom); return 1; }
             string ostatnia = null;
             while (k.TrwaPobieranie(out kom))
             {
@@ -67,14 +67,14 @@ namespace Example
             if (a.Length < 3) { Console.WriteLine("nuszklient_pesel <adresy> <uzal.xml> <PESEL;Nazwisko;Imie>..."); return 2; }
             NUSZKlient k = Klient(a[0], a[1]);
             string[] o = a[2].Split(';');
-            Console.WriteLine("WeryfikacjaRejPESEL " + o[0] + ": " + k.WeryfikacjaRejPESEL("Producent", "Płatnik", "1.0", o[0], o[1], o[2]) + " " + k.OstatniKomunikatBladu());
+            Console.WriteLine("WeryfikacjaRejPESEL " + o[0] + ": " + k.WeryfikacjaRejPESEL("Producent", "A1", "1.0", o[0], o[1], o[2]) + " " + k.OstatniKomunikatBladu());
             k.InitPESEL(a.Length - 2);
             for (int i = 2; i < a.Length; i++)
             {
                 o = a[i].Split(';');
                 k.SetPESEL(i - 2, o[0], o[1], o[2]);
             }
-            int ret = k.WeryfikacjaKolekcjiPESEL("Producent", "Płatnik", "1.0", out long[] statusy);
+            int ret = k.WeryfikacjaKolekcjiPESEL("Producent", "A1", "1.0", out long[] statusy);
             Console.WriteLine("WeryfikacjaKolekcjiPESEL: " + ret + " [" + string.Join(", ", statusy ?? new long[0]) + "] " + k.OstatniKomunikatBladu());
             return ret == 1 ? 0 : 1;
         }
@@ -88,7 +88,7 @@ namespace Example
             for (int i = 2; i < a.Length; i++)
                 k.SetIdentyfikatory(i - 2, a[i]);
             byte[] statusy = null;
-            int ret = k.DajStatusDokumentow("Producent", "Płatnik", "1.0", ref statusy);
+            int ret = k.DajStatusDokumentow("Producent", "A1", "1.0", ref statusy);
             Console.WriteLine("DajStatusDokumentow: " + ret + " " + k.OstatniKomunikatBladu());
             if (statusy != null) Console.WriteLine(System.Text.Encoding.UTF8.GetString(statusy));
             return ret >= 0 ? 0 : 1;

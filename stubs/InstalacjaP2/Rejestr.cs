@@ -18,7 +18,7 @@ static class Rejestr
         using (RegistryKey a1 = Registry.CurrentUser.CreateSubKey(korzen + @"\A1"))
         {
             a1.SetValue("InstallLocation", E("P2_PROGRAM"));
-            a1.SetValue("DisplayName", "Płatnik");
+            a1.SetValue("DisplayName", "A1");
             a1.SetValue("Publisher", "Syvafen Poland SA");
             a1.SetValue("DisplayVersion", "10.01.001");
             a1.SetValue("DaneProgramu", E("P2_DANE"));
@@ -28,7 +28,7 @@ static class Rejestr
         using (RegistryKey s = Registry.CurrentUser.CreateSubKey(korzen + @"\WRFSL"))
         {
             s.SetValue("InstallLocation", E("P2_SLOWNIKI"));
-            s.SetValue("DisplayName", "Płatnik - słowniki");
+            s.SetValue("DisplayName", "A1 - słowniki");
             s.SetValue("Publisher", "Syvafen Poland SA");
             s.SetValue("DisplayVersion", "10.01.001");
         }

@@ -33,7 +33,7 @@ openssl x509 -in root.pem -outform DER -out "$XDG_CONFIG_HOME/.mono/certs/Trust/
 cd "$cel"
 
 # the service's repository: <aplikacja>/<typ>/<plik>
-echo "Płatnik 10.01.002: nowy komponent pobrany przez aktualizację." > "$cel/Repozytorium/A1/P/nowosci.txt"
+echo "A1 10.01.002: nowy komponent pobrany przez aktualizację." > "$cel/Repozytorium/A1/P/nowosci.txt"
 
 mono "$repo/stubs/UslugiPUB/bin/Debug/net48/UslugiPUB.exe" PUBPKT 0 "$cel/Repozytorium" "$cel/PKI/pubpkt.p12" 1234 > "$cel/usluga.log" 2>&1 &
 usluga=$!
@@ -48,8 +48,8 @@ sed 's|<slownik>|<slownik><!-- wersja 2 -->|' "$cel/Slowniki/slU_EWDIPP.xml" > "
 
 if [ -n "$P2START_XVFB" ]; then
   ( while sleep 0.5; do
-      w="$(xdotool search --name '^Aktualizacja$' 2>/dev/null | head -1)"
-      [ -n "$w" ] && xdotool windowfocus --sync "$w" key Return 2>/dev/null
+      w="$(xdotool search --onlyvisible --name '^Aktualizacja$' 2>/dev/null | head -1)"
+      [ -n "$w" ] && { timeout 5 xdotool windowfocus --sync "$w" key Return 2>/dev/null || true; }
     done ) &
   odpowiedz=$!
 fi

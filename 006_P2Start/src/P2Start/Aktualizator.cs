@@ -64,7 +64,7 @@ namespace P2Start
             this.MaximizeBox = false;
             this.MinimizeBox = false;
             this.StartPosition = FormStartPosition.CenterScreen;
-            this.Text = "Program Płatnik - aktualizacja";
+            this.Text = "Aktualizacja programu";
             this.Shown += new EventHandler(this.Aktualizator_Shown);
             this.ResumeLayout(false);
         }
