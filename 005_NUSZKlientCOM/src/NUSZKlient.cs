@@ -77,6 +77,7 @@ namespace NUSZKlient_COM
 		private bool m_bOldSet;
 		private static string m_CertSub = "";
 		private static string m_Host = "";
+		private static Random m_Los; //losowanie węzła w LosujAdres; null - nowy Random z zegara (podstawiany w testach)
 
 		public static bool TrustAllCertificateCallback(object sender, X509Certificate cert, X509Chain chain, SslPolicyErrors errors)
 		{
@@ -446,7 +447,7 @@ namespace NUSZKlient_COM
 							iSuma += iv;
 						}
 						eLog.kLog.WriteInfoPar(eLog.kLog.kTyp.DEBUG, "LosujAdres", ("Suma wag"), (Convert.ToString(iSuma)));
-						Random rnd = new Random((int)DateTime.Now.Ticks);
+						Random rnd = m_Los ?? new Random((int)DateTime.Now.Ticks);
 						int randNumber = rnd.Next(iSuma);
 
 						int iTemp = 0;
@@ -455,7 +456,7 @@ namespace NUSZKlient_COM
 						foreach (String val in urlDictionary.Keys)
 						{
 							iTemp += urlDictionary[val];
-							if ((randNumber - iTemp) <= 0)
+							if ((randNumber - iTemp) < 0)
 							{
 								url = val;
 								break;

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Security.Cryptography.Xml;
 using System.Text;
 using System.Threading;
@@ -49,6 +50,11 @@ namespace Security.Tests.NUSZKlient
                 Assert.Equal("https://c:3/PUBWEB/PUBWEB/PUBWEB.svc", k.LosujAdres("a:1;0;b:2;-1;c:3;5", "https://b:2/PUBWEB/PUBWEB/PUBWEB.svc"));
             }
             Assert.Null(k.LosujAdres("a:1;0", null));
+
+            var los = typeof(NUSZKlient_COM.NUSZKlient).GetField("m_Los", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
+            los.SetValue(null, new NUpdater.LosPoKolei());
+            try { Assert.Equal(new[] { "a", "b", "c" }.Select(w => "https://" + w + "/PUBWEB/PUBWEB/PUBWEB.svc"), Enumerable.Range(0, 3).Select(_ => k.LosujAdres("a;1;b;1;c;1", null)).ToArray()); }
+            finally { los.SetValue(null, null); }
         }
 
         [Fact]

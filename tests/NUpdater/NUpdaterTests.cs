@@ -23,6 +23,13 @@ namespace Security.Tests.NUpdater
         protected override void Pobierz(System.Net.HttpListenerContext k) { Thread.Sleep(700); base.Pobierz(k); }
     }
 
+    /// Next(n) gives 0, 1, ..., n-1 in turn: the whole range of the draw, each value once.
+    class LosPoKolei : Random
+    {
+        int i;
+        public override int Next(int n) => i++ % n;
+    }
+
     public class NUpdaterTests : IClassFixture<Srodowisko>
     {
         readonly Srodowisko s;
@@ -70,6 +77,11 @@ namespace Security.Tests.NUpdater
                 Assert.Equal("http://c:3/PUBPKT/PUBPKT/PUBPKT.svc", upd.LosujAdres("a:1;0;b:2;-1;c:3;5", "http://b:2/PUBPKT/PUBPKT/PUBPKT.svc"));
             }
             Assert.Null(upd.LosujAdres("a:1;0", null));
+
+            var los = typeof(NUpdater_COM.NUpdater).GetField("s_Los", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
+            los.SetValue(null, new LosPoKolei());
+            try { Assert.Equal(new[] { "a", "b", "c" }.Select(w => "http://" + w + "/PUBPKT/PUBPKT/PUBPKT.svc"), Enumerable.Range(0, 3).Select(_ => upd.LosujAdres("a;1;b;1;c;1", null)).ToArray()); }
+            finally { los.SetValue(null, null); }
         }
 
         [Fact]

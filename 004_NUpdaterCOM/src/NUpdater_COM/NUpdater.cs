@@ -29,6 +29,10 @@ namespace NUpdater_COM
         /// Opcjonalna sól używana do szyfrowania.
         /// </summary>
         static byte[] s_aditionalEntropy = { 0, 0, 0, 0, 0 };
+        /// <summary>
+        /// Losowanie węzła w LosujAdres; null - nowy Random z zegara (podstawiany w testach).
+        /// </summary>
+        static Random s_Los;
 
         private string m_Adresy; //Wszystkie lokalizacje usług - format: "http://adres.pl;P1;http://adres2.pl;P2"
         private string m_AdresUslugi; //adres obecnego punktu
@@ -393,10 +397,10 @@ namespace NUpdater_COM
                             suma += iV;
                         NUpdater_COM.eLog.kLog.WriteInfoPar(eLog.kLog.kTyp.LOCAL, "LosujAdres", "Suma wag", Convert.ToString(suma));
 
-                        Random rand = new Random((int)DateTime.Now.Ticks);
+                        Random rand = s_Los ?? new Random((int)DateTime.Now.Ticks);
                         // Next(suma) gives 0..suma-1, and the loop takes the first key whose
-                        // running total reaches randN. Example "a;3;b;7": values 0 to 3 choose a,
-                        // 4 to 9 choose b. With an empty dictionary suma is 0, Next returns 0, no
+                        // running total exceeds randN. Example "a;3;b;7": values 0 to 2 choose a,
+                        // 3 to 9 choose b. With an empty dictionary suma is 0, Next returns 0, no
                         // key is chosen and null is returned.
                         int randN = rand.Next(suma);
                         int iV2 = 0;
@@ -404,7 +408,7 @@ namespace NUpdater_COM
                         foreach (string key in DC.Keys)
                         {
                             iV2 += DC[key];
-                            if (randN - iV2 <= 0)
+                            if (randN - iV2 < 0)
                             {
                                 sURL = key;
                                 break;
