@@ -173,7 +173,7 @@ namespace SYVAFEN.UZAL
             else if (dok.TrybWymianyDanych == TrybObslugi.WektorDanychBinarnych)
                 podpis.Load(dok.BuforDanych, dok.SciezkaDoPliku);
             else if (dok.TrybWymianyDanych == TrybObslugi.DokumentXML)
-                podpis.Load(dok.DokumentXML);
+                podpis.Load((System.Xml.XmlDocument)dok.DokumentXML.Clone());
             else
                 throw new Exception("Dokument nie zawiera danych (tryb wymiany danych: " + dok.TrybWymianyDanych + ").");
         }

@@ -74,6 +74,14 @@ namespace Security.Tests.UZAL
             Assert.Equal(podpisujacy.Cert2.Thumbprint, r.CertyfikatPodpisu.Cert.Thumbprint);
             Assert.Equal(podpisujacy.Cert2.NotAfter, r.CertyfikatPodpisu.Wazny_Do);
 
+            // the caller's own XmlDocument is verified and left as it was
+            var d = new XmlDocument { PreserveWhitespace = true };
+            d.Load(new MemoryStream(wy.BuforDanych));
+            string przed = d.OuterXml;
+            r = u.UZAL_WeryfikujPodpis(new EDokument(d), Uszczelka(u).FormatWeryfikacja, new PolitykaWalidacjiPodpisu());
+            Assert.True(r.OgolnyWynikWeryfikacji.Poprawny, r.OgolnyWynikWeryfikacji.Przyczyna);
+            Assert.Equal(przed, d.OuterXml);
+
             byte[] zmieniony = Encoding.UTF8.GetBytes(Encoding.UTF8.GetString(wy.BuforDanych).Replace("a.dll", "b.dll"));
             r = u.UZAL_WeryfikujPodpis(new EDokument(zmieniony), Uszczelka(u).FormatWeryfikacja, new PolitykaWalidacjiPodpisu());
             Assert.False(r.OgolnyWynikWeryfikacji.Poprawny);
@@ -149,6 +157,7 @@ namespace Security.Tests.UZAL
                 var feOut = new EDokument { TrybWymianyDanych = TrybObslugi.ModulUzLokalny };
                 Wynik w = u.UZAL_PodpiszDokument(ps, new EDokument(formularz), ref feOut);
                 Assert.True(w.Poprawny, w.Przyczyna);
+                Assert.Equal("<Formularz><Pole>wartosc</Pole></Formularz>", formularz.OuterXml);
 
                 var r = u.UZAL_WeryfikujPodpis(new EDokument(feOut.BuforDanych), a.FormatWeryfikacja, new PolitykaWalidacjiPodpisu());
                 Assert.True(r.OgolnyWynikWeryfikacji.Poprawny, r.OgolnyWynikWeryfikacji.Przyczyna);
