@@ -1906,6 +1906,7 @@ namespace NUSZKlient_COM
 			{
 				this.m_bPobieranie = false;
 				this.m_bAbort = false;
+				this.m_bThError = false;
 				this.m_NazwaProducenta = NazwaProducenta;
 				this.m_NazwaOprogramowania = NazwaOprogramowania;
 				this.m_WersjaOprogramowania = WersjaOprogramowania;

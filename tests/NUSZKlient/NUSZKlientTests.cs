@@ -152,11 +152,13 @@ namespace Security.Tests.NUSZKlient
         }
 
         [Fact]
-        public void RozpocznijPobieranie_joins_the_packages_and_unpacks_them_into_the_folder()
+        public void RozpocznijPobieranie_joins_the_packages_and_unpacks_them_into_the_folder_also_after_a_failed_download()
         {
             var k = s.Klient();
             string folder = Folder();
-            Assert.True(Srodowisko.Pobierz(k, s.Metryka(k), folder, out string plik, out string kom), kom);
+            byte[] m = s.Metryka(k);
+            Assert.False(Srodowisko.Pobierz(k, Encoding.UTF8.GetBytes(Encoding.UTF8.GetString(m).Replace("<Skrot>", "<Skrot>x")), Folder(), out _, out _));
+            Assert.True(Srodowisko.Pobierz(k, m, folder, out string plik, out string kom), kom);
             Assert.Equal(File.ReadAllBytes(Path.Combine(s.Dane, "dane", Srodowisko.NIP, "dane.bin")), File.ReadAllBytes(Path.Combine(folder, "dane.bin")));
             Assert.Equal("w podfolderze", File.ReadAllText(Path.Combine(folder, "zalaczniki", "opis.txt")));
             Assert.Empty(Directory.GetFiles(folder, "*.zip"));
