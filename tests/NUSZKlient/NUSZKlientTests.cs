@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Security.Cryptography.Xml;
 using System.Text;
 using System.Threading;
@@ -49,6 +50,11 @@ namespace Security.Tests.NUSZKlient
                 Assert.Equal("https://c:3/PUBWEB/PUBWEB/PUBWEB.svc", k.LosujAdres("a:1;0;b:2;-1;c:3;5", "https://b:2/PUBWEB/PUBWEB/PUBWEB.svc"));
             }
             Assert.Null(k.LosujAdres("a:1;0", null));
+
+            var los = typeof(NUSZKlient_COM.NUSZKlient).GetField("m_Los", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
+            los.SetValue(null, new NUpdater.LosPoKolei());
+            try { Assert.Equal(new[] { "a", "b", "c" }.Select(w => "https://" + w + "/PUBWEB/PUBWEB/PUBWEB.svc"), Enumerable.Range(0, 3).Select(_ => k.LosujAdres("a;1;b;1;c;1", null)).ToArray()); }
+            finally { los.SetValue(null, null); }
         }
 
         [Fact]
@@ -146,11 +152,13 @@ namespace Security.Tests.NUSZKlient
         }
 
         [Fact]
-        public void RozpocznijPobieranie_joins_the_packages_and_unpacks_them_into_the_folder()
+        public void RozpocznijPobieranie_joins_the_packages_and_unpacks_them_into_the_folder_also_after_a_failed_download()
         {
             var k = s.Klient();
             string folder = Folder();
-            Assert.True(Srodowisko.Pobierz(k, s.Metryka(k), folder, out string plik, out string kom), kom);
+            byte[] m = s.Metryka(k);
+            Assert.False(Srodowisko.Pobierz(k, Encoding.UTF8.GetBytes(Encoding.UTF8.GetString(m).Replace("<Skrot>", "<Skrot>x")), Folder(), out _, out _));
+            Assert.True(Srodowisko.Pobierz(k, m, folder, out string plik, out string kom), kom);
             Assert.Equal(File.ReadAllBytes(Path.Combine(s.Dane, "dane", Srodowisko.NIP, "dane.bin")), File.ReadAllBytes(Path.Combine(folder, "dane.bin")));
             Assert.Equal("w podfolderze", File.ReadAllText(Path.Combine(folder, "zalaczniki", "opis.txt")));
             Assert.Empty(Directory.GetFiles(folder, "*.zip"));
