@@ -62,10 +62,10 @@ namespace Security.Tests.NUSZKlient
         {
             string martwy = "127.0.0.1:" + UslugaSoap.WolnyPort();
             var k = s.Klient(Srodowisko.Adresy(martwy, -1, s.Usluga.Host, 1));
-            Assert.Equal(1, k.SprawdzAktualnoscDanych("P", "Płatnik", "1", Srodowisko.NIP, "", "", "", "", "", 0, "", "", "2024-07-01", 0));
+            Assert.Equal(1, k.SprawdzAktualnoscDanych("P", "A1", "1", Srodowisko.NIP, "", "", "", "", "", 0, "", "", "2024-07-01", 0));
 
             k = s.Klient(Srodowisko.Adresy(martwy, 1));
-            Assert.Equal(-1, k.SprawdzAktualnoscDanych("P", "Płatnik", "1", Srodowisko.NIP, "", "", "", "", "", 0, "", "", "2024-07-01", 0));
+            Assert.Equal(-1, k.SprawdzAktualnoscDanych("P", "A1", "1", Srodowisko.NIP, "", "", "", "", "", 0, "", "", "2024-07-01", 0));
             Assert.Contains("Żaden z aktywnych węzłów nie odpowiada", k.OstatniKomunikatBladu());
             Assert.Equal("", k.OstatniKomunikatBladu());
         }
@@ -79,9 +79,9 @@ namespace Security.Tests.NUSZKlient
             k.SetUbezpieczeni(1, "U2", "2024-01-01", "90020298765", "", "1", "ABC654321", "NOWAK", "ANNA", "1990-02-02");
             k.InitKomplety(1);
             k.SetKomplety(0, "K1", "2024-05", "2024-06-01");
-            Assert.Equal(0, k.SprawdzAktualnoscDanych("P", "Płatnik", "1", Srodowisko.NIP, "", "", "", "", "", 0, "", "", "2024-05-01 00:00:00", 1));
-            Assert.Equal(1, k.SprawdzAktualnoscDanych("P", "Płatnik", "1", Srodowisko.NIP, "", "", "", "", "", 0, "", "", "2024-06-01 12:00:00", 1));
-            Assert.Equal(3, k.SprawdzAktualnoscDanych("P", "Płatnik", "1", "9999999999", "", "", "", "", "", 0, "", "", "2024-06-01", 1));
+            Assert.Equal(0, k.SprawdzAktualnoscDanych("P", "A1", "1", Srodowisko.NIP, "", "", "", "", "", 0, "", "", "2024-05-01 00:00:00", 1));
+            Assert.Equal(1, k.SprawdzAktualnoscDanych("P", "A1", "1", Srodowisko.NIP, "", "", "", "", "", 0, "", "", "2024-06-01 12:00:00", 1));
+            Assert.Equal(3, k.SprawdzAktualnoscDanych("P", "A1", "1", "9999999999", "", "", "", "", "", 0, "", "", "2024-06-01", 1));
         }
 
         [Fact]
@@ -143,11 +143,11 @@ namespace Security.Tests.NUSZKlient
             Assert.True(Encoding.UTF8.GetString(m).Split(new[] { "<CzescPrzesylki>" }, StringSplitOptions.None).Length > 2);
 
             byte[] zla = s.Oswiadczenie(s.Klient(), "1.00");
-            Assert.Equal(-1, k.DajMetrykeDanych("P", "Płatnik", "1", zla, "", ref m));
+            Assert.Equal(-1, k.DajMetrykeDanych("P", "A1", "1", zla, "", ref m));
             Assert.Equal("Podano błędną wartość uwierzytelniającą.", k.OstatniKomunikatBladu());
 
             byte[] zmienione = Encoding.UTF8.GetBytes(Encoding.UTF8.GetString(zla).Replace(">1.00<", ">" + Srodowisko.Wartosc + "<"));
-            Assert.Equal(0, k.DajMetrykeDanych("P", "Płatnik", "1", zmienione, "", ref m));
+            Assert.Equal(0, k.DajMetrykeDanych("P", "A1", "1", zmienione, "", ref m));
             Assert.Equal("Błędne oświadczenie.", k.OstatniKomunikatBladu());
         }
 
@@ -193,13 +193,13 @@ namespace Security.Tests.NUSZKlient
         public void WeryfikacjaRejPESEL_and_WeryfikacjaKolekcjiPESEL_check_the_register()
         {
             var k = s.Klient();
-            Assert.True(k.WeryfikacjaRejPESEL("P", "Płatnik", "1", "80010112345", "Kowalski", "Jan"));
-            Assert.False(k.WeryfikacjaRejPESEL("P", "Płatnik", "1", "80010112345", "Nowak", "Jan"));
+            Assert.True(k.WeryfikacjaRejPESEL("P", "A1", "1", "80010112345", "Kowalski", "Jan"));
+            Assert.False(k.WeryfikacjaRejPESEL("P", "A1", "1", "80010112345", "Nowak", "Jan"));
             k.InitPESEL(3);
             k.SetPESEL(0, "80010112345", "KOWALSKI", "JAN");
             k.SetPESEL(1, "90020298765", "NOWAK", "ANNA");
             k.SetPESEL(2, "11111111111", "X", "Y");
-            Assert.Equal(1, k.WeryfikacjaKolekcjiPESEL("P", "Płatnik", "1", out long[] statusy));
+            Assert.Equal(1, k.WeryfikacjaKolekcjiPESEL("P", "A1", "1", out long[] statusy));
             Assert.Equal(new long[] { 1, 5, 0 }, statusy);
         }
 
@@ -212,7 +212,7 @@ namespace Security.Tests.NUSZKlient
             k.SetIdentyfikatory(1, "PRZ-2");
             k.SetIdentyfikatory(2, "PRZ-9");
             byte[] statusy = null;
-            Assert.Equal(2, k.DajStatusDokumentow("P", "Płatnik", "1", ref statusy));
+            Assert.Equal(2, k.DajStatusDokumentow("P", "A1", "1", ref statusy));
             string x = Encoding.UTF8.GetString(statusy);
             Assert.Contains("Identyfikator=\"PRZ-1\" Status=\"PRZYJETY\"", x);
             Assert.Contains("Identyfikator=\"PRZ-2\" Status=\"ODRZUCONY\"", x);

@@ -98,7 +98,7 @@ namespace Security.Tests.NUSZKlient
         public static int Formularz(NUSZKlient_COM.NUSZKlient k, string nip = NIP)
         {
             byte[] f = null;
-            return k.DajFormularzDostepu("P", "Płatnik", "1", nip, "", "", "", "", "", 0, "", "", "2024-01-01", 0, ref f);
+            return k.DajFormularzDostepu("P", "A1", "1", nip, "", "", "", "", "", 0, "", "", "2024-01-01", 0, ref f);
         }
 
         /// The signed statement: access form, return form with the authentication value, signed silently with the payer's MY certificate.
@@ -117,7 +117,7 @@ namespace Security.Tests.NUSZKlient
         public byte[] Metryka(NUSZKlient_COM.NUSZKlient k, string adresy = null)
         {
             byte[] osw = Oswiadczenie(Klient(adresy)), m = null;
-            Assert.Equal(1, k.DajMetrykeDanych("P", "Płatnik", "1", osw, "", ref m));
+            Assert.Equal(1, k.DajMetrykeDanych("P", "A1", "1", osw, "", ref m));
             return m;
         }
 
@@ -125,7 +125,7 @@ namespace Security.Tests.NUSZKlient
         public static bool Pobierz(NUSZKlient_COM.NUSZKlient k, byte[] metryka, string folder, out string plik, out string kom, Action wTrakcie = null)
         {
             Directory.CreateDirectory(folder);
-            Assert.True(k.RozpocznijPobieranie("P", "Płatnik", "1", folder, metryka, out kom), kom);
+            Assert.True(k.RozpocznijPobieranie("P", "A1", "1", folder, metryka, out kom), kom);
             while (k.TrwaPobieranie(out kom))
             {
                 k.DajPostep(out string id, out int postep);
