@@ -526,6 +526,7 @@ namespace BriroZa
 							}
 							else if (ex.RV == CKR.CKR_PIN_INCORRECT || ex.RV == CKR.CKR_PIN_INVALID || ex.RV == CKR.CKR_PIN_LEN_RANGE)
 							{
+								sPIN = null; // a PIN the card refused is asked for again
 								throw new Exception("Podany kod PIN jest błędny.");
 							}
 							else if (ex.RV == CKR.CKR_PIN_LOCKED)

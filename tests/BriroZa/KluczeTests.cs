@@ -66,8 +66,11 @@ namespace Security.Tests.BriroZa
         }
 
         [Fact]
-        public void RSA_key_on_the_token_signs_with_the_PIN_from_the_PIN_dialog()
+        public void A_wrong_PIN_is_reported_and_the_PIN_dialog_asks_again()
         {
+            KeyAccess.sPIN = Pin("9999");
+            var e = Assert.ThrowsAny<Exception>(() => XAdES(x => x.SetSigningCertificate(s.Rsa.Cert2), CryptAlgorithm.RSA));
+            Assert.Equal("Podany kod PIN jest błędny.", e.Message);
             string podpis = null;
             Karta.ZOknami(() => podpis = XAdES(x => x.SetSigningCertificate(s.Rsa.Cert2), CryptAlgorithm.RSA), f =>
             {
@@ -110,14 +113,6 @@ namespace Security.Tests.BriroZa
             });
             Assert.True(wlozona);
             Assert.True(ok);
-        }
-
-        [Fact]
-        public void A_wrong_PIN_is_reported()
-        {
-            KeyAccess.sPIN = Pin("9999");
-            var e = Assert.ThrowsAny<Exception>(() => XAdES(x => x.SetSigningCertificate(s.Rsa.Cert2), CryptAlgorithm.RSA));
-            Assert.Equal("Podany kod PIN jest błędny.", e.Message);
         }
     }
 }
