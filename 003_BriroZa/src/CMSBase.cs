@@ -177,7 +177,7 @@ namespace BriroZa {
                         return false;
                     }
                     if (ProcessDocument != null) { ProcessDocument(MessageFileName); }
-                    Stream mbuf = new FileStream(MessageFileName, FileMode.Open, FileAccess.Read);
+                    Stream mbuf = new MemoryStream(File.ReadAllBytes(MessageFileName)); // plik źródłowy zamknięty od razu po odczycie
                     sd = new CmsSignedData(new CmsProcessableInputStream(mbuf), str);
                     // jeżeli nie opatrzono podpisem zewnętrznym można jeszcze przeciągnąć dane z pliku źródłowego
                     if (sd.SignedContent != null) {
@@ -544,6 +544,7 @@ namespace BriroZa {
             else if (this.DataAccessType == AccessType.SpecifiedFileName) {
                 FileStream fs = new FileStream(this.sFilename, FileMode.Open, FileAccess.Read);
                 hash = DigestAlorithms.ComputeHash(this.MSG_DAlgorithm, fs, 4096);
+                fs.Close();
             }
             else if (this.DataAccessType == AccessType.SpecifiedStream) {
                 hash = DigestAlorithms.ComputeHash(this.MSG_DAlgorithm, m_Stream, 4096);

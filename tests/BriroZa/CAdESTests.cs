@@ -41,5 +41,24 @@ namespace Security.Tests.BriroZa
                 Assert.False(v.Verify(doc));
             }
         }
+
+        [Fact]
+        public void A_failed_verification_of_a_detached_signature_leaves_the_document_free()
+        {
+            string doc = s.Plik("dok.bin");
+            var c = new CAdES_B(true);
+            c.SetSigningCertificate(s.RsaPfx, "1234");
+            c.SetMessageDigestAlgorithm(DigestAlorithms.DigestAlgorithm.SHA256);
+            c.SetSigningTime(System.DateTime.UtcNow.AddYears(5)); // after the certificate's end
+            c.Load(doc);
+            c.Sign();
+            c.Save(doc + ".p7s");
+
+            var v = new CAdES_B(true);
+            v.Load(doc + ".p7s");
+            Assert.False(v.Verify(doc));
+            Assert.StartsWith("Upłynął czas ważności certyfikatu", v.GetVerificationStatusInfo());
+            File.WriteAllText(doc, "nowa treść");
+        }
     }
 }

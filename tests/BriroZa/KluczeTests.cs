@@ -1,5 +1,6 @@
 using System;
 using System.Diagnostics;
+using System.IO;
 using System.Windows.Forms;
 using BriroZa;
 using Xunit;
@@ -51,6 +52,7 @@ namespace Security.Tests.BriroZa
             c.SetMessageDigestAlgorithm(Sha256);
             c.Load(doc);
             c.Sign();
+            File.Open(doc, FileMode.Open, FileAccess.ReadWrite).Close(); // the host may write its file again
             c.Save(doc + ".p7s");
             var v = new CAdES_B(true);
             v.Load(doc + ".p7s");
