@@ -275,11 +275,15 @@ namespace BriroZa
                                         this.SignedOutput = session.Sign(new Mechanism(CKM.CKM_ECDSA), priv_key, this.PreparedData);
                                     }
 
+                                    // Under Mono, setting DialogResult raises FormClosed at once, which
+                                    // disposes the library: log out first, and skip the steps below.
+                                    session.Logout();
                                     // Setting DialogResult closes a modal dialog with OK, so the
                                     // caller reads SignedOutput only after a successful sign.
                                     button1.DialogResult = System.Windows.Forms.DialogResult.OK;
                                     this.DialogResult = System.Windows.Forms.DialogResult.OK;
                                     this.Close();
+                                    return;
                                 }
                                 else
                                 {

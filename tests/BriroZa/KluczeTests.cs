@@ -98,13 +98,12 @@ namespace Security.Tests.BriroZa
             // The card's public-key objects (SoftHSM lists objects in no fixed order) must not hide the certificate.
             TestKey k = TestPki.Issue("CN=Karta EC", s.Ca, keys: TestPki.Ec());
             KeyAccess.sPIN = Pin("1234");
-            bool wlozona = false, klik = false, ok = false;
+            bool wlozona = false, klik = false, ok = false, blad = false;
             var czas = Stopwatch.StartNew();
             Karta.ZOknami(() => ok = CAdES(c => c.SetSigningCertificate(k.Cert2)), f =>
             {
-                // Under Mono, Close() in button1_Click fires FormClosed at once, which frees the library
-                // before the handler's own Logout: the error box that follows is closed here.
-                if (f.GetType().Name == "MessageBoxForm") { f.Close(); return true; }
+                // a good signature shows no message box
+                if (f.GetType().Name == "MessageBoxForm") { blad = true; f.Close(); return true; }
                 if (!(f is FrmSlots)) return false;
                 var podpisz = (Button)f.Controls["button1"];
                 if (!wlozona) { karta.Wloz(k, "03", 12); wlozona = true; czas.Restart(); }
@@ -115,6 +114,7 @@ namespace Security.Tests.BriroZa
             });
             Assert.True(wlozona);
             Assert.True(ok);
+            Assert.False(blad);
         }
     }
 }
