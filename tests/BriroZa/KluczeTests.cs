@@ -1,5 +1,6 @@
 using System;
 using System.Diagnostics;
+using System.IO;
 using System.Windows.Forms;
 using BriroZa;
 using Xunit;
@@ -51,6 +52,7 @@ namespace Security.Tests.BriroZa
             c.SetMessageDigestAlgorithm(Sha256);
             c.Load(doc);
             c.Sign();
+            File.Open(doc, FileMode.Open, FileAccess.ReadWrite).Close(); // the host may write its file again
             c.Save(doc + ".p7s");
             var v = new CAdES_B(true);
             v.Load(doc + ".p7s");
@@ -66,8 +68,11 @@ namespace Security.Tests.BriroZa
         }
 
         [Fact]
-        public void RSA_key_on_the_token_signs_with_the_PIN_from_the_PIN_dialog()
+        public void A_wrong_PIN_is_reported_and_the_PIN_dialog_asks_again()
         {
+            KeyAccess.sPIN = Pin("9999");
+            var e = Assert.ThrowsAny<Exception>(() => XAdES(x => x.SetSigningCertificate(s.Rsa.Cert2), CryptAlgorithm.RSA));
+            Assert.Equal("Podany kod PIN jest błędny.", e.Message);
             string podpis = null;
             Karta.ZOknami(() => podpis = XAdES(x => x.SetSigningCertificate(s.Rsa.Cert2), CryptAlgorithm.RSA), f =>
             {
@@ -93,13 +98,12 @@ namespace Security.Tests.BriroZa
             // The card's public-key objects (SoftHSM lists objects in no fixed order) must not hide the certificate.
             TestKey k = TestPki.Issue("CN=Karta EC", s.Ca, keys: TestPki.Ec());
             KeyAccess.sPIN = Pin("1234");
-            bool wlozona = false, klik = false, ok = false;
+            bool wlozona = false, klik = false, ok = false, blad = false;
             var czas = Stopwatch.StartNew();
             Karta.ZOknami(() => ok = CAdES(c => c.SetSigningCertificate(k.Cert2)), f =>
             {
-                // Under Mono, Close() in button1_Click fires FormClosed at once, which frees the library
-                // before the handler's own Logout: the error box that follows is closed here.
-                if (f.GetType().Name == "MessageBoxForm") { f.Close(); return true; }
+                // a good signature shows no message box
+                if (f.GetType().Name == "MessageBoxForm") { blad = true; f.Close(); return true; }
                 if (!(f is FrmSlots)) return false;
                 var podpisz = (Button)f.Controls["button1"];
                 if (!wlozona) { karta.Wloz(k, "03", 12); wlozona = true; czas.Restart(); }
@@ -110,14 +114,7 @@ namespace Security.Tests.BriroZa
             });
             Assert.True(wlozona);
             Assert.True(ok);
-        }
-
-        [Fact]
-        public void A_wrong_PIN_is_reported()
-        {
-            KeyAccess.sPIN = Pin("9999");
-            var e = Assert.ThrowsAny<Exception>(() => XAdES(x => x.SetSigningCertificate(s.Rsa.Cert2), CryptAlgorithm.RSA));
-            Assert.Equal("Podany kod PIN jest błędny.", e.Message);
+            Assert.False(blad);
         }
     }
 }
