@@ -4,6 +4,7 @@ using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Security.Cryptography.X509Certificates;
+using System.Threading;
 using NordeRio;
 using Org.BouncyCastle.Asn1.X509;
 using SerwerTSL;
@@ -95,17 +96,23 @@ namespace Security.Tests.NordeRio
             S.W.ZapiszListy(DateTime.UtcNow.AddDays(-1));
             File.Copy(Path.Combine(S.W.Folder, "PL-TSL.xml"), Path.Combine(folder, "PL.xml"));
             S.W.ZapiszListy(DateTime.UtcNow.AddDays(30));
+            TSL.GetInfoStatus = null; TSL.GetInfoProgress = null; TSL.GetInfoTimer = null;   // called directly, not through a dialog
             Assert.True(TSL.DownloadTSLChain(folder, null, "PL", out string err, S.W.AdresLOTL, null, null, null, 10000, true, null));
             Assert.Equal(File.ReadAllText(Path.Combine(S.W.Folder, "PL-TSL.xml")), File.ReadAllText(Path.Combine(folder, "PL.xml")));
         }
 
         [Fact]
-        public void ZnajdzLancuch_through_the_TSLBuilder_dialog()
+        public void ZnajdzLancuch_through_the_TSLBuilder_dialog_then_silently_in_the_same_process()
         {
             var k = S.W.WydajKoncowy("Okno", true);
             var t = S.Tsl();
             Assert.True(Srodowisko.WOknie(() => t.ZnajdzLancuchDlaCertyfikatuNaTSL(k.Der)), t.OstatniKomunikatBladu());
             Assert.Equal(3, t.PobierzLiczbęCertyfikatow());
+            // the host's next call may come on another thread; the closed dialog's callbacks must not be called
+            bool bCicho = false;
+            var w = new Thread(() => bCicho = S.Tsl().ZnajdzLancuchDlaCertyfikatuNaTSLCicho(S.W.WydajKoncowy("Cicho", true).Der)) { IsBackground = true };
+            w.Start();
+            Assert.True(w.Join(60000) && bCicho);
         }
 
         [Fact]

@@ -33,8 +33,7 @@ namespace Security.Tests.NordeRio
         }
 
         /// Runs a job that shows the TSLBuilder dialog and clicks its Zamknij button once the work is done,
-        /// as the user would. The dialog's callbacks stay in TSL's static delegates after it closes; they are
-        /// cleared, as the next test runs on another thread (Mono would marshal to the dialog's dead thread).
+        /// as the user would.
         public static bool WOknie(Func<bool> praca)
         {
             var t = new Timer { Interval = 200 };
@@ -46,7 +45,7 @@ namespace Security.Tests.NordeRio
             };
             t.Start();
             try { return praca(); }
-            finally { t.Dispose(); TSL.GetInfoTimer = null; TSL.GetInfoProgress = null; }
+            finally { t.Dispose(); }
         }
 
         static void Magazyn(X509Store s, Klucz k, bool bDodaj)

@@ -504,6 +504,7 @@ namespace NordeRio
             // static on TSL, so the last instance to assign it receives every message.
             TSL.GetInfoStatus = new TSL.InfoStatus(TSL_GetInfoStatus);
             TSL.GetInfoProgress = new TSL.InfoProgressOTSL(TSL_GetInfoProgress);
+            TSL.GetInfoTimer = null;
 
             bool bMsgSet = false;
 
