@@ -3,6 +3,11 @@
  * CAPI.WinCrypt32 (CertCreateCRLContext, CertAddCRLContextToStore, CertEnumCRLsInStore,
  * CertFreeCRLContext). A store here is a list of CRLs kept in the process, one list per store
  * handle; adding with CERT_STORE_ADD_REPLACE_EXISTING replaces the CRL of the same issuer.
+ * As in Windows' stores, the added CRLs outlive the process: each is kept as a file named by its issuer
+ * (<FNV-1a of the issuer>.crl; not written again when the file holds it already) in the user's Mono
+ * configuration folder, $XDG_CONFIG_HOME/.mono/crls (~/.config/.mono/crls, beside Mono's certificate
+ * stores in .mono/certs): one folder for every store, as Mono's X509Store.StoreHandle is 0 for each.
+ * Adding and enumerating read that folder into the store's list first.
  * The contexts have the Win32 layout of CRL_CONTEXT and CRL_INFO; of CRL_INFO only the issuer
  * (and the version) are filled. Built by Crypt32.csproj, mapped by NordeRio.dll.config.
  */
@@ -10,6 +15,9 @@
 #include <stdlib.h>
 #include <string.h>
 #include <pthread.h>
+#include <stdio.h>
+#include <dirent.h>
+#include <sys/stat.h>
 
 typedef uint32_t DWORD;
 typedef int BOOL;
@@ -94,22 +102,25 @@ static int tenSamWystawca(CRL_CONTEXT *a, CRL_CONTEXT *b)
            memcmp(a->pCrlInfo->Issuer.pbData, b->pCrlInfo->Issuer.pbData, a->pCrlInfo->Issuer.cbData) == 0;
 }
 
-/* The store keeps its own copy; a replaced CRL stays allocated, as an enumeration may hold it. */
-BOOL CertAddCRLContextToStore(void *hCertStore, CRL_CONTEXT *pCrlContext, DWORD dwAddDisposition, CRL_CONTEXT **ppStoreContext)
+static int takiSam(CRL_CONTEXT *a, CRL_CONTEXT *b)
 {
-    if (pCrlContext == NULL) return 0;
-    CRL_CONTEXT *kopia = CertCreateCRLContext(pCrlContext->dwCertEncodingType, pCrlContext->pbCrlEncoded, pCrlContext->cbCrlEncoded);
-    if (kopia == NULL) return 0;
-    kopia->hCertStore = hCertStore;
+    return a->cbCrlEncoded == b->cbCrlEncoded && memcmp(a->pbCrlEncoded, b->pbCrlEncoded, a->cbCrlEncoded) == 0;
+}
 
+/* Puts kopia into the list, which keeps it (the same CRL already there stays, kopia is freed);
+   NULL when CERT_STORE_ADD_NEW finds a CRL of the issuer. A replaced CRL stays allocated, as an
+   enumeration may hold it. */
+static CRL_CONTEXT *wpisz(CRL_CONTEXT *kopia, DWORD dwAddDisposition)
+{
     pthread_mutex_lock(&blokada);
     Wpis *w;
     for (w = lista; w != NULL; w = w->next)
         if (tenSamWystawca(w->ctx, kopia)) break;
-    if (w != NULL && dwAddDisposition == CERT_STORE_ADD_NEW) {
+    if (w != NULL && (dwAddDisposition == CERT_STORE_ADD_NEW || takiSam(w->ctx, kopia))) {
+        CRL_CONTEXT *jest = dwAddDisposition == CERT_STORE_ADD_NEW ? NULL : w->ctx;
         pthread_mutex_unlock(&blokada);
         CertFreeCRLContext(kopia);
-        return 0;
+        return jest;
     }
     if (w != NULL && dwAddDisposition == CERT_STORE_ADD_REPLACE_EXISTING) {
         w->ctx = kopia;
@@ -120,6 +131,84 @@ BOOL CertAddCRLContextToStore(void *hCertStore, CRL_CONTEXT *pCrlContext, DWORD 
         *k = nowy;
     }
     pthread_mutex_unlock(&blokada);
+    return kopia;
+}
+
+/* The folder of the kept CRLs (made when missing), as Mono finds its ApplicationData folder. */
+static void folder(char *sciezka, size_t n)
+{
+    const char *xdg = getenv("XDG_CONFIG_HOME"), *dom = getenv("HOME");
+    if (xdg != NULL && *xdg) snprintf(sciezka, n, "%s", xdg);
+    else snprintf(sciezka, n, "%s/.config", dom != NULL ? dom : ".");
+    mkdir(sciezka, 0700);
+    strncat(sciezka, "/.mono", n - strlen(sciezka) - 1);
+    mkdir(sciezka, 0700);
+    strncat(sciezka, "/crls", n - strlen(sciezka) - 1);
+    mkdir(sciezka, 0700);
+}
+
+/* The whole file, malloc'ed; NULL when it can't be read. */
+static unsigned char *czytaj(const char *sciezka, DWORD *n)
+{
+    FILE *f = fopen(sciezka, "rb");
+    if (f == NULL) return NULL;
+    fseek(f, 0, SEEK_END);
+    long dl = ftell(f);
+    fseek(f, 0, SEEK_SET);
+    unsigned char *b = dl > 0 ? malloc(dl) : NULL;
+    if (b != NULL && fread(b, 1, dl, f) != (size_t)dl) { free(b); b = NULL; }
+    fclose(f);
+    *n = (DWORD)dl;
+    return b;
+}
+
+/* Reads the kept CRLs into the list of store hCertStore. */
+static void wczytaj(void *hCertStore)
+{
+    char sciezka[4096], plik[4352];
+    folder(sciezka, sizeof sciezka);
+    DIR *d = opendir(sciezka);
+    if (d == NULL) return;
+    for (struct dirent *e; (e = readdir(d)) != NULL; ) {
+        if (e->d_name[0] == '.') continue;
+        snprintf(plik, sizeof plik, "%s/%s", sciezka, e->d_name);
+        DWORD n;
+        unsigned char *b = czytaj(plik, &n);
+        CRL_CONTEXT *c = b != NULL ? CertCreateCRLContext(1 | 0x10000, b, n) : NULL;
+        free(b);
+        if (c != NULL) { c->hCertStore = hCertStore; wpisz(c, CERT_STORE_ADD_REPLACE_EXISTING); }
+    }
+    closedir(d);
+}
+
+/* Writes the CRL to the folder as <FNV-1a of the issuer>.crl, unless that file holds it already. */
+static void zapisz(CRL_CONTEXT *c)
+{
+    char sciezka[4096], plik[4352];
+    uint64_t h = 14695981039346656037ULL;
+    for (DWORD i = 0; i < c->pCrlInfo->Issuer.cbData; i++) h = (h ^ c->pCrlInfo->Issuer.pbData[i]) * 1099511628211ULL;
+    folder(sciezka, sizeof sciezka);
+    snprintf(plik, sizeof plik, "%s/%016llx.crl", sciezka, (unsigned long long)h);
+    DWORD n;
+    unsigned char *b = czytaj(plik, &n);
+    int jest = b != NULL && n == c->cbCrlEncoded && memcmp(b, c->pbCrlEncoded, n) == 0;
+    free(b);
+    FILE *f = jest ? NULL : fopen(plik, "wb");
+    if (f != NULL) { fwrite(c->pbCrlEncoded, 1, c->cbCrlEncoded, f); fclose(f); }
+}
+
+/* The store keeps its own copy. */
+BOOL CertAddCRLContextToStore(void *hCertStore, CRL_CONTEXT *pCrlContext, DWORD dwAddDisposition, CRL_CONTEXT **ppStoreContext)
+{
+    if (pCrlContext == NULL) return 0;
+    CRL_CONTEXT *kopia = CertCreateCRLContext(pCrlContext->dwCertEncodingType, pCrlContext->pbCrlEncoded, pCrlContext->cbCrlEncoded);
+    if (kopia == NULL) return 0;
+    kopia->hCertStore = hCertStore;
+
+    wczytaj(hCertStore);
+    kopia = wpisz(kopia, dwAddDisposition);
+    if (kopia == NULL) return 0;
+    zapisz(kopia);
     if (ppStoreContext != NULL) *ppStoreContext = kopia;
     return 1;
 }
@@ -129,6 +218,7 @@ CRL_CONTEXT *CertEnumCRLsInStore(void *hCertStore, CRL_CONTEXT *pPrevCrlContext)
 {
     CRL_CONTEXT *wynik = NULL;
     int poPoprzednim = pPrevCrlContext == NULL;
+    if (poPoprzednim) wczytaj(hCertStore);
     pthread_mutex_lock(&blokada);
     for (Wpis *w = lista; w != NULL; w = w->next) {
         if (w->ctx->hCertStore != hCertStore) continue;

@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -165,6 +166,22 @@ namespace Security.Tests.NordeRio
             var x = new NordeRioX509(S.Jan.Der) { IncludeCRL = true };
             Assert.True(x.VerifyCertificate(), x.GetErrorMessage());
             Assert.False(new NordeRioX509(S.Odwolany.Der) { IncludeCRL = true }.VerifyCertificate());
+        }
+
+        [Fact]
+        public void CRLs_registered_by_the_tsl_command_are_found_by_NordeRioX509_in_the_next_process()
+        {
+            using (var s = new Srodowisko())   // a new PKI: this process has added none of its CRLs
+            {
+                string d = TestPki.TempDir(), jan = Path.Combine(d, "jan.cer");
+                File.WriteAllBytes(jan, s.Jan.Der);
+                var psi = new ProcessStartInfo("mono", string.Join(" ", Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Example.exe"),
+                    "tsl", s.W.AdresLOTL, jan, Path.Combine(d, "tsl"), Path.Combine(d, "crl"))) { UseShellExecute = false };
+                using (var p = Process.Start(psi)) { Assert.True(p.WaitForExit(120000)); Assert.Equal(0, p.ExitCode); }
+                var x = new NordeRioX509(s.Jan.Der) { IncludeCRL = true };
+                Assert.True(x.VerifyCertificate(), x.GetErrorMessage());
+                Assert.False(new NordeRioX509(s.Odwolany.Der) { IncludeCRL = true }.VerifyCertificate());
+            }
         }
 
         [Fact]

@@ -1,5 +1,5 @@
 // Shared setup of the NordeRio tests: the trusted-list/CRL/OCSP stand-in (stubs/SerwerTSL) with its PKI,
-// the national root trusted in Mono's Root store, and cleanup of what the jobs register in the stores.
+// the national root trusted in Mono's Root store, and cleanup of what the jobs register in the stores (CRLs too).
 using System;
 using System.IO;
 using System.Security.Cryptography.X509Certificates;
@@ -62,6 +62,9 @@ namespace Security.Tests.NordeRio
             Magazyn(new X509Store(StoreName.Root), W.Root, false);
             Magazyn(new X509Store("ROOT"), W.Root, false);
             Magazyn(new X509Store("CA"), W.CA, false);
+            string crl = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), ".mono", "crls");
+            foreach (string f in Directory.Exists(crl) ? Directory.GetFiles(crl) : new string[0])
+                if (new Org.BouncyCastle.X509.X509CrlParser().ReadCrl(File.ReadAllBytes(f)).IssuerDN.ToString().Contains(W.Znacznik)) File.Delete(f);
             W.Dispose();
             try { Directory.Delete(W.Folder, true); } catch { }
         }
