@@ -1,9 +1,11 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Security.Cryptography.X509Certificates;
+using System.Threading;
 using NordeRio;
 using Org.BouncyCastle.Asn1.X509;
 using SerwerTSL;
@@ -95,17 +97,23 @@ namespace Security.Tests.NordeRio
             S.W.ZapiszListy(DateTime.UtcNow.AddDays(-1));
             File.Copy(Path.Combine(S.W.Folder, "PL-TSL.xml"), Path.Combine(folder, "PL.xml"));
             S.W.ZapiszListy(DateTime.UtcNow.AddDays(30));
+            TSL.GetInfoStatus = null; TSL.GetInfoProgress = null; TSL.GetInfoTimer = null;   // called directly, not through a dialog
             Assert.True(TSL.DownloadTSLChain(folder, null, "PL", out string err, S.W.AdresLOTL, null, null, null, 10000, true, null));
             Assert.Equal(File.ReadAllText(Path.Combine(S.W.Folder, "PL-TSL.xml")), File.ReadAllText(Path.Combine(folder, "PL.xml")));
         }
 
         [Fact]
-        public void ZnajdzLancuch_through_the_TSLBuilder_dialog()
+        public void ZnajdzLancuch_through_the_TSLBuilder_dialog_then_silently_in_the_same_process()
         {
             var k = S.W.WydajKoncowy("Okno", true);
             var t = S.Tsl();
             Assert.True(Srodowisko.WOknie(() => t.ZnajdzLancuchDlaCertyfikatuNaTSL(k.Der)), t.OstatniKomunikatBladu());
             Assert.Equal(3, t.PobierzLiczbęCertyfikatow());
+            // the host's next call may come on another thread; the closed dialog's callbacks must not be called
+            bool bCicho = false;
+            var w = new Thread(() => bCicho = S.Tsl().ZnajdzLancuchDlaCertyfikatuNaTSLCicho(S.W.WydajKoncowy("Cicho", true).Der)) { IsBackground = true };
+            w.Start();
+            Assert.True(w.Join(60000) && bCicho);
         }
 
         [Fact]
@@ -158,6 +166,22 @@ namespace Security.Tests.NordeRio
             var x = new NordeRioX509(S.Jan.Der) { IncludeCRL = true };
             Assert.True(x.VerifyCertificate(), x.GetErrorMessage());
             Assert.False(new NordeRioX509(S.Odwolany.Der) { IncludeCRL = true }.VerifyCertificate());
+        }
+
+        [Fact]
+        public void CRLs_registered_by_the_tsl_command_are_found_by_NordeRioX509_in_the_next_process()
+        {
+            using (var s = new Srodowisko())   // a new PKI: this process has added none of its CRLs
+            {
+                string d = TestPki.TempDir(), jan = Path.Combine(d, "jan.cer");
+                File.WriteAllBytes(jan, s.Jan.Der);
+                var psi = new ProcessStartInfo("mono", string.Join(" ", Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Example.exe"),
+                    "tsl", s.W.AdresLOTL, jan, Path.Combine(d, "tsl"), Path.Combine(d, "crl"))) { UseShellExecute = false };
+                using (var p = Process.Start(psi)) { Assert.True(p.WaitForExit(120000)); Assert.Equal(0, p.ExitCode); }
+                var x = new NordeRioX509(s.Jan.Der) { IncludeCRL = true };
+                Assert.True(x.VerifyCertificate(), x.GetErrorMessage());
+                Assert.False(new NordeRioX509(s.Odwolany.Der) { IncludeCRL = true }.VerifyCertificate());
+            }
         }
 
         [Fact]

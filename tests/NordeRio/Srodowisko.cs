@@ -1,5 +1,5 @@
 // Shared setup of the NordeRio tests: the trusted-list/CRL/OCSP stand-in (stubs/SerwerTSL) with its PKI,
-// the national root trusted in Mono's Root store, and cleanup of what the jobs register in the stores.
+// the national root trusted in Mono's Root store, and cleanup of what the jobs register in the stores (CRLs too).
 using System;
 using System.IO;
 using System.Security.Cryptography.X509Certificates;
@@ -33,8 +33,7 @@ namespace Security.Tests.NordeRio
         }
 
         /// Runs a job that shows the TSLBuilder dialog and clicks its Zamknij button once the work is done,
-        /// as the user would. The dialog's callbacks stay in TSL's static delegates after it closes; they are
-        /// cleared, as the next test runs on another thread (Mono would marshal to the dialog's dead thread).
+        /// as the user would.
         public static bool WOknie(Func<bool> praca)
         {
             var t = new Timer { Interval = 200 };
@@ -46,7 +45,7 @@ namespace Security.Tests.NordeRio
             };
             t.Start();
             try { return praca(); }
-            finally { t.Dispose(); TSL.GetInfoTimer = null; TSL.GetInfoProgress = null; }
+            finally { t.Dispose(); }
         }
 
         static void Magazyn(X509Store s, Klucz k, bool bDodaj)
@@ -63,6 +62,9 @@ namespace Security.Tests.NordeRio
             Magazyn(new X509Store(StoreName.Root), W.Root, false);
             Magazyn(new X509Store("ROOT"), W.Root, false);
             Magazyn(new X509Store("CA"), W.CA, false);
+            string crl = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), ".mono", "crls");
+            foreach (string f in Directory.Exists(crl) ? Directory.GetFiles(crl) : new string[0])
+                if (new Org.BouncyCastle.X509.X509CrlParser().ReadCrl(File.ReadAllBytes(f)).IssuerDN.ToString().Contains(W.Znacznik)) File.Delete(f);
             W.Dispose();
             try { Directory.Delete(W.Folder, true); } catch { }
         }
