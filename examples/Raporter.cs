@@ -91,7 +91,7 @@ namespace Example
             return wynik == "" ? 0 : 1;
         }
 
-        private static string Schemat()
+        public static string Schemat()
         {
             foreach (string start in new[] { Directory.GetCurrentDirectory(), AppDomain.CurrentDomain.BaseDirectory })
                 for (DirectoryInfo d = new DirectoryInfo(start); d != null; d = d.Parent)
@@ -100,7 +100,7 @@ namespace Example
             throw new FileNotFoundException("stubs/RaporterBaza/BazaA1.sql");
         }
 
-        private static void Sql(DbConnection c, string sql, params object[] wartosci)
+        public static void Sql(DbConnection c, string sql, params object[] wartosci)
         {
             using (DbCommand k = c.CreateCommand())
             {

@@ -11,6 +11,7 @@ namespace Security.Tests.Raporter
     using OfficeOpenXml;
     using SlownikiXml_ns;
     using SYVAFEN.RAPORTER;
+    using static global::Example.Polecenia;
 
     /// <summary>
     /// The host's part, shared by the tests: a SQLite database from stubs/RaporterBaza/BazaA1.sql with
@@ -23,15 +24,11 @@ namespace Security.Tests.Raporter
 
         public BazaRaportu()
         {
-            string schemat = null;
-            for (var d = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory); schemat == null; d = d.Parent)
-                if (File.Exists(Path.Combine(d.FullName, "stubs/RaporterBaza/BazaA1.sql")))
-                    schemat = Path.Combine(d.FullName, "stubs/RaporterBaza/BazaA1.sql");
             using (DbConnection c = new Raporter().CreateConnection("Data Source=" + Baza))
             {
                 c.ConnectionString = "Data Source=" + Baza;
                 c.Open();
-                Sql(c, File.ReadAllText(schemat));
+                Sql(c, File.ReadAllText(Schemat()));
                 Sql(c, "INSERT INTO Lista_Oddzial(ID,NAZWAODDZIAL) VALUES (1,@p0),(2,@p1)", "Warszawa", "Gdańsk");
                 Sql(c, "INSERT INTO Zestaw(ID,NAZWA) VALUES (7,@p0)", "Zestaw 01/2024");
                 Sql(c, "INSERT INTO DOKUMENT(ID_DOKUMENT,TYP,ID_ODDZIAL,ID_PLATNIK,ID_DOK_NAD,Data) VALUES (101,5,1,1,0,@p0),(102,18,2,1,0,@p1)", "2024-02-10", "2024-02-12");
@@ -56,22 +53,6 @@ namespace Security.Tests.Raporter
             File.WriteAllText(Path.Combine(slowniki, "slU_WER_WYSTAPIENIA_BLEDY_MIEJSCA.xml"), "<slownik><kolumny k1='DOKUMENT' k2='NRBLOKU' k3='NRPOLA' k4='KODBLEDU' k5='WYSTAPIENIE'/>" +
                 "<w k1='ZUSRCA' k2='2' k3='3' k4='41000101' k5='Miejsce RCA'/><w k1='ZUSZUA' k2='3' k3='1' k4='' k5='Miejsce ZUA'/></slownik>");
             Raporter.LokalizacjaKataloguXSL = slowniki;
-        }
-
-        private static void Sql(DbConnection c, string sql, params object[] wartosci)
-        {
-            using (DbCommand k = c.CreateCommand())
-            {
-                k.CommandText = sql;
-                for (int i = 0; i < wartosci.Length; i++)
-                {
-                    DbParameter p = k.CreateParameter();
-                    p.ParameterName = "@p" + i;
-                    p.Value = wartosci[i];
-                    k.Parameters.Add(p);
-                }
-                k.ExecuteNonQuery();
-            }
         }
 
         /// <summary>Runs RAPORT into a new folder and gives its result and the report file it wrote.</summary>
