@@ -48,7 +48,16 @@ namespace Security.Tests
         {
             var g = new RsaKeyPairGenerator();
             g.Init(new KeyGenerationParameters(Rnd, bits));
-            return g.GenerateKeyPair();
+            // Mono's certificates (BoringSSL) refuse a private key with a part that starts with a zero byte
+            // once padded to its length, about 1 key in 20: such a key is drawn again.
+            while (true)
+            {
+                var k = g.GenerateKeyPair();
+                var p = (Org.BouncyCastle.Crypto.Parameters.RsaPrivateCrtKeyParameters)k.Private;
+                if (p.Exponent.BitLength > bits - 8 && p.P.BitLength > bits / 2 - 8 && p.Q.BitLength > bits / 2 - 8
+                    && p.DP.BitLength > bits / 2 - 8 && p.DQ.BitLength > bits / 2 - 8 && p.QInv.BitLength > bits / 2 - 8)
+                    return k;
+            }
         }
 
         public static AsymmetricCipherKeyPair Ec(string curve = "P-256")
