@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Security.Cryptography.X509Certificates;
 using Org.BouncyCastle.Asn1;
 using Org.BouncyCastle.Asn1.X509;
@@ -54,8 +55,7 @@ namespace Security.Tests
             {
                 var k = g.GenerateKeyPair();
                 var p = (Org.BouncyCastle.Crypto.Parameters.RsaPrivateCrtKeyParameters)k.Private;
-                if (p.Exponent.BitLength > bits - 8 && p.P.BitLength > bits / 2 - 8 && p.Q.BitLength > bits / 2 - 8
-                    && p.DP.BitLength > bits / 2 - 8 && p.DQ.BitLength > bits / 2 - 8 && p.QInv.BitLength > bits / 2 - 8)
+                if (p.Exponent.BitLength > bits - 8 && new[] { p.P, p.Q, p.DP, p.DQ, p.QInv }.All(x => x.BitLength > bits / 2 - 8))
                     return k;
             }
         }
