@@ -486,8 +486,8 @@ namespace SYVAFEN.RAPORTER
             sel += " , u.III_A_4_identyfik AS 'Identyfikator', ";
             // Same joined code as DLaQery, read straight from the block table u.
             sel += " u.III_B_1_1kodtytub + u.III_B_1_2prdoem + u.III_B_1_3stniep AS 'Kod tytułu ubezpieczenia' ";
-            sel += " " + FromDok + ", zusrsa rsa, ubezp_zusrsa u ";
-            sel += " WHERE " + SWA_where;
+            sel += " " + fromDddokM + ", zusrsa rsa, ubezp_zusrsa u ";
+            sel += " WHERE " + WzestBlad;
             sel += " AND   ";
 
             sel += " 		u.id_dok_nad = m.id_dokument AND ";
@@ -504,8 +504,8 @@ namespace SYVAFEN.RAPORTER
             sel += " AS 'Nazwisko', u.III_A_2_imiepierw AS 'Imię', u.III_A_3_typid AS 'Typ identyfikatora'  ";
             sel += " , u.III_A_4_identyfik AS 'Identyfikator', ";
             sel += " u.III_B_1_1kodtytub + u.III_B_1_2prdoem + u.III_B_1_3stniep AS 'Kod tytułu ubezpieczenia' ";
-            sel += " " + FromDok + ", zusrga rga, ubezp_zusrga u ";
-            sel += " WHERE " + SWA_where;
+            sel += " " + fromDddokM + ", zusrga rga, ubezp_zusrga u ";
+            sel += " WHERE " + WzestBlad;
             sel += " AND   ";
 
             sel += " 		u.id_dok_nad = m.id_dokument AND ";
@@ -521,8 +521,8 @@ namespace SYVAFEN.RAPORTER
             sel += " , u.III_A_4_identyfik AS 'Identyfikator', ";
             sel += " u.III_B_1_1kodtytub + u.III_B_1_2prdoem + u.III_B_1_3stniep AS 'Kod tytułu ubezpieczenia' ";
             sel += " ";
-            sel += " " + FromDok + ", zusrca rca, ubezp_zusrca u ";
-            sel += " WHERE " + SWA_where;
+            sel += " " + fromDddokM + ", zusrca rca, ubezp_zusrca u ";
+            sel += " WHERE " + WzestBlad;
             sel += " AND   ";
 
             sel += " 		u.id_dok_nad = m.id_dokument AND ";
@@ -538,8 +538,8 @@ namespace SYVAFEN.RAPORTER
             sel += " , u.III_A_4_identyfik AS 'Identyfikator', ";
             sel += " u.III_B_1_1kodtytub + u.III_B_1_2prdoem + u.III_B_1_3stniep AS 'Kod tytułu ubezpieczenia'  ";
             sel += "  ";
-            sel += " " + FromDok + ", zusrna rna, ubezp_zusrna u ";
-            sel += " WHERE " + SWA_where;
+            sel += " " + fromDddokM + ", zusrna rna, ubezp_zusrna u ";
+            sel += " WHERE " + WzestBlad;
             sel += " AND   ";
 
             sel += " 		u.id_dok_nad = m.id_dokument AND ";
@@ -555,8 +555,8 @@ namespace SYVAFEN.RAPORTER
             sel += " , u.III_A_4_identyfik AS 'Identyfikator', ";
             sel += " u.III_B_1_1kodtytub + u.III_B_1_2prdoem + u.III_B_1_3stniep AS 'Kod tytułu ubezpieczenia'   ";
             sel += " ";
-            sel += " " + FromDok + ", zusrza rza, ubezp_zusrza u ";
-            sel += " WHERE " + SWA_where;
+            sel += " " + fromDddokM + ", zusrza rza, ubezp_zusrza u ";
+            sel += " WHERE " + WzestBlad;
             sel += " AND   ";
 
             sel += " 		u.id_dok_nad = m.id_dokument AND ";
@@ -573,8 +573,8 @@ namespace SYVAFEN.RAPORTER
             // This block table keeps the title code in the III_A_5 fields, as in ZLaQery.
             sel += " u.III_A_5_1kodtytub + u.III_A_5_2prdoem + u.III_A_5_3stniep AS 'Kod tytułu ubezpieczenia'   ";
             sel += " ";
-            sel += " " + FromDok + ", zusrpa rpa, ubezp_zusrpa u ";
-            sel += " WHERE " + SWA_where;
+            sel += " " + fromDddokM + ", zusrpa rpa, ubezp_zusrpa u ";
+            sel += " WHERE " + WzestBlad;
             sel += " AND   ";
 
             sel += " 		u.id_dok_nad = m.id_dokument AND ";
