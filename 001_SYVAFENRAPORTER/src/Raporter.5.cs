@@ -14,6 +14,7 @@ namespace SYVAFEN.RAPORTER
             // space, so joined pieces never fuse two tokens, e.g. "... = 7" followed by " UNION
             // ALL".
             string Polecenie = "";
+            ID = long.Parse(ID, System.Globalization.CultureInfo.InvariantCulture).ToString(System.Globalization.CultureInfo.InvariantCulture);
             // Codes that share a case label get the same query text. Only the 65005101 test inside
             // its group and the database type test later on change the text within a group.
             switch (Numer)
@@ -28,8 +29,8 @@ namespace SYVAFEN.RAPORTER
                     // parts never return the same miejsce row twice.
                     Polecenie += " \t\t\tSELECT m.typ AS Dokument,m.ID_dokument AS 'ID Dokumentu', m.ID_blok AS 'ID Bloku', zfa.XI_3_datawypel AS 'Data wypełnienia'  ";
                     Polecenie += " FROM miejsce m, zuszfa zfa ";
-                    // ID is pasted into the text as is, with no quoting. It has to be a literal
-                    // that the database can compare with id_blad directly.
+                    // ID is pasted into the text unquoted, after it has been rewritten above as a
+                    // whole number that the database can compare with id_blad directly.
                     Polecenie += " WHERE m.id_blad = " + ID + " AND   ";
                     Polecenie += " \t\tzfa.id_dokument = m.id_dokument AND ";
                     // Adding an int to a string converts it to decimal text, so this produces
