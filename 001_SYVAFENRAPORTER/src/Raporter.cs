@@ -24,6 +24,7 @@ namespace SYVAFEN.RAPORTER
         private bool msSQL = false;
         private int WersjaSQL = 0;
         private static string m_lokalizacjaXSL = null;
+        private string m_ConnectionString = null;
 
         public System.Data.Common.DbConnection Connection
         {
@@ -284,8 +285,9 @@ namespace SYVAFEN.RAPORTER
                     // The connection string passed here was already converted for SqlClient, so
                     // CreateConnectionString returns it without the provider key and CreateFactory
                     // relies on the flags set earlier to pick a factory.
-                    DbConnection iConnection = CreateConnection(Connection.ConnectionString);
-                    iConnection.ConnectionString = Connection.ConnectionString;
+                    string cs = (Connection == m_Connection && m_ConnectionString != null) ? m_ConnectionString : Connection.ConnectionString;
+                    DbConnection iConnection = CreateConnection(cs);
+                    iConnection.ConnectionString = cs;
                     iConnection.Open();
                     DbCommand c = iConnection.CreateCommand();
                     UstawCommandTimeOut(c);
@@ -362,7 +364,8 @@ namespace SYVAFEN.RAPORTER
 
             string LOGFILE = WyczyscZnaki(aaa.ToString("yyyy_MM_dd_HH") + "__log_KL_IMIR.txt");
             m_Connection = CreateConnection(ConnectionString);
-            m_Connection.ConnectionString = CreateConnectionString(ConnectionString);
+            m_ConnectionString = CreateConnectionString(ConnectionString);
+            m_Connection.ConnectionString = m_ConnectionString;
             if (m_Connection.State == System.Data.ConnectionState.Open)
             {
                 m_Connection.Close();
@@ -376,7 +379,8 @@ namespace SYVAFEN.RAPORTER
                 // WersjaSQL, so MultipleActiveResultSets is added only once the server major
                 // version is known to be 9 or higher; the first open ran with WersjaSQL still at
                 // its earlier value.
-                m_Connection.ConnectionString = CreateConnectionString(ConnectionString);
+                m_ConnectionString = CreateConnectionString(ConnectionString);
+                m_Connection.ConnectionString = m_ConnectionString;
                 m_Connection.Open();
             }
 
