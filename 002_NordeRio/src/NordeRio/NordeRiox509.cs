@@ -776,9 +776,14 @@ namespace NordeRio
                     if (!bIncludeCrl & bIncludeOCSP)
                     {
                         // ponawiam walidację z OCSP
-                        if (ValidateByOCSP(chainVer.ChainElements, OcspUrl, out err)==OCSP.OCSStatus.OK)
+                        OCSP.OCSStatus ocspStat = ValidateByOCSP(chainVer.ChainElements, OcspUrl, out err);
+                        if (ocspStat == OCSP.OCSStatus.OK)
                         {
                             return true;
+                        }
+                        else if (ocspStat == OCSP.OCSStatus.ERROR)
+                        {
+                            return false;
                         }
                         else
                         {
