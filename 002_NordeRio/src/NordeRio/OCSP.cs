@@ -147,6 +147,16 @@ namespace NordeRio
                         {
                             var singleResp = basicOcspResp.Responses[0];
                             ValidateCertificateId(issuerCert, eeCert, singleResp.GetCertID(), singleResp.GetCertID().HashAlgOid);
+                            DateTime now = DateTime.UtcNow;
+                            TimeSpan skew = TimeSpan.FromMilliseconds(MaxClockSkew);
+                            if (!bQIgnoreSkew && singleResp.ThisUpdate > now + skew)
+                            {
+                                throw new Exception("Nieaktualna odpowiedź OCSP.");
+                            }
+                            if (singleResp.NextUpdate != null && singleResp.NextUpdate.Value < now - skew)
+                            {
+                                throw new Exception("Nieaktualna odpowiedź OCSP.");
+                            }
                             object certStatus = singleResp.GetCertStatus();
                             if (certStatus == Org.BouncyCastle.Ocsp.CertificateStatus.Good)
                             {
@@ -292,6 +302,7 @@ namespace NordeRio
             }
             else
             {
+                OCSP_Urls.Clear();
                 OCSP_Urls.Add(sAddr);
             }
 
