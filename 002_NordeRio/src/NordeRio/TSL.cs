@@ -1172,6 +1172,11 @@ namespace NordeRio
                         strError = s.StatusInformation;
                         return false;
                     }
+                    else if (s.Status != X509ChainStatusFlags.NoError && s.Status != X509ChainStatusFlags.UntrustedRoot)
+                    {
+                        strError = s.StatusInformation;
+                        return false;
+                    }
                 }
                 CertChain = new X509Certificate2Collection();
                 foreach (X509ChainElement y in XChain.ChainElements)
@@ -1191,7 +1196,7 @@ namespace NordeRio
                         foreach (X509Certificate2 y in Certyfikat_z_TSL)
                         {
                             String sTDN = y.SubjectName.Decode(X500DistinguishedNameFlags.UseCommas);
-                            if (y.Thumbprint == sThumbprint || sTDN == sDN || sTDN == sDNR)
+                            if (y.Thumbprint == sThumbprint || ((sTDN == sDN || sTDN == sDNR) && CertChain.Count > 1 && CertChain[1].Thumbprint == y.Thumbprint))
                             {
                                 bValid = true;
                                 break;
