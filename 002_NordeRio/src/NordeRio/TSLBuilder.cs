@@ -689,6 +689,12 @@ namespace NordeRio
         /// </summary>
         private void btResume_Click(object sender, EventArgs e)
         {
+            if (m_MainThread != null && m_MainThread.IsAlive)
+            {
+                InfoInvoke("Poprzednia operacja jeszcze się kończy. Proszę spróbować ponownie za chwilę.");
+                return;
+            }
+
             InfoInvoke("Wznowienie operacji przez użytkownika.");
 
             TSL.Clear();
