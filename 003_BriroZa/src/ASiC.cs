@@ -273,7 +273,7 @@ namespace BriroZa
                         foreach (XmlAttribute attr in xnSigRef.Attributes)
                         {
                             if (attr.Name == "MimeType") sMimeType = attr.Value;
-                            else if (attr.Name == "URI") sSignatureFile = System.IO.Path.Combine(sDir, GetNameOnly(attr.Value));
+                            else if (attr.Name == "URI" && IsInsideFolder(System.IO.Path.Combine(sDir, GetNameOnly(attr.Value)), sDir)) sSignatureFile = System.IO.Path.Combine(sDir, GetNameOnly(attr.Value));
                         }
                         XmlNode xnDataObject = xnSigRef.SelectSingleNode("./asic:DataObjectReference", nsmXdoc);
                         if (xnDataObject != null)
@@ -421,7 +421,7 @@ namespace BriroZa
             sb.AppendLine("<?xml version=\"1.0\" encoding=\"UTF-8\"?>");
             sb.AppendLine("<asic:ASiCManifest xmlns:asic=\"http://uri.etsi.org/02918/v1.2.1#\">");
             sb.AppendLine("<asic:SigReference MimeType=\"application/pkcs7-signature\" URI=\"META-INF/signature001.p7s\">");
-            sb.AppendLine("<asic:DataObjectReference URI=\"" + sDocFN + "\">");
+            sb.AppendLine("<asic:DataObjectReference URI=\"" + System.Security.SecurityElement.Escape(sDocFN) + "\">");
             string sAlgorithmName = "";
             sAlgorithmName = DigestAlorithms.GetDigestAlgorithmName(Algorithm);
             sb.AppendLine("<DigestMethod xmlns=\"http://www.w3.org/2000/09/xmldsig#\" Algorithm=\"" + sAlgorithmName + "\"/>");
@@ -481,16 +481,21 @@ namespace BriroZa
                 else throw new NGCException("Format podpisu nie obsługiwany.");
 
 
+                ZipEntry entryMimeType = new ZipEntry(ZIP_ENTRY_MIMETYPE);
+                byte[] bufferMimeType = System.Text.Encoding.UTF8.GetBytes(sMimeType);
+                entryMimeType.IsUnicodeText = true;
+                entryMimeType.CompressionMethod = CompressionMethod.Stored;
+                entryMimeType.Size = bufferMimeType.Length;
+                Crc32 crcMimeType = new Crc32();
+                crcMimeType.Update(bufferMimeType);
+                entryMimeType.Crc = crcMimeType.Value;
+                zipout.PutNextEntry(entryMimeType);
+                zipout.Write(bufferMimeType, 0, bufferMimeType.Length);
+
                 ZipEntry entrySignature = new ZipEntry(sEntrySignature);
                 entrySignature.IsUnicodeText = true;
                 zipout.PutNextEntry(entrySignature);
                 zipout.Write(this.ASiC_Signature, 0, this.ASiC_Signature.Length);
-
-                ZipEntry entryMimeType = new ZipEntry(ZIP_ENTRY_MIMETYPE);
-                byte[] bufferMimeType = System.Text.Encoding.UTF8.GetBytes(sMimeType);
-                entryMimeType.IsUnicodeText = true;
-                zipout.PutNextEntry(entryMimeType);
-                zipout.Write(bufferMimeType, 0, bufferMimeType.Length);
 
                 string sDocFN = System.IO.Path.GetFileName(this.FileDocumentName);
                 ZipEntry entryDoc = new ZipEntry(sDocFN);
