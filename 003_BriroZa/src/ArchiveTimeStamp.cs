@@ -75,10 +75,9 @@ namespace BriroZa
                 {
                     if (attribute.Name == "Id")
                     {
-                        // The Id is stored exactly as it appears in the attribute, including any
-                        // "TS-" prefix that GetXML adds. Writing a parsed object back out
-                        // therefore adds the prefix a second time.
-                        this.Id = attribute.Value;
+                        // The Id is stored without the "TS-" prefix that GetXML adds, so writing
+                        // a parsed object back out keeps the same identifier.
+                        this.Id = attribute.Value.StartsWith("TS-", StringComparison.Ordinal) ? attribute.Value.Substring(3) : attribute.Value;
                     }
                 }
                 // The xMLNs manager must map both the "ds" and "xades" prefixes, or these
