@@ -24,11 +24,11 @@ namespace BriroZa
         {
             StringBuilder builder = new StringBuilder();
             builder.Append(Utils.GetXMLForKeyWord(XAdES_Prefix, "CertifiedRole", true));
-            // The role text is appended as it stands, with no escaping, so characters such as '<'
-            // or '&' in it become markup. A null or empty role gives an empty element.
+            // The role text is escaped before it is appended, so characters such as '<'
+            // or '&' in it stay text. A null or empty role gives an empty element.
             if (!string.IsNullOrEmpty(this.Role))
             {
-                builder.Append(this.Role);
+                builder.Append(System.Security.SecurityElement.Escape(this.Role));
             }
             builder.Append(Utils.GetXMLForKeyWord(XAdES_Prefix, "CertifiedRole", false));
             return builder.ToString();
