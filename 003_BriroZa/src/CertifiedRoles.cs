@@ -65,9 +65,9 @@ namespace BriroZa
             this.clmRoleList = null;
             if (CertifiedRolesNode != null)
             {
-                // The XPath uses the name without a prefix, so it matches only CertifiedRole
-                // children that are in no namespace.
-                XmlNodeList list = CertifiedRolesNode.SelectNodes("./" + "CertifiedRole", xMLNs);
+                // The XPath carries the xades prefix, so it matches CertifiedRole children in the XAdES
+                // namespace.
+                XmlNodeList list = CertifiedRolesNode.SelectNodes("./xades:CertifiedRole", xMLNs);
                 if (list != null)
                 {
                     this.clmRoleList = new List<CertifiedRole>();
