@@ -24,11 +24,11 @@ namespace BriroZa
         {
             StringBuilder builder = new StringBuilder();
             builder.Append(Utils.GetXMLForKeyWord(XAdES_Prefix, "ClaimedRole", true));
-            // The role text is written without escaping. A null or empty role produces an empty
+            // The role text is written with XML escaping. A null or empty role produces an empty
             // element.
             if (!string.IsNullOrEmpty(this.Role))
             {
-                builder.Append(this.Role);
+                builder.Append(System.Security.SecurityElement.Escape(this.Role));
             }
             builder.Append(Utils.GetXMLForKeyWord(XAdES_Prefix, "ClaimedRole", false));
             return builder.ToString();
