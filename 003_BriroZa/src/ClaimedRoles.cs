@@ -64,9 +64,9 @@ namespace BriroZa
             this.clmRoleList = null;
             if (ClaimedRolesNode != null)
             {
-                // The name has no prefix, so only ClaimedRole children in no namespace are
-                // selected.
-                XmlNodeList list = ClaimedRolesNode.SelectNodes("./" + "ClaimedRole", xMLNs);
+                // The name carries the xades prefix, so ClaimedRole children in the XAdES
+                // namespace are selected.
+                XmlNodeList list = ClaimedRolesNode.SelectNodes("./xades:ClaimedRole", xMLNs);
                 if (list != null)
                 {
                     this.clmRoleList = new List<ClaimedRole>();
