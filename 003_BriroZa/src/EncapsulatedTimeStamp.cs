@@ -79,9 +79,11 @@ namespace BriroZa
 		{
 			StringBuilder strb = new StringBuilder();
 			// The "ETS-" prefix is added on output, so an Id read back by Parse already carries
-			// it; writing that object again with the prefix would give "ETS-ETS-".
+			// it; such an Id is written as it is, without a second prefix.
 			string pr = "ETS-";
 			if (bNoPrefix)
+				pr = "";
+			if (this.Id != null && this.Id.StartsWith(pr, StringComparison.Ordinal))
 				pr = "";
 
 			string sId = Utils.GetXMLForStringAttribute("Id", pr+this.Id);
