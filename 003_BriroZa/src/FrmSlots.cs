@@ -195,6 +195,16 @@ namespace BriroZa
 
             SelectSlot(true);
 
+            if (this.selSlot != null && this.UserCert != null)
+            {
+                X509Certificate2 cerSel;
+                if (!FindSlot(this.selSlot, out cerSel))
+                {
+                    MessageBox.Show("Certyfikat na karcie jest inny niż certyfikat do podpisu ustawiony w programie.");
+                    return;
+                }
+            }
+
             if(this.selSlot != null)
             {
                 TokenInfo tk_info = this.selSlot.GetTokenInfo();
@@ -522,7 +532,7 @@ namespace BriroZa
                     {
                         X509Certificate2UI.DisplayCertificate(this.UserCert);
                     }
-                    else
+                    else if (ceros != null)
                     {
                         X509Certificate2UI.DisplayCertificate(ceros);
                     }
@@ -530,7 +540,10 @@ namespace BriroZa
                 else
                 {
                     MessageBox.Show("Certyfikat na karcie jest inny niż certyfikat do podpisu ustawiony w programie.");
-                    X509Certificate2UI.DisplayCertificate(ceros);
+                    if (ceros != null)
+                    {
+                        X509Certificate2UI.DisplayCertificate(ceros);
+                    }
                 }
             }
         }
@@ -586,7 +599,16 @@ namespace BriroZa
                                         byte[] certificateValue = attribute.GetValueAsByteArray();
                                         if (certificateValue != null)
                                         {
-                                            ceros = new X509Certificate2(certificateValue);
+                                            X509Certificate2 parsed;
+                                            try
+                                            {
+                                                parsed = new X509Certificate2(certificateValue);
+                                            }
+                                            catch
+                                            {
+                                                continue;
+                                            }
+                                            ceros = parsed;
                                             if (ceros != null)
                                             {
                                                 try
