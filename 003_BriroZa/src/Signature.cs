@@ -131,8 +131,13 @@ namespace BriroZa
             sigVal = null;
             sigInfo = null;
             ReferencedObject = null;
+            Id = null;
             if (signatureNode != null)
             {
+                if (signatureNode.Attributes != null && signatureNode.Attributes["Id"] != null)
+                {
+                    Id = signatureNode.Attributes["Id"].Value;
+                }
                 XmlNode keyinfo = signatureNode.SelectSingleNode(@"./ds:KeyInfo", XMLNs);
                 if (keyinfo != null)
                 {
