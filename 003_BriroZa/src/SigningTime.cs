@@ -27,9 +27,8 @@ namespace BriroZa
         public SigningTime()
         {
             
-            // Uses local time yet stamps it with Z, so on a machine not set to UTC the stated time
-            // is off by the local offset.
-            SigDate = DateTime.Now.ToString(dtFormat);
+            // Uses UTC time, matching the Z stamp regardless of the machine's time zone.
+            SigDate = DateTime.UtcNow.ToString(dtFormat);
         }
 
         public void SetDateTime(DateTime dt)
