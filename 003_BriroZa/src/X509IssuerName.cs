@@ -1,5 +1,7 @@
 using System;
 
+using System.Security;
+
 using System.Text;
 
 using System.Xml;
@@ -49,8 +51,8 @@ namespace BriroZa
 
 
 
-            // A null Issuer gives an empty element; the name is written unescaped.
-            sbData.Append(Issuer);
+            // A null Issuer gives an empty element; the name is written XML-escaped.
+            sbData.Append(SecurityElement.Escape(Issuer));
 
 
 
