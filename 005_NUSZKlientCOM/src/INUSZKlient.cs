@@ -344,7 +344,7 @@ namespace NUSZKlient_COM
         /// <param name="NazwaOprogramowania">Nazwa oprogramowania</param>
         /// <param name="WersjaOprogramowania">Wersja oprogramowania</param>
         /// <param name="Statusy">Zwracane statusy weryfikacji</param>
-        [System.Runtime.InteropServices.DispId(26)]
+        [System.Runtime.InteropServices.DispId(27)]
         int WeryfikacjaKolekcjiPESEL(string NazwaProducenta,
                                      string NazwaOprogramowania,
                                      string WersjaOprogramowania,
