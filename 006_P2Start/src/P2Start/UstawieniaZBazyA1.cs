@@ -161,6 +161,10 @@ namespace P2Start {
             }
             catch (Exception ew) {
                 log.WriteEntry(ew);
+                // pobierz domyślny
+                if (m_AdresUslug == null) {
+                    m_AdresUslug = Settings.Default.OpcjeAdresHttpAutoAlt;
+                }
             }
         }
     }
