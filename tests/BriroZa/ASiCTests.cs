@@ -24,6 +24,11 @@ namespace Security.Tests.BriroZa
             a.Sign();
             string zip = doc + ".asice";
             a.Save(zip);
+            using (var z = new ICSharpCode.SharpZipLib.Zip.ZipFile(zip))
+            {
+                Assert.Equal("mimetype", z[0].Name);
+                Assert.Equal(ICSharpCode.SharpZipLib.Zip.CompressionMethod.Stored, z[0].CompressionMethod);
+            }
 
             var v = new ASiC();
             v.Load(zip);

@@ -193,5 +193,19 @@ namespace Security.Tests.NordeRio
             Assert.Equal(OCSP.CertificateStatus.Revoked, ocsp.Status);
             Assert.Equal(new[] { S.W.AdresOCSP }, ocsp.OCSP_Urls);
         }
+
+        [Fact]
+        public void NordeRioX509_with_OCSP_alone_refuses_a_revoked_certificate_with_no_CRL_in_the_store()
+        {
+            using (var s = new Srodowisko())   // a new PKI: no CRL of its CA is in the store
+            {
+                var ca = new X509Store("CA");
+                ca.Open(OpenFlags.ReadWrite);
+                ca.Add(new X509Certificate2(s.W.CA.Der));
+                ca.Close();
+                Assert.True(new NordeRioX509(s.Jan.Der) { IncludeCRL = false, IncludeOCSP = true }.VerifyCertificate());
+                Assert.False(new NordeRioX509(s.Odwolany.Der) { IncludeCRL = false, IncludeOCSP = true }.VerifyCertificate());
+            }
+        }
     }
 }
