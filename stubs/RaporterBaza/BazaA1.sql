@@ -1,6 +1,6 @@
 -- Stand-in for the main program's database (SQL Server or Access), which SYVAFEN.RAPORTER reads:
--- only the tables and columns that the report's SQL (Raporter.cs, Raporter.2.cs, Raporter.3.cs,
--- Raporter.5.cs) reads, as SQLite DDL. The host builds a SQLite file from it and passes
+-- only the tables and columns that the report's SQL (Raporter.cs, Raporter.Zapytanie.cs, Raporter.Skoroszyty.cs,
+-- Raporter.MiejscaWystapienBledu.cs) reads, as SQLite DDL. The host builds a SQLite file from it and passes
 -- "Data Source=<file>.sqlite" to RAPORT. On SQLite, + adds numbers instead of joining text, so the
 -- joined codes (Kod tytułu ubezpieczenia, Identyfikator) come out as sums.
 -- DOKUMENT.ID_ODDZIAL is TEXT: the report's union gives the register rows '' in the same column (ODDZIAL),
