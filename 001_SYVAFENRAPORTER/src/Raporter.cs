@@ -201,15 +201,14 @@ namespace SYVAFEN.RAPORTER
         {
             try
             {
-                var WersjaSQL1 = m_Connection.ServerVersion;
-                string[] wersja = WersjaSQL1.Split('.');
+                string[] wersja = m_Connection.ServerVersion.Split('.');
                 // ServerVersion looks like "10.50.1600.1"; the part before the first dot gives
                 // WersjaSQL = 10.
                 WersjaSQL = int.Parse(wersja[0]);
 
-                DbCommand qq =m_Connection.CreateCommand();
-                qq.CommandText="EXEC sp_configure 'remote query timeout'";
-                DbDataReader w = qq.ExecuteReader();
+                DbCommand cmd =m_Connection.CreateCommand();
+                cmd.CommandText="EXEC sp_configure 'remote query timeout'";
+                DbDataReader w = cmd.ExecuteReader();
                 // The sp_configure result row has run_value in its fourth column (index 3), which
                 // is read here as the configured timeout in seconds.
                 w.Read();
@@ -360,9 +359,7 @@ namespace SYVAFEN.RAPORTER
             }
 
             DirectoryInfo newDir = new DirectoryInfo(Path.GetDirectoryName(path));
-            System.DateTime aaa = System.DateTime.Now;
-
-            string LOGFILE = WyczyscZnaki(aaa.ToString("yyyy_MM_dd_HH") + "__log_KL_IMIR.txt");
+            string LOGFILE = WyczyscZnaki(System.DateTime.Now.ToString("yyyy_MM_dd_HH") + "__log_KL_IMIR.txt");
             m_Connection = CreateConnection(ConnectionString);
             m_ConnectionString = CreateConnectionString(ConnectionString);
             m_Connection.ConnectionString = m_ConnectionString;
@@ -386,7 +383,7 @@ namespace SYVAFEN.RAPORTER
 
             PobierzListeOddzialow();
 
-            string ssss = newDir.ToString();
+            string katalog = newDir.ToString();
             string ext = System.IO.Path.GetExtension(path);
             string wfilename = System.IO.Path.GetFileNameWithoutExtension(path);
             // Path.GetExtension keeps the leading dot, so "raport.xlsx" becomes
@@ -396,12 +393,12 @@ namespace SYVAFEN.RAPORTER
 
             // A report file from the same minute is deleted so that PrzygotujPlikRaportu starts
             // with an empty file.
-            if (System.IO.File.Exists(System.IO.Path.Combine(ssss,wfilename)))
+            if (System.IO.File.Exists(System.IO.Path.Combine(katalog,wfilename)))
             {
-                System.IO.File.Delete(System.IO.Path.Combine(ssss, wfilename));
+                System.IO.File.Delete(System.IO.Path.Combine(katalog, wfilename));
             }
 
-            PrzygotujPlikRaportu(ssss, ext, wfilename, ID);
+            PrzygotujPlikRaportu(katalog, ext, wfilename, ID);
             return "";
         }
     }
