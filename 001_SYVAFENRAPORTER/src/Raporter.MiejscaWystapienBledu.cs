@@ -35,7 +35,7 @@ namespace SYVAFEN.RAPORTER
                     Polecenie += " \t\tzfa.id_dokument = m.id_dokument AND ";
                     // Adding an int to a string converts it to decimal text, so this produces
                     // "m.typ = 14".
-                    Polecenie += " \t\tm.typ = " + 14 + " ";
+                    Polecenie += " \t\tm.typ = " + (int)enTypDokumentuA1.ZFA + " ";
                     // UNION ALL keeps duplicates and takes its column names from the first SELECT.
                     // Every later SELECT must return the same number of columns, in the same
                     // order, with compatible types.
@@ -44,7 +44,7 @@ namespace SYVAFEN.RAPORTER
                     Polecenie += " FROM miejsce m, zuszpa zpa ";
                     Polecenie += " WHERE m.id_blad = " + ID + " AND   ";
                     Polecenie += " \t\tzpa.id_dokument = m.id_dokument AND ";
-                    Polecenie += " \t\tm.typ = " + 17 + " ";
+                    Polecenie += " \t\tm.typ = " + (int)enTypDokumentuA1.ZPA + " ";
                     break;
 
                 case 65000201:
@@ -55,19 +55,19 @@ namespace SYVAFEN.RAPORTER
                     Polecenie += " FROM miejsce m, zuszfa zfa ";
                     Polecenie += " WHERE m.id_blad = " + ID + " AND   ";
                     Polecenie += " \t\tzfa.id_dokument = m.id_dokument AND ";
-                    Polecenie += " \t\tm.typ =  " + 14 + " ";
+                    Polecenie += " \t\tm.typ =  " + (int)enTypDokumentuA1.ZFA + " ";
                     Polecenie += " UNION ALL ";
                     Polecenie += " \t\t\tSELECT m.typ AS Dokument,m.ID_dokument AS 'ID Dokumentu', m.ID_blok AS 'ID Bloku', zpa.IX_3_datawypel AS 'Data wypełnienia' ";
                     Polecenie += " FROM miejsce m, zuszpa zpa ";
                     Polecenie += " WHERE m.id_blad = " + ID + " AND   ";
                     Polecenie += " \t\tzpa.id_dokument = m.id_dokument AND ";
-                    Polecenie += " \t\tm.typ = " + 17 + " ";
+                    Polecenie += " \t\tm.typ = " + (int)enTypDokumentuA1.ZPA + " ";
                     Polecenie += " UNION ALL ";
                     Polecenie += " \t\t\tSELECT m.typ AS Dokument,m.ID_dokument AS 'ID Dokumentu', m.ID_blok AS 'ID Bloku', zba.IX_1_datawypel AS 'Data wypełnienia' ";
                     Polecenie += " FROM miejsce m, zuszba zba ";
                     Polecenie += " WHERE m.id_blad = " + ID + " AND   ";
                     Polecenie += " \t\tzba.id_dokument = m.id_dokument AND ";
-                    Polecenie += " \t\tm.typ = " + 11 + " ";
+                    Polecenie += " \t\tm.typ = " + (int)enTypDokumentuA1.ZBA + " ";
                     break;
 
                 case 65000401:
@@ -92,7 +92,7 @@ namespace SYVAFEN.RAPORTER
                     Polecenie += " WHERE m.id_blad = " + ID + " AND   ";
                     Polecenie += " \t\tu.id_dok_nad = m.id_dokument AND ";
                     Polecenie += " u.id_dokument = m.id_blok AND ";
-                    Polecenie += " \t\tm.typ = " + 8 + " AND ";
+                    Polecenie += " \t\tm.typ = " + (int)enTypDokumentuA1.RSA + " AND ";
                     Polecenie += " \t\trsa.id_dokument = u.id_dok_nad ";
                     Polecenie += " UNION ALL ";
                     // From this part on, the aliases are ignored. The result keeps the column
@@ -109,7 +109,7 @@ namespace SYVAFEN.RAPORTER
                     Polecenie += " WHERE m.id_blad = " + ID + " AND   ";
                     Polecenie += " \t\tu.id_dok_nad = m.id_dokument AND ";
                     Polecenie += " u.id_dokument = m.id_blok AND ";
-                    Polecenie += " \t\tm.typ = " + 6 + " AND ";
+                    Polecenie += " \t\tm.typ = " + (int)enTypDokumentuA1.RGA + " AND ";
                     Polecenie += " \t\trga.id_dokument = u.id_dok_nad ";
                     break;
 
@@ -127,7 +127,7 @@ namespace SYVAFEN.RAPORTER
                     Polecenie += " WHERE m.id_blad = " + ID + " AND   ";
                     Polecenie += " \t\tu.id_dok_nad = m.id_dokument AND ";
                     Polecenie += " u.id_dokument = m.id_blok AND ";
-                    Polecenie += " \t\tm.typ = " + 8 + " AND ";
+                    Polecenie += " \t\tm.typ = " + (int)enTypDokumentuA1.RSA + " AND ";
                     Polecenie += " \t\trsa.id_dokument = u.id_dok_nad ";
                     Polecenie += " UNION ALL ";
                     Polecenie += " SELECT m.typ AS 'Dokument',m.ID_dokument AS 'ID Dokumentu', m.ID_blok AS 'ID Bloku', rga.I_1_1idraps AS 'Numer raportu', ";
@@ -139,7 +139,7 @@ namespace SYVAFEN.RAPORTER
                     Polecenie += " WHERE m.id_blad = " + ID + " AND   ";
                     Polecenie += " \t\tu.id_dok_nad = m.id_dokument AND ";
                     Polecenie += " u.id_dokument = m.id_blok AND ";
-                    Polecenie += " \t\tm.typ = " + 6 + " AND ";
+                    Polecenie += " \t\tm.typ = " + (int)enTypDokumentuA1.RGA + " AND ";
                     Polecenie += " \t\trga.id_dokument = u.id_dok_nad ";
                     Polecenie += " UNION ALL ";
                     Polecenie += " SELECT m.typ AS 'Dokument',m.ID_dokument AS 'ID Dokumentu', m.ID_blok AS 'ID Bloku', rca.I_1_1idraps AS 'Numer raportu', ";
@@ -153,7 +153,7 @@ namespace SYVAFEN.RAPORTER
                     Polecenie += " WHERE m.id_blad = " + ID + " AND   ";
                     Polecenie += " \t\tu.id_dok_nad = m.id_dokument AND ";
                     Polecenie += " u.id_dokument = m.id_blok AND ";
-                    Polecenie += " \t\tm.typ = " + 5 + " AND ";
+                    Polecenie += " \t\tm.typ = " + (int)enTypDokumentuA1.RCA + " AND ";
                     Polecenie += " \t\trca.id_dokument = u.id_dok_nad ";
                     Polecenie += " UNION ALL ";
                     Polecenie += " SELECT m.typ AS 'Dokument',m.ID_dokument AS 'ID Dokumentu', m.ID_blok AS 'ID Bloku', rna.I_1_1idraps AS 'Numer raportu', ";
@@ -166,7 +166,7 @@ namespace SYVAFEN.RAPORTER
                     Polecenie += " WHERE m.id_blad = " + ID + " AND   ";
                     Polecenie += " \t\tu.id_dok_nad = m.id_dokument AND ";
                     Polecenie += " u.id_dokument = m.id_blok AND ";
-                    Polecenie += " \t\tm.typ = " + 7 + " AND ";
+                    Polecenie += " \t\tm.typ = " + (int)enTypDokumentuA1.RNA + " AND ";
                     Polecenie += " \t\t\trna.id_dokument = u.id_dok_nad ";
                     Polecenie += " UNION ALL ";
                     Polecenie += " SELECT m.typ AS 'Dokument',m.ID_dokument AS 'ID Dokumentu', m.ID_blok AS 'ID Bloku', rza.I_1_1idraps AS 'Numer raportu', ";
@@ -179,7 +179,7 @@ namespace SYVAFEN.RAPORTER
                     Polecenie += " WHERE m.id_blad = " + ID + " AND   ";
                     Polecenie += " \t\tu.id_dok_nad = m.id_dokument AND ";
                     Polecenie += " u.id_dokument = m.id_blok AND ";
-                    Polecenie += " \t\tm.typ = " + 9 + " AND ";
+                    Polecenie += " \t\tm.typ = " + (int)enTypDokumentuA1.RZA + " AND ";
                     Polecenie += " \t\t\trza.id_dokument = u.id_dok_nad ";
                     break;
 
@@ -191,19 +191,19 @@ namespace SYVAFEN.RAPORTER
                     Polecenie += " FROM miejsce m, zuszfa zfa ";
                     Polecenie += " WHERE m.id_blad = " + ID + " AND   ";
                     Polecenie += " \t\tzfa.id_dokument = m.id_dokument AND ";
-                    Polecenie += " \t\tm.typ = " + 14 + " ";
+                    Polecenie += " \t\tm.typ = " + (int)enTypDokumentuA1.ZFA + " ";
                     Polecenie += " UNION ALL ";
                     Polecenie += " \t\t\tSELECT m.typ AS 'Dokument',m.ID_dokument AS 'ID Dokumentu', m.ID_blok AS 'ID Bloku', zpa.IX_3_datawypel AS 'Data wypełnienia' ";
                     Polecenie += " FROM miejsce m, zuszpa zpa ";
                     Polecenie += " WHERE m.id_blad = " + ID + " AND   ";
                     Polecenie += " \t\tzpa.id_dokument = m.id_dokument AND ";
-                    Polecenie += " \t\tm.typ = " + 17 + " ";
+                    Polecenie += " \t\tm.typ = " + (int)enTypDokumentuA1.ZPA + " ";
                     Polecenie += " UNION ALL ";
                     Polecenie += " \t\t\tSELECT m.typ AS 'Dokument',m.ID_dokument AS 'ID Dokumentu', m.ID_blok AS 'ID Bloku', zaa.IX_1_datawypel AS 'Data wypełnienia' ";
                     Polecenie += " FROM miejsce m, zuszaa zaa ";
                     Polecenie += " WHERE m.id_blad = " + ID + " AND   ";
                     Polecenie += " \t\tzaa.id_dokument = m.id_dokument AND ";
-                    Polecenie += " \t\tm.typ = " + 10 + " ";
+                    Polecenie += " \t\tm.typ = " + (int)enTypDokumentuA1.ZAA + " ";
                     break;
 
                 case 65000601:
@@ -218,31 +218,31 @@ namespace SYVAFEN.RAPORTER
                     Polecenie += " FROM miejsce m, zusrsa rsa ";
                     Polecenie += " WHERE m.id_blad = " + ID + " AND   ";
                     Polecenie += " \t\trsa.id_dokument = m.id_dokument AND ";
-                    Polecenie += " \t\tm.typ = " + 8 + " ";
+                    Polecenie += " \t\tm.typ = " + (int)enTypDokumentuA1.RSA + " ";
                     Polecenie += " UNION ALL ";
                     Polecenie += " SELECT m.typ AS 'Dokument',m.ID_dokument AS 'ID Dokumentu', m.ID_blok AS 'ID Bloku', rga.I_1_1idraps AS 'Numer raportu',rga.I_1_2okrrozl AS 'Okres rozliczeniowy' ";
                     Polecenie += " FROM miejsce m, zusrga rga ";
                     Polecenie += " WHERE m.id_blad = " + ID + " AND   ";
                     Polecenie += " \t\trga.id_dokument = m.id_dokument AND ";
-                    Polecenie += " \t\tm.typ = " + 6 + " ";
+                    Polecenie += " \t\tm.typ = " + (int)enTypDokumentuA1.RGA + " ";
                     Polecenie += " UNION ALL ";
                     Polecenie += " SELECT m.typ AS 'Dokument',m.ID_dokument AS 'ID Dokumentu', m.ID_blok AS 'ID Bloku', rza.I_1_1idraps AS 'Numer raportu',rza.I_1_2okrrozl AS 'Okres rozliczeniowy' ";
                     Polecenie += " FROM miejsce m, zusrza rza ";
                     Polecenie += " WHERE m.id_blad = " + ID + " AND   ";
                     Polecenie += " \t\trza.id_dokument = m.id_dokument AND ";
-                    Polecenie += " \t\tm.typ = " + 9 + " ";
+                    Polecenie += " \t\tm.typ = " + (int)enTypDokumentuA1.RZA + " ";
                     Polecenie += " UNION ALL ";
                     Polecenie += " SELECT m.typ AS 'Dokument',m.ID_dokument AS 'ID Dokumentu', m.ID_blok AS 'ID Bloku', rna.I_1_1idraps AS 'Numer raportu',rna.I_1_2okrrozl AS 'Okres rozliczeniowy' ";
                     Polecenie += " FROM miejsce m, zusrna rna ";
                     Polecenie += " WHERE m.id_blad = " + ID + " AND   ";
                     Polecenie += " \t\trna.id_dokument = m.id_dokument AND ";
-                    Polecenie += " \t\tm.typ = " + 7 + " ";
+                    Polecenie += " \t\tm.typ = " + (int)enTypDokumentuA1.RNA + " ";
                     Polecenie += " UNION ALL ";
                     Polecenie += " SELECT m.typ AS 'Dokument',m.ID_dokument AS 'ID Dokumentu', m.ID_blok AS 'ID Bloku', rca.I_1_1idraps AS 'Numer raportu',rca.I_1_2okrrozl AS 'Okres rozliczeniowy' ";
                     Polecenie += " FROM miejsce m, zusrca rca ";
                     Polecenie += " WHERE m.id_blad = " + ID + " AND   ";
                     Polecenie += " \t\trca.id_dokument = m.id_dokument AND ";
-                    Polecenie += " \t\tm.typ = " + 5 + " ";
+                    Polecenie += " \t\tm.typ = " + (int)enTypDokumentuA1.RCA + " ";
                     Polecenie += " UNION ALL ";
                     // zusdra names its number and period columns I_2_1IDDEKLS and
                     // I_2_2OKRESDEKLAR, not I_1_1idraps and I_1_2okrrozl.
@@ -250,7 +250,7 @@ namespace SYVAFEN.RAPORTER
                     Polecenie += " FROM miejsce m, zusdra dra ";
                     Polecenie += " WHERE m.id_blad = " + ID + " AND   ";
                     Polecenie += " \t\tdra.id_dokument = m.id_dokument AND ";
-                    Polecenie += " \t\tm.typ = " + 4 + " ";
+                    Polecenie += " \t\tm.typ = " + (int)enTypDokumentuA1.DRA + " ";
                     break;
 
                 case 65000801:
@@ -271,7 +271,7 @@ namespace SYVAFEN.RAPORTER
                     Polecenie += " WHERE m.id_blad = " + ID + " AND   ";
                     Polecenie += " \t\tu.id_dok_nad = m.id_dokument AND ";
                     Polecenie += " u.id_dokument = m.id_blok AND ";
-                    Polecenie += " \t\tm.typ = " + 5 + " AND ";
+                    Polecenie += " \t\tm.typ = " + (int)enTypDokumentuA1.RCA + " AND ";
                     Polecenie += " \t\trca.id_dokument = u.id_dok_nad ";
                     Polecenie += " UNION ALL ";
                     Polecenie += " SELECT m.typ AS 'Dokument',m.ID_dokument AS 'ID Dokumentu', m.ID_blok AS 'ID Bloku', rna.I_1_1idraps AS 'Numer raportu', ";
@@ -284,7 +284,7 @@ namespace SYVAFEN.RAPORTER
                     Polecenie += " WHERE m.id_blad = " + ID + " AND   ";
                     Polecenie += " \t\tu.id_dok_nad = m.id_dokument AND ";
                     Polecenie += " u.id_dokument = m.id_blok AND ";
-                    Polecenie += " \t\tm.typ = " + 7 + " AND ";
+                    Polecenie += " \t\tm.typ = " + (int)enTypDokumentuA1.RNA + " AND ";
                     Polecenie += " \t\t\trna.id_dokument = u.id_dok_nad ";
                     Polecenie += " UNION ALL ";
                     Polecenie += " SELECT m.typ AS 'Dokument',m.ID_dokument AS 'ID Dokumentu', m.ID_blok AS 'ID Bloku', rza.I_1_1idraps AS 'Numer raportu', ";
@@ -297,7 +297,7 @@ namespace SYVAFEN.RAPORTER
                     Polecenie += " WHERE m.id_blad = " + ID + " AND   ";
                     Polecenie += " \t\tu.id_dok_nad = m.id_dokument AND ";
                     Polecenie += " u.id_dokument = m.id_blok AND ";
-                    Polecenie += " \t\tm.typ = " + 9 + " AND ";
+                    Polecenie += " \t\tm.typ = " + (int)enTypDokumentuA1.RZA + " AND ";
                     Polecenie += " \t\t\trza.id_dokument = u.id_dok_nad ";
                     break;
 
@@ -314,37 +314,37 @@ namespace SYVAFEN.RAPORTER
                     Polecenie += " FROM miejsce m, zusdra dra ";
                     Polecenie += " WHERE m.id_blad = " + ID + " AND   ";
                     Polecenie += " \t\tdra.id_dokument = m.id_dokument AND ";
-                    Polecenie += " \t\tm.typ = " + 4 + " ";
+                    Polecenie += " \t\tm.typ = " + (int)enTypDokumentuA1.DRA + " ";
                     Polecenie += " \t\tUNION ALL ";
                     Polecenie += " SELECT m.typ AS 'Dokument',m.ID_dokument AS 'ID Dokumentu', m.ID_blok AS 'ID Bloku', rsa.I_1_1idraps AS 'Numer raportu',rsa.I_1_2okrrozl AS 'Okres rozliczeniowy' ";
                     Polecenie += " FROM miejsce m, zusrsa rsa ";
                     Polecenie += " WHERE m.id_blad = " + ID + " AND   ";
                     Polecenie += " \t\trsa.id_dokument = m.id_dokument AND ";
-                    Polecenie += " \t\tm.typ = " + 8 + " ";
+                    Polecenie += " \t\tm.typ = " + (int)enTypDokumentuA1.RSA + " ";
                     Polecenie += " UNION ALL ";
                     Polecenie += " SELECT m.typ AS 'Dokument',m.ID_dokument AS 'ID Dokumentu', m.ID_blok AS 'ID Bloku', rga.I_1_1idraps AS 'Numer raportu',rga.I_1_2okrrozl AS 'Okres rozliczeniowy' ";
                     Polecenie += " FROM miejsce m, zusrga rga ";
                     Polecenie += " WHERE m.id_blad = " + ID + " AND   ";
                     Polecenie += " \t\trga.id_dokument = m.id_dokument AND ";
-                    Polecenie += " \t\tm.typ = " + 6 + " ";
+                    Polecenie += " \t\tm.typ = " + (int)enTypDokumentuA1.RGA + " ";
                     Polecenie += " UNION ALL ";
                     Polecenie += " SELECT m.typ AS 'Dokument',m.ID_dokument AS 'ID Dokumentu', m.ID_blok AS 'ID Bloku', rza.I_1_1idraps AS 'Numer raportu',rza.I_1_2okrrozl AS 'Okres rozliczeniowy' ";
                     Polecenie += " FROM miejsce m, zusrza rza ";
                     Polecenie += " WHERE m.id_blad = " + ID + " AND   ";
                     Polecenie += " \t\trza.id_dokument = m.id_dokument AND ";
-                    Polecenie += " \t\tm.typ = " + 9 + " ";
+                    Polecenie += " \t\tm.typ = " + (int)enTypDokumentuA1.RZA + " ";
                     Polecenie += " UNION ALL ";
                     Polecenie += " SELECT m.typ AS 'Dokument',m.ID_dokument AS 'ID Dokumentu', m.ID_blok AS 'ID Bloku', rna.I_1_1idraps AS 'Numer raportu',rna.I_1_2okrrozl AS 'Okres rozliczeniowy' ";
                     Polecenie += " FROM miejsce m, zusrna rna ";
                     Polecenie += " WHERE m.id_blad = " + ID + " AND   ";
                     Polecenie += " \t\trna.id_dokument = m.id_dokument AND ";
-                    Polecenie += " \t\tm.typ = " + 7 + " ";
+                    Polecenie += " \t\tm.typ = " + (int)enTypDokumentuA1.RNA + " ";
                     Polecenie += " UNION ALL ";
                     Polecenie += " SELECT m.typ AS 'Dokument',m.ID_dokument AS 'ID Dokumentu', m.ID_blok AS 'ID Bloku', rca.I_1_1idraps AS 'Numer raportu',rca.I_1_2okrrozl AS 'Okres rozliczeniowy' ";
                     Polecenie += " FROM miejsce m, zusrca rca ";
                     Polecenie += " WHERE m.id_blad = " + ID + " AND   ";
                     Polecenie += " \t\trca.id_dokument = m.id_dokument AND ";
-                    Polecenie += " \t\tm.typ = " + 5 + " ";
+                    Polecenie += " \t\tm.typ = " + (int)enTypDokumentuA1.RCA + " ";
                     break;
 
                 case 65001101:
@@ -375,7 +375,7 @@ namespace SYVAFEN.RAPORTER
                     Polecenie += " WHERE m.id_blad = " + ID + " AND   ";
                     Polecenie += " \t\tu.id_dok_nad = m.id_dokument AND ";
                     Polecenie += " u.id_dokument = m.id_blok AND ";
-                    Polecenie += " \t\tm.typ = " + 13 + " AND ";
+                    Polecenie += " \t\tm.typ = " + (int)enTypDokumentuA1.ZCZA + " AND ";
                     Polecenie += " \t\t\tzcza.id_dokument = u.id_dok_nad ";
                     Polecenie += " UNION ALL ";
                     Polecenie += " SELECT m.typ AS 'Dokument',m.ID_dokument AS 'ID Dokumentu', m.ID_blok AS 'ID Bloku', zcna.III_5_nazwisko AS 'Nazwisko',  ";
@@ -390,7 +390,7 @@ namespace SYVAFEN.RAPORTER
                     Polecenie += " WHERE m.id_blad = " + ID + " AND   ";
                     Polecenie += " \t\tu.id_dok_nad = m.id_dokument AND ";
                     Polecenie += " u.id_dokument = m.id_blok AND ";
-                    Polecenie += " \t\tm.typ = " + 12 + " AND ";
+                    Polecenie += " \t\tm.typ = " + (int)enTypDokumentuA1.ZCNA + " AND ";
                     Polecenie += " \t\t\tzcna.id_dokument = u.id_dok_nad ";
                     break;
 
@@ -403,7 +403,7 @@ namespace SYVAFEN.RAPORTER
                     Polecenie += " FROM miejsce m, zusdra dra ";
                     Polecenie += " WHERE m.id_blad = " + ID + " AND   ";
                     Polecenie += " \t\tdra.id_dokument = m.id_dokument AND ";
-                    Polecenie += " \t\tm.typ = " + 4 + " ";
+                    Polecenie += " \t\tm.typ = " + (int)enTypDokumentuA1.DRA + " ";
                     break;
 
                 case 65002301:
@@ -413,13 +413,13 @@ namespace SYVAFEN.RAPORTER
                     Polecenie += " FROM miejsce m, zusrna rna ";
                     Polecenie += " WHERE m.id_blad = " + ID + " AND   ";
                     Polecenie += " \t\trna.id_dokument = m.id_dokument AND ";
-                    Polecenie += " \t\tm.typ = " + 7 + " ";
+                    Polecenie += " \t\tm.typ = " + (int)enTypDokumentuA1.RNA + " ";
                     Polecenie += " UNION ALL ";
                     Polecenie += " SELECT m.typ AS 'Dokument',m.ID_dokument AS 'ID Dokumentu', m.ID_blok AS 'ID Bloku', rca.I_1_1idraps AS 'Numer raportu',rca.I_1_2okrrozl AS 'Okres rozliczeniowy' ";
                     Polecenie += " FROM miejsce m, zusrca rca ";
                     Polecenie += " WHERE m.id_blad = " + ID + " AND   ";
                     Polecenie += " \t\trca.id_dokument = m.id_dokument AND ";
-                    Polecenie += " \t\tm.typ = " + 5 + " ";
+                    Polecenie += " \t\tm.typ = " + (int)enTypDokumentuA1.RCA + " ";
                     break;
 
                 case 65000702:
@@ -440,7 +440,7 @@ namespace SYVAFEN.RAPORTER
                     Polecenie += " FROM miejsce m, zuszipa zipa                    ";
                     Polecenie += " WHERE m.id_blad = " + ID + " AND                     ";
                     Polecenie += " \t\tzipa.id_dokument = m.id_dokument  AND        ";
-                    Polecenie += " \t\tm.typ = " + 15 + " ";
+                    Polecenie += " \t\tm.typ = " + (int)enTypDokumentuA1.ZIPA + " ";
                     break;
 
                 case 65002501:
@@ -488,7 +488,7 @@ namespace SYVAFEN.RAPORTER
                     Polecenie += "     \tm.id_dokument = rna.id_dokument AND                 ";
                     // There is no trailing space here. The next fragment starts with a space, so
                     // the typ number and UNION stay apart.
-                    Polecenie += " m.typ = " + 7;
+                    Polecenie += " m.typ = " + (int)enTypDokumentuA1.RNA;
                     Polecenie += " UNION ALL                                                 ";
                     Polecenie += " SELECT m.typ AS 'Dokument',m.ID_dokument AS 'ID Dokumentu', m.ID_blok AS 'ID Bloku',rca.statuspt AS 'Status dokumentu',                                  ";
                     Polecenie += " rca.I_1_1idraps AS 'Numer raportu / deklaracji',              ";
@@ -497,7 +497,7 @@ namespace SYVAFEN.RAPORTER
                     Polecenie += " FROM miejsce m, zusrca rca                                ";
                     Polecenie += " WHERE m.id_blad = " + ID + " AND                               ";
                     Polecenie += "     \tm.id_dokument = rca.id_dokument AND                 ";
-                    Polecenie += " m.typ = " + 5;
+                    Polecenie += " m.typ = " + (int)enTypDokumentuA1.RCA;
                     Polecenie += " UNION ALL                                                 ";
                     Polecenie += " SELECT m.typ AS 'Dokument',m.ID_dokument AS 'ID Dokumentu', m.ID_blok AS 'ID Bloku',rza.statuspt AS 'Status dokumentu',                                  ";
                     Polecenie += " rza.I_1_1idraps AS 'Numer raportu / deklaracji',              ";
@@ -506,7 +506,7 @@ namespace SYVAFEN.RAPORTER
                     Polecenie += " FROM miejsce m, zusrza rza                                ";
                     Polecenie += " WHERE m.id_blad = " + ID + " AND                               ";
                     Polecenie += "     \tm.id_dokument = rza.id_dokument AND                 ";
-                    Polecenie += " m.typ = " + 9;
+                    Polecenie += " m.typ = " + (int)enTypDokumentuA1.RZA;
                     Polecenie += " UNION ALL                                                 ";
                     Polecenie += " SELECT m.typ AS 'Dokument',m.ID_dokument AS 'ID Dokumentu', m.ID_blok AS 'ID Bloku',rsa.statuspt AS 'Status dokumentu',                                  ";
                     Polecenie += " rsa.I_1_1idraps AS 'Numer raportu / deklaracji',              ";
@@ -515,7 +515,7 @@ namespace SYVAFEN.RAPORTER
                     Polecenie += " FROM miejsce m, zusrsa rsa                                ";
                     Polecenie += " WHERE m.id_blad = " + ID + " AND                               ";
                     Polecenie += "     \tm.id_dokument = rsa.id_dokument AND                 ";
-                    Polecenie += " m.typ = " + 8;
+                    Polecenie += " m.typ = " + (int)enTypDokumentuA1.RSA;
                     Polecenie += " UNION ALL                                                 ";
                     Polecenie += " SELECT m.typ AS 'Dokument',m.ID_dokument AS 'ID Dokumentu', m.ID_blok AS 'ID Bloku',rga.statuspt AS 'Status dokumentu',                                  ";
                     Polecenie += " rga.I_1_1idraps AS 'Numer raportu / deklaracji',              ";
@@ -524,7 +524,7 @@ namespace SYVAFEN.RAPORTER
                     Polecenie += " FROM miejsce m, zusrga rga                                ";
                     Polecenie += " WHERE m.id_blad = " + ID + " AND                               ";
                     Polecenie += "     \tm.id_dokument = rga.id_dokument AND                 ";
-                    Polecenie += " m.typ = " + 6;
+                    Polecenie += " m.typ = " + (int)enTypDokumentuA1.RGA;
                     Polecenie += " UNION ALL                                                 ";
                     Polecenie += " SELECT m.typ AS 'Dokument',m.ID_dokument AS 'ID Dokumentu', m.ID_blok AS 'ID Bloku',dra.statuspt AS 'Status dokumentu',                                  ";
                     Polecenie += " dra.I_2_1iddekls AS 'Numer raportu / deklaracji',             ";
@@ -533,7 +533,7 @@ namespace SYVAFEN.RAPORTER
                     Polecenie += " FROM miejsce m, zusdra dra                                ";
                     Polecenie += " WHERE m.id_blad = " + ID + " AND                               ";
                     Polecenie += "     \tm.id_dokument = dra.id_dokument AND                 ";
-                    Polecenie += " m.typ = " + 4;
+                    Polecenie += " m.typ = " + (int)enTypDokumentuA1.DRA;
                     break;
 
                 case 65004201:
@@ -548,7 +548,7 @@ namespace SYVAFEN.RAPORTER
                     Polecenie += " FROM miejsce m, zusiwa iwa                                ";
                     Polecenie += " WHERE m.id_blad = " + ID + " AND                               ";
                     Polecenie += "     \tm.id_dokument = iwa.id_dokument AND                 ";
-                    Polecenie += " m.typ = " + 23;
+                    Polecenie += " m.typ = " + (int)enTypDokumentuA1.IWA;
                     break;
 
                 case 65002003:
@@ -567,7 +567,7 @@ namespace SYVAFEN.RAPORTER
                     Polecenie += " FROM miejsce m, Ubezp_ident ui ";
                     Polecenie += " WHERE m.id_blad = " + ID + " AND   ";
                     Polecenie += " \t\tui.id_Ubezpieczony = m.id_dokument AND\tSTATUS_DANE = 'K' AND";
-                    Polecenie += " m.typ = " + 2;
+                    Polecenie += " m.typ = " + (int)enTypDokumentuA1.AKU;
                     Polecenie += " UNION ALL                                                 ";
                     // Registration-form parts supply the same ten values by position: PESEL, NIP,
                     // document type, series and number, surname, first name and birth date. The
@@ -576,37 +576,37 @@ namespace SYVAFEN.RAPORTER
                     Polecenie += " FROM miejsce m, ZUSZUA Zg ";
                     Polecenie += " WHERE m.id_blad = " + ID + " AND   ";
                     Polecenie += " \t     Zg.id_Dokument = m.id_dokument  AND ";
-                    Polecenie += "  m.typ = " + 18;
+                    Polecenie += "  m.typ = " + (int)enTypDokumentuA1.ZUA;
                     Polecenie += " UNION ALL                                                 ";
                     Polecenie += " SELECT m.typ AS 'Dokument' ,m.ID_DOKUMENT AS 'ID Dokumentu', m.ID_blok AS 'ID Bloku',Zg.III_1_PESEL,Zg.III_2_NIP,Zg.III_3_RODZDOK,Zg.III_4_SERIANRDOK,Zg.III_5_NAZWISKO,Zg.III_6_IMIEPIERW,Zg.III_7_DATAURODZ ";
                     Polecenie += " FROM miejsce m, ZUSZZA Zg ";
                     Polecenie += " WHERE m.id_blad = " + ID + " AND   ";
                     Polecenie += " \t     Zg.id_Dokument = m.id_dokument  AND ";
-                    Polecenie += "  m.typ = " + 21;
+                    Polecenie += "  m.typ = " + (int)enTypDokumentuA1.ZZA;
                     Polecenie += " UNION ALL                                                 ";
                     Polecenie += " SELECT m.typ AS 'Dokument' ,m.ID_DOKUMENT AS 'ID Dokumentu', m.ID_blok AS 'ID Bloku',Zg.III_1_PESEL,Zg.III_2_NIP,Zg.III_3_RODZDOK,Zg.III_4_SERIANRDOK,Zg.III_5_NAZWISKO,Zg.III_6_IMIEPIERW,Zg.III_7_DATAURODZ ";
                     Polecenie += " FROM miejsce m, ZUSZIUA Zg ";
                     Polecenie += " WHERE m.id_blad = " + ID + " AND   ";
                     Polecenie += " \t     Zg.id_Dokument = m.id_dokument  AND ";
-                    Polecenie += "  m.typ = " + 16;
+                    Polecenie += "  m.typ = " + (int)enTypDokumentuA1.ZIUA;
                     Polecenie += " UNION ALL                                                 ";
                     Polecenie += " SELECT m.typ AS 'Dokument' ,m.ID_DOKUMENT AS 'ID Dokumentu', m.ID_blok AS 'ID Bloku',Zg.III_1_PESEL,Zg.III_2_NIP,Zg.III_3_RODZDOK,Zg.III_4_SERIANRDOK,Zg.III_5_NAZWISKO,Zg.III_6_IMIEPIERW,Zg.III_7_DATAURODZ ";
                     Polecenie += " FROM miejsce m, ZUSZCZA Zg ";
                     Polecenie += " WHERE m.id_blad = " + ID + " AND   ";
                     Polecenie += " \t     Zg.id_Dokument = m.id_dokument  AND ";
-                    Polecenie += "  m.typ = " + 13;
+                    Polecenie += "  m.typ = " + (int)enTypDokumentuA1.ZCZA;
                     Polecenie += " UNION ALL                                                 ";
                     Polecenie += " SELECT m.typ AS 'Dokument' ,m.ID_DOKUMENT AS 'ID Dokumentu', m.ID_blok AS 'ID Bloku',Zg.III_1_PESEL,Zg.III_2_NIP,Zg.III_3_RODZDOK,Zg.III_4_SERIANRDOK,Zg.III_5_NAZWISKO,Zg.III_6_IMIEPIERW,Zg.III_7_DATAURODZ ";
                     Polecenie += " FROM miejsce m, ZUSZCNA Zg ";
                     Polecenie += " WHERE m.id_blad = " + ID + " AND   ";
                     Polecenie += " \t     Zg.id_Dokument = m.id_dokument  AND ";
-                    Polecenie += "  m.typ = " + 12;
+                    Polecenie += "  m.typ = " + (int)enTypDokumentuA1.ZCNA;
                     Polecenie += " UNION ALL                                                 ";
                     Polecenie += " SELECT m.typ AS 'Dokument' ,m.ID_DOKUMENT AS 'ID Dokumentu', m.ID_blok AS 'ID Bloku',Zg.III_1_PESEL,Zg.III_2_NIP,Zg.III_3_RODZDOK,Zg.III_4_SERIANRDOK,Zg.III_5_NAZWISKO,Zg.III_6_IMIEPIERW,Zg.III_7_DATAURODZ ";
                     Polecenie += " FROM miejsce m, ZUSZWUA Zg ";
                     Polecenie += " WHERE m.id_blad = " + ID + " AND   ";
                     Polecenie += " \t     Zg.id_Dokument = m.id_dokument  AND ";
-                    Polecenie += "  m.typ = " + 20;
+                    Polecenie += "  m.typ = " + (int)enTypDokumentuA1.ZWUA;
                     Polecenie += " UNION ALL  ";
                     // The ZUSZSWA person rows have a different column layout (III_A_3 to III_A_9),
                     // mapped onto the same ten positions.
@@ -614,7 +614,7 @@ namespace SYVAFEN.RAPORTER
                     Polecenie += " FROM miejsce m, UBEZP_ZUSZSWA u_r ";
                     Polecenie += " WHERE m.id_blad = " + ID + " AND   ";
                     Polecenie += " \t     u_r.id_DOK_NAD = m.id_dokument AND u_r.ID_DOKUMENT = m.ID_BLOK AND";
-                    Polecenie += "  m.typ = " + 25;
+                    Polecenie += "  m.typ = " + (int)enTypDokumentuA1.ZSWA;
                     // Only code 65005101 adds a second match on ZUSZSWA. In it, m.ID_BLOK is
                     // compared with u_r.ID_UBEZPIECZONY instead of the block row id, and DISTINCT
                     // removes repeated rows from that part only.
@@ -625,7 +625,7 @@ namespace SYVAFEN.RAPORTER
                         Polecenie += " FROM miejsce m, UBEZP_ZUSZSWA u_r ";
                         Polecenie += " WHERE m.id_blad = " + ID + " AND   ";
                         Polecenie += " \t     u_r.id_DOK_NAD = m.id_dokument AND m.ID_BLOK = u_r.ID_UBEZPIECZONY AND ";
-                        Polecenie += "  m.typ = " + 25;
+                        Polecenie += "  m.typ = " + (int)enTypDokumentuA1.ZSWA;
                     }
                     break;
 
@@ -642,19 +642,19 @@ namespace SYVAFEN.RAPORTER
                     Polecenie += " FROM miejsce m, Ubezp_ident ui ";
                     Polecenie += " WHERE m.id_blad = " + ID + " AND   ";
                     Polecenie += " \t\tui.id_Ubezpieczony = m.id_dokument AND\tSTATUS_DANE = 'K' AND";
-                    Polecenie += " m.typ = " + 2;
+                    Polecenie += " m.typ = " + (int)enTypDokumentuA1.AKU;
                     Polecenie += " UNION ALL                                                 ";
                     Polecenie += " SELECT m.typ AS 'Dokument' ,m.ID_DOKUMENT AS 'ID Dokumentu', m.ID_blok AS 'ID Bloku',Zg.III_1_PESEL,Zg.III_2_NIP,Zg.III_3_RODZDOK,Zg.III_4_SERIANRDOK,Zg.III_5_NAZWISKO,Zg.III_6_IMIEPIERW,Zg.III_7_DATAURODZ ";
                     Polecenie += " FROM miejsce m, ZUSZUA Zg ";
                     Polecenie += " WHERE m.id_blad = " + ID + " AND   ";
                     Polecenie += " \t     Zg.id_Dokument = m.id_dokument  AND ";
-                    Polecenie += "  m.typ = " + 18;
+                    Polecenie += "  m.typ = " + (int)enTypDokumentuA1.ZUA;
                     Polecenie += " UNION ALL                                                 ";
                     Polecenie += " SELECT m.typ AS 'Dokument' ,m.ID_DOKUMENT AS 'ID Dokumentu', m.ID_blok AS 'ID Bloku',Zg.III_1_PESEL,Zg.III_2_NIP,Zg.III_3_RODZDOK,Zg.III_4_SERIANRDOK,Zg.III_5_NAZWISKO,Zg.III_6_IMIEPIERW,Zg.III_7_DATAURODZ ";
                     Polecenie += " FROM miejsce m, ZUSZZA Zg ";
                     Polecenie += " WHERE m.id_blad = " + ID + " AND   ";
                     Polecenie += " \t     Zg.id_Dokument = m.id_dokument  AND ";
-                    Polecenie += "  m.typ = " + 21;
+                    Polecenie += "  m.typ = " + (int)enTypDokumentuA1.ZZA;
                     Polecenie += " UNION ALL                                                 ";
                     // In this group, ZUSZIUA is read from section IV, while the 65002003 group
                     // reads section III of the same table.
@@ -662,31 +662,31 @@ namespace SYVAFEN.RAPORTER
                     Polecenie += " FROM miejsce m, ZUSZIUA Zg ";
                     Polecenie += " WHERE m.id_blad = " + ID + " AND   ";
                     Polecenie += " \t     Zg.id_Dokument = m.id_dokument  AND ";
-                    Polecenie += "  m.typ = " + 16;
+                    Polecenie += "  m.typ = " + (int)enTypDokumentuA1.ZIUA;
                     Polecenie += " UNION ALL                                                 ";
                     Polecenie += " SELECT m.typ AS 'Dokument' ,m.ID_DOKUMENT AS 'ID Dokumentu', m.ID_blok AS 'ID Bloku',Zg.III_1_PESEL,Zg.III_2_NIP,Zg.III_3_RODZDOK,Zg.III_4_SERIANRDOK,Zg.III_5_NAZWISKO,Zg.III_6_IMIEPIERW,Zg.III_7_DATAURODZ ";
                     Polecenie += " FROM miejsce m, ZUSZCZA Zg ";
                     Polecenie += " WHERE m.id_blad = " + ID + " AND   ";
                     Polecenie += " \t     Zg.id_Dokument = m.id_dokument  AND ";
-                    Polecenie += "  m.typ = " + 13;
+                    Polecenie += "  m.typ = " + (int)enTypDokumentuA1.ZCZA;
                     Polecenie += " UNION ALL                                                 ";
                     Polecenie += " SELECT m.typ AS 'Dokument' ,m.ID_DOKUMENT AS 'ID Dokumentu', m.ID_blok AS 'ID Bloku',Zg.III_1_PESEL,Zg.III_2_NIP,Zg.III_3_RODZDOK,Zg.III_4_SERIANRDOK,Zg.III_5_NAZWISKO,Zg.III_6_IMIEPIERW,Zg.III_7_DATAURODZ ";
                     Polecenie += " FROM miejsce m, ZUSZCNA Zg ";
                     Polecenie += " WHERE m.id_blad = " + ID + " AND   ";
                     Polecenie += " \t     Zg.id_Dokument = m.id_dokument  AND ";
-                    Polecenie += "  m.typ = " + 12;
+                    Polecenie += "  m.typ = " + (int)enTypDokumentuA1.ZCNA;
                     Polecenie += " UNION ALL                                                 ";
                     Polecenie += " SELECT m.typ AS 'Dokument' ,m.ID_DOKUMENT AS 'ID Dokumentu', m.ID_blok AS 'ID Bloku',Zg.III_1_PESEL,Zg.III_2_NIP,Zg.III_3_RODZDOK,Zg.III_4_SERIANRDOK,Zg.III_5_NAZWISKO,Zg.III_6_IMIEPIERW,Zg.III_7_DATAURODZ ";
                     Polecenie += " FROM miejsce m, ZUSZWUA Zg ";
                     Polecenie += " WHERE m.id_blad = " + ID + " AND   ";
                     Polecenie += " \t     Zg.id_Dokument = m.id_dokument  AND ";
-                    Polecenie += "  m.typ = " + 20;
+                    Polecenie += "  m.typ = " + (int)enTypDokumentuA1.ZWUA;
                     Polecenie += " UNION ALL  ";
                     Polecenie += " SELECT m.typ AS 'Dokument' ,m.ID_DOKUMENT AS 'ID Dokumentu', m.ID_blok AS 'ID Bloku',u_r.III_A_3_PESEL AS 'PESEL',u_r.III_A_4_NIP,u_r.III_A_5_RODZDOK,u_r.III_A_6_SERIANRDOK,u_r.III_A_7_NAZWISKO AS 'Nazwisko',u_r.III_A_8_IMIEPIERW As 'Imię',u_r.III_A_9_DATAURODZ ";
                     Polecenie += " FROM miejsce m, UBEZP_ZUSZSWA u_r ";
                     Polecenie += " WHERE m.id_blad = " + ID + " AND   ";
                     Polecenie += " \t     u_r.id_DOK_NAD = m.id_dokument AND u_r.ID_DOKUMENT = m.ID_BLOK AND";
-                    Polecenie += "  m.typ = " + 25;
+                    Polecenie += "  m.typ = " + (int)enTypDokumentuA1.ZSWA;
                     Polecenie += " UNION ALL                                                 ";
                     // For the report person rows the identifier is split by its type: 'P' goes to
                     // PESEL, 'N' goes to NIP, and '1' or '2' goes to document type with its series
@@ -708,7 +708,7 @@ namespace SYVAFEN.RAPORTER
                     Polecenie += " FROM miejsce m, UBEZP_ZUSRCA u_r ";
                     Polecenie += " WHERE m.id_blad = " + ID + " AND   ";
                     Polecenie += " \t     u_r.id_DOK_NAD = m.id_dokument AND u_r.ID_DOKUMENT = m.ID_BLOK AND";
-                    Polecenie += "  m.typ = " + 5;
+                    Polecenie += "  m.typ = " + (int)enTypDokumentuA1.RCA;
                     Polecenie += " UNION ALL ";
                     if (GetTypBazy() == Raporter.enTypBazy.BAZA_SQLSERVER)
                     {
@@ -721,7 +721,7 @@ namespace SYVAFEN.RAPORTER
                     Polecenie += " FROM miejsce m, UBEZP_ZUSRNA u_r ";
                     Polecenie += " WHERE m.id_blad = " + ID + " AND   ";
                     Polecenie += " \t     u_r.id_DOK_NAD = m.id_dokument AND u_r.ID_DOKUMENT = m.ID_BLOK AND";
-                    Polecenie += "  m.typ = " + 7;
+                    Polecenie += "  m.typ = " + (int)enTypDokumentuA1.RNA;
                     Polecenie += " UNION ALL  ";
                     if (GetTypBazy() == Raporter.enTypBazy.BAZA_SQLSERVER)
                     {
@@ -734,7 +734,7 @@ namespace SYVAFEN.RAPORTER
                     Polecenie += " FROM miejsce m, UBEZP_ZUSRSA u_r ";
                     Polecenie += " WHERE m.id_blad = " + ID + " AND   ";
                     Polecenie += " \t     u_r.id_DOK_NAD = m.id_dokument AND u_r.ID_DOKUMENT = m.ID_BLOK AND";
-                    Polecenie += "  m.typ = " + 8;
+                    Polecenie += "  m.typ = " + (int)enTypDokumentuA1.RSA;
                     Polecenie += " UNION ALL ";
                     if (GetTypBazy() == Raporter.enTypBazy.BAZA_SQLSERVER)
                     {
@@ -747,7 +747,7 @@ namespace SYVAFEN.RAPORTER
                     Polecenie += " FROM miejsce m, UBEZP_ZUSRZA u_r ";
                     Polecenie += " WHERE m.id_blad = " + ID + " AND   ";
                     Polecenie += " \t     u_r.id_DOK_NAD = m.id_dokument AND u_r.ID_DOKUMENT = m.ID_BLOK AND";
-                    Polecenie += "  m.typ = " + 9;
+                    Polecenie += "  m.typ = " + (int)enTypDokumentuA1.RZA;
                     Polecenie += " UNION ALL  ";
                     if (GetTypBazy() == Raporter.enTypBazy.BAZA_SQLSERVER)
                     {
@@ -760,7 +760,7 @@ namespace SYVAFEN.RAPORTER
                     Polecenie += " FROM miejsce m, UBEZP_ZUSRGA u_r ";
                     Polecenie += " WHERE m.id_blad = " + ID + " AND   ";
                     Polecenie += " \t     u_r.id_DOK_NAD = m.id_dokument AND u_r.ID_DOKUMENT = m.ID_BLOK AND";
-                    Polecenie += "  m.typ = " + 6;
+                    Polecenie += "  m.typ = " + (int)enTypDokumentuA1.RGA;
                     break;
 
                 case 65002701:
@@ -778,7 +778,7 @@ namespace SYVAFEN.RAPORTER
                     Polecenie += " FROM miejsce m, Ubezp_ident ui ";
                     Polecenie += " WHERE m.id_blad = " + ID + " AND   ";
                     Polecenie += " \t\tui.id_Ubezpieczony = m.id_dokument AND\tSTATUS_DANE = 'K' AND";
-                    Polecenie += " m.typ = " + 2;
+                    Polecenie += " m.typ = " + (int)enTypDokumentuA1.AKU;
                     Polecenie += " UNION ALL  ";
                     if (GetTypBazy() == Raporter.enTypBazy.BAZA_SQLSERVER)
                     {
@@ -791,7 +791,7 @@ namespace SYVAFEN.RAPORTER
                     Polecenie += " FROM miejsce m, UBEZP_ZUSRCA u_r ";
                     Polecenie += " WHERE m.id_blad = " + ID + " AND   ";
                     Polecenie += " \t     u_r.id_DOK_NAD = m.id_dokument AND u_r.ID_DOKUMENT = m.ID_BLOK AND";
-                    Polecenie += "  m.typ = " + 5;
+                    Polecenie += "  m.typ = " + (int)enTypDokumentuA1.RCA;
                     Polecenie += " UNION ALL ";
                     if (GetTypBazy() == Raporter.enTypBazy.BAZA_SQLSERVER)
                     {
@@ -804,7 +804,7 @@ namespace SYVAFEN.RAPORTER
                     Polecenie += " FROM miejsce m, UBEZP_ZUSRNA u_r ";
                     Polecenie += " WHERE m.id_blad = " + ID + " AND   ";
                     Polecenie += " \t     u_r.id_DOK_NAD = m.id_dokument AND u_r.ID_DOKUMENT = m.ID_BLOK AND";
-                    Polecenie += "  m.typ = " + 7;
+                    Polecenie += "  m.typ = " + (int)enTypDokumentuA1.RNA;
                     Polecenie += " UNION ALL  ";
                     if (GetTypBazy() == Raporter.enTypBazy.BAZA_SQLSERVER)
                     {
@@ -817,7 +817,7 @@ namespace SYVAFEN.RAPORTER
                     Polecenie += " FROM miejsce m, UBEZP_ZUSRSA u_r ";
                     Polecenie += " WHERE m.id_blad = " + ID + " AND   ";
                     Polecenie += " \t     u_r.id_DOK_NAD = m.id_dokument AND u_r.ID_DOKUMENT = m.ID_BLOK AND";
-                    Polecenie += "  m.typ = " + 8;
+                    Polecenie += "  m.typ = " + (int)enTypDokumentuA1.RSA;
                     Polecenie += " UNION ALL ";
                     if (GetTypBazy() == Raporter.enTypBazy.BAZA_SQLSERVER)
                     {
@@ -830,7 +830,7 @@ namespace SYVAFEN.RAPORTER
                     Polecenie += " FROM miejsce m, UBEZP_ZUSRZA u_r ";
                     Polecenie += " WHERE m.id_blad = " + ID + " AND   ";
                     Polecenie += " \t     u_r.id_DOK_NAD = m.id_dokument AND u_r.ID_DOKUMENT = m.ID_BLOK AND";
-                    Polecenie += "  m.typ = " + 9;
+                    Polecenie += "  m.typ = " + (int)enTypDokumentuA1.RZA;
                     Polecenie += " UNION ALL  ";
                     if (GetTypBazy() == Raporter.enTypBazy.BAZA_SQLSERVER)
                     {
@@ -843,7 +843,7 @@ namespace SYVAFEN.RAPORTER
                     Polecenie += " FROM miejsce m, UBEZP_ZUSRGA u_r ";
                     Polecenie += " WHERE m.id_blad = " + ID + " AND   ";
                     Polecenie += " \t     u_r.id_DOK_NAD = m.id_dokument AND u_r.ID_DOKUMENT = m.ID_BLOK AND";
-                    Polecenie += "  m.typ = " + 6;
+                    Polecenie += "  m.typ = " + (int)enTypDokumentuA1.RGA;
                     break;
 
                 case 65002905:
@@ -851,14 +851,14 @@ namespace SYVAFEN.RAPORTER
                     Polecenie += " FROM miejsce m, Ubezp_ident ui ";
                     Polecenie += " WHERE m.id_blad = " + ID + " AND   ";
                     Polecenie += " \t\tui.id_Ubezpieczony = m.id_dokument AND\tSTATUS_DANE = 'K' AND";
-                    Polecenie += " m.typ = " + 2;
+                    Polecenie += " m.typ = " + (int)enTypDokumentuA1.AKU;
                     Polecenie += " UNION ALL                                                 ";
                     // ZUSZIUA is read from section IV here, as in the 65004701 group.
                     Polecenie += " SELECT m.typ AS 'Dokument' ,m.ID_DOKUMENT AS 'ID Dokumentu', m.ID_blok AS 'ID Bloku',Zg.IV_1_PESEL,Zg.IV_2_NIP,Zg.IV_3_RODZDOK,Zg.IV_4_SERIANRDOK,Zg.IV_5_NAZWISKO,Zg.IV_6_IMIEPIERW,Zg.IV_7_DATAURODZ ";
                     Polecenie += " FROM miejsce m, ZUSZIUA Zg ";
                     Polecenie += " WHERE m.id_blad = " + ID + " AND   ";
                     Polecenie += " \t     Zg.id_Dokument = m.id_dokument  AND ";
-                    Polecenie += "  m.typ = " + 16;
+                    Polecenie += "  m.typ = " + (int)enTypDokumentuA1.ZIUA;
                     break;
 
                 case 69004101:
@@ -869,7 +869,7 @@ namespace SYVAFEN.RAPORTER
                     Polecenie += " FROM miejsce m, Ubezp_ident ui ";
                     Polecenie += " WHERE m.id_blad = " + ID + " AND   ";
                     Polecenie += " \t\tui.id_Ubezpieczony = m.id_dokument AND\tSTATUS_DANE = 'K' AND";
-                    Polecenie += " m.typ = " + 2;
+                    Polecenie += " m.typ = " + (int)enTypDokumentuA1.AKU;
                     Polecenie += " UNION ALL   ";
                     // Declaration and report parts have no person data. Empty strings fill the
                     // seven person columns so the UNION stays at ten columns.
@@ -877,37 +877,37 @@ namespace SYVAFEN.RAPORTER
                     Polecenie += " FROM miejsce m, zusdra dra ";
                     Polecenie += " WHERE m.id_blad = " + ID + " AND   ";
                     Polecenie += " \t\tdra.id_dokument = m.id_dokument AND ";
-                    Polecenie += " \t\tm.typ = " + 4 + " ";
+                    Polecenie += " \t\tm.typ = " + (int)enTypDokumentuA1.DRA + " ";
                     Polecenie += " \t\tUNION ALL ";
                     Polecenie += " SELECT m.typ AS 'Dokument',m.ID_dokument AS 'ID Dokumentu', m.ID_blok AS 'ID Bloku','' AS 'PESEL' , '' AS 'NIP'  , '' AS 'Rodzaj dokumentu' , '' AS 'Seria i numer', '' As 'Nazwisko', '' AS 'Imię', '' As 'Data urodzenia' ";
                     Polecenie += " FROM miejsce m, zusrsa rsa ";
                     Polecenie += " WHERE m.id_blad = " + ID + " AND   ";
                     Polecenie += " \t\trsa.id_dokument = m.id_dokument AND ";
-                    Polecenie += " \t\tm.typ = " + 8 + " ";
+                    Polecenie += " \t\tm.typ = " + (int)enTypDokumentuA1.RSA + " ";
                     Polecenie += " UNION ALL ";
                     Polecenie += " SELECT m.typ AS 'Dokument',m.ID_dokument AS 'ID Dokumentu', m.ID_blok AS 'ID Bloku','' AS 'PESEL' , '' AS 'NIP'  , '' AS 'Rodzaj dokumentu' , '' AS 'Seria i numer', '' As 'Nazwisko', '' AS 'Imię', '' As 'Data urodzenia' ";
                     Polecenie += " FROM miejsce m, zusrga rga ";
                     Polecenie += " WHERE m.id_blad = " + ID + " AND   ";
                     Polecenie += " \t\trga.id_dokument = m.id_dokument AND ";
-                    Polecenie += " \t\tm.typ = " + 6 + " ";
+                    Polecenie += " \t\tm.typ = " + (int)enTypDokumentuA1.RGA + " ";
                     Polecenie += " UNION ALL ";
                     Polecenie += " SELECT m.typ AS 'Dokument',m.ID_dokument AS 'ID Dokumentu', m.ID_blok AS 'ID Bloku','' AS 'PESEL' , '' AS 'NIP'  , '' AS 'Rodzaj dokumentu' , '' AS 'Seria i numer', '' As 'Nazwisko', '' AS 'Imię', '' As 'Data urodzenia' ";
                     Polecenie += " FROM miejsce m, zusrza rza ";
                     Polecenie += " WHERE m.id_blad = " + ID + " AND   ";
                     Polecenie += " \t\trza.id_dokument = m.id_dokument AND ";
-                    Polecenie += " \t\tm.typ = " + 9 + " ";
+                    Polecenie += " \t\tm.typ = " + (int)enTypDokumentuA1.RZA + " ";
                     Polecenie += " UNION ALL ";
                     Polecenie += " SELECT m.typ AS 'Dokument',m.ID_dokument AS 'ID Dokumentu', m.ID_blok AS 'ID Bloku','' AS 'PESEL' , '' AS 'NIP'  , '' AS 'Rodzaj dokumentu' , '' AS 'Seria i numer', '' As 'Nazwisko', '' AS 'Imię', '' As 'Data urodzenia' ";
                     Polecenie += " FROM miejsce m, zusrna rna ";
                     Polecenie += " WHERE m.id_blad = " + ID + " AND   ";
                     Polecenie += " \t\trna.id_dokument = m.id_dokument AND ";
-                    Polecenie += " \t\tm.typ = " + 7 + " ";
+                    Polecenie += " \t\tm.typ = " + (int)enTypDokumentuA1.RNA + " ";
                     Polecenie += " UNION ALL ";
                     Polecenie += " SELECT m.typ AS 'Dokument',m.ID_dokument AS 'ID Dokumentu', m.ID_blok AS 'ID Bloku','' AS 'PESEL' , '' AS 'NIP'  , '' AS 'Rodzaj dokumentu' , '' AS 'Seria i numer', '' As 'Nazwisko', '' AS 'Imię', '' As 'Data urodzenia' ";
                     Polecenie += " FROM miejsce m, zusrca rca ";
                     Polecenie += " WHERE m.id_blad = " + ID + " AND   ";
                     Polecenie += " \t\trca.id_dokument = m.id_dokument AND ";
-                    Polecenie += " \t\tm.typ = " + 5 + " ";
+                    Polecenie += " \t\tm.typ = " + (int)enTypDokumentuA1.RCA + " ";
                     // ORDER BY with positions applies to the whole UNION. Positions 8 and 9 are
                     // Nazwisko and Imię, so moving or adding a column before them changes the
                     // sort.
@@ -920,13 +920,13 @@ namespace SYVAFEN.RAPORTER
                     Polecenie += " FROM miejsce m, Ubezp_ident ui ";
                     Polecenie += " WHERE m.id_blad = " + ID + " AND   ";
                     Polecenie += " \t\tui.id_Ubezpieczony = m.id_dokument AND\tSTATUS_DANE = 'K' AND";
-                    Polecenie += " m.typ = " + 2;
+                    Polecenie += " m.typ = " + (int)enTypDokumentuA1.AKU;
                     Polecenie += " UNION ALL                                                 ";
                     Polecenie += " SELECT m.typ AS 'Dokument' ,m.ID_DOKUMENT AS 'ID Dokumentu', m.ID_blok AS 'ID Bloku',Zg.III_1_PESEL,Zg.III_2_NIP,Zg.III_3_RODZDOK,Zg.III_4_SERIANRDOK,Zg.III_5_NAZWISKO,Zg.III_6_IMIEPIERW,Zg.III_7_DATAURODZ ";
                     Polecenie += " FROM miejsce m, ZUSZIUA Zg ";
                     Polecenie += " WHERE m.id_blad = " + ID + " AND   ";
                     Polecenie += " \t     Zg.id_Dokument = m.id_dokument  AND ";
-                    Polecenie += "  m.typ = " + 16;
+                    Polecenie += "  m.typ = " + (int)enTypDokumentuA1.ZIUA;
                     Polecenie += " UNION ALL                                                 ";
                     // For the SDWI part, the insured row id ui.ID goes into the document id
                     // column. The join to SDWI_Naglowek keeps only insured rows whose header
@@ -935,7 +935,7 @@ namespace SYVAFEN.RAPORTER
                     Polecenie += " FROM miejsce m, SDWI_UBEZPIECZONY ui, SDWI_Naglowek un ";
                     Polecenie += " WHERE m.id_blad = " + ID + " AND   ";
                     Polecenie += " \t     ui.id = m.id_dokument ";
-                    Polecenie += "            AND m.typ = " + 208 + "  And un.ID = ui.ID_SDWINAGLOWEK ";
+                    Polecenie += "            AND m.typ = " + (int)enTypDokumentuA1.AKU_SDWI + "  And un.ID = ui.ID_SDWINAGLOWEK ";
                     break;
 
                 case 65003001:
@@ -949,7 +949,7 @@ namespace SYVAFEN.RAPORTER
                     Polecenie += " FROM miejsce m, Platn_ident pi ";
                     Polecenie += " WHERE m.id_blad = " + ID + " AND   ";
                     Polecenie += " \t\tpi.id_Platnik = m.id_dokument AND\tSTATUS_DANE = 'K' AND";
-                    Polecenie += "  m.typ = " + 1;
+                    Polecenie += "  m.typ = " + (int)enTypDokumentuA1.AKP;
                     Polecenie += " UNION ALL                                                 ";
                     // Each form part maps its payer section onto the same thirteen positions. The
                     // last column is the date the form was filled in, which lives in a different
@@ -958,49 +958,49 @@ namespace SYVAFEN.RAPORTER
                     Polecenie += " FROM miejsce m, ZUSIWA dokum ";
                     Polecenie += " WHERE m.id_blad = " + ID + " AND   ";
                     Polecenie += " \t\tdokum.id_dokument = m.id_dokument\t\t\t ";
-                    Polecenie += "  AND m.typ = " + 23;
+                    Polecenie += "  AND m.typ = " + (int)enTypDokumentuA1.IWA;
                     Polecenie += " UNION ALL                                                 ";
                     Polecenie += " SELECT m.typ AS 'Dokument',m.ID_dokument AS 'ID Dokumentu', m.ID_blok AS 'ID Bloku',dokum.II_1_NIP,dokum.II_2_REGON,dokum.II_3_PESEL,dokum.II_4_RODZDOK,dokum.II_5_SERIANRDOK,dokum.II_6_NAZWASKR ,dokum.II_7_NAZWISKO,dokum.II_8_IMIEPIERW,dokum.II_9_DATAURODZ,dokum.XV_1_DATAWYPEL  ";
                     Polecenie += " FROM miejsce m, ZUSZUA dokum ";
                     Polecenie += " WHERE m.id_blad = " + ID + " AND   ";
                     Polecenie += " \t\tdokum.id_dokument = m.id_dokument\t\t\t ";
-                    Polecenie += "  AND m.typ = " + 18;
+                    Polecenie += "  AND m.typ = " + (int)enTypDokumentuA1.ZUA;
                     Polecenie += " UNION ALL                                                 ";
                     Polecenie += " SELECT m.typ AS 'Dokument',m.ID_dokument AS 'ID Dokumentu', m.ID_blok AS 'ID Bloku',dokum.II_1_NIP,dokum.II_2_REGON,dokum.II_3_PESEL,dokum.II_4_RODZDOK,dokum.II_5_SERIANRDOK,dokum.II_6_NAZWASKR ,dokum.II_7_NAZWISKO,dokum.II_8_IMIEPIERW,dokum.II_9_DATAURODZ,dokum.XII_1_DATAWYPEL  ";
                     Polecenie += " FROM miejsce m, ZUSZZA dokum ";
                     Polecenie += " WHERE m.id_blad = " + ID + " AND   ";
                     Polecenie += " \t\tdokum.id_dokument = m.id_dokument\t\t\t ";
-                    Polecenie += "  AND m.typ = " + 21;
+                    Polecenie += "  AND m.typ = " + (int)enTypDokumentuA1.ZZA;
                     Polecenie += " UNION ALL                                                 ";
                     Polecenie += " SELECT m.typ AS 'Dokument',m.ID_dokument AS 'ID Dokumentu', m.ID_blok AS 'ID Bloku',dokum.II_1_NIP,dokum.II_2_REGON,dokum.II_3_PESEL,dokum.II_4_RODZDOK,dokum.II_5_SERIANRDOK,dokum.II_6_NAZWASKR ,dokum.II_7_NAZWISKO,dokum.II_8_IMIEPIERW,dokum.II_9_DATAURODZ,dokum.V_1_DATAWYPEL  ";
                     Polecenie += " FROM miejsce m, ZUSZIUA dokum ";
                     Polecenie += " WHERE m.id_blad = " + ID + " AND   ";
                     Polecenie += " \t\tdokum.id_dokument = m.id_dokument\t\t\t ";
-                    Polecenie += "  AND m.typ = " + 16;
+                    Polecenie += "  AND m.typ = " + (int)enTypDokumentuA1.ZIUA;
                     Polecenie += " UNION ALL                                                 ";
                     Polecenie += " SELECT m.typ AS 'Dokument',m.ID_dokument AS 'ID Dokumentu', m.ID_blok AS 'ID Bloku',dokum.II_1_NIP,dokum.II_2_REGON,dokum.II_3_PESEL,dokum.II_4_RODZDOK,dokum.II_5_SERIANRDOK,dokum.II_6_NAZWASKR ,dokum.II_7_NAZWISKO,dokum.II_8_IMIEPIERW,dokum.II_9_DATAURODZ,dokum.VIII_1_DATAWYPEL  ";
                     Polecenie += " FROM miejsce m, ZUSZCZA dokum ";
                     Polecenie += " WHERE m.id_blad = " + ID + " AND   ";
                     Polecenie += " \t\tdokum.id_dokument = m.id_dokument\t\t\t ";
-                    Polecenie += "  AND m.typ = " + 13;
+                    Polecenie += "  AND m.typ = " + (int)enTypDokumentuA1.ZCZA;
                     Polecenie += " UNION ALL                                                 ";
                     Polecenie += " SELECT m.typ AS 'Dokument',m.ID_dokument AS 'ID Dokumentu', m.ID_blok AS 'ID Bloku',dokum.II_1_NIP,dokum.II_2_REGON,dokum.II_3_PESEL,dokum.II_4_RODZDOK,dokum.II_5_SERIANRDOK,dokum.II_6_NAZWASKR ,dokum.II_7_NAZWISKO,dokum.II_8_IMIEPIERW,dokum.II_9_DATAURODZ,dokum.VI_1_DATAWYPEL  ";
                     Polecenie += " FROM miejsce m, ZUSZCNA dokum ";
                     Polecenie += " WHERE m.id_blad = " + ID + " AND   ";
                     Polecenie += " \t\tdokum.id_dokument = m.id_dokument\t\t\t ";
-                    Polecenie += "  AND m.typ = " + 12;
+                    Polecenie += "  AND m.typ = " + (int)enTypDokumentuA1.ZCNA;
                     Polecenie += " UNION ALL                                                 ";
                     Polecenie += " SELECT m.typ AS 'Dokument',m.ID_dokument AS 'ID Dokumentu', m.ID_blok AS 'ID Bloku',dokum.II_1_NIP,dokum.II_2_REGON,dokum.II_3_PESEL,dokum.II_4_RODZDOK,dokum.II_5_SERIANRDOK,dokum.II_6_NAZWASKR ,dokum.II_7_NAZWISKO,dokum.II_8_IMIEPIERW,dokum.II_9_DATAURODZ,dokum.VI_1_DATAWYPEL  ";
                     Polecenie += " FROM miejsce m, ZUSZWUA dokum ";
                     Polecenie += " WHERE m.id_blad = " + ID + " AND   ";
                     Polecenie += " \t\tdokum.id_dokument = m.id_dokument\t\t\t ";
-                    Polecenie += "  AND m.typ = " + 20;
+                    Polecenie += "  AND m.typ = " + (int)enTypDokumentuA1.ZWUA;
                     Polecenie += " UNION ALL                                                 ";
                     Polecenie += " SELECT m.typ AS 'Dokument',m.ID_dokument AS 'ID Dokumentu', m.ID_blok AS 'ID Bloku',dokum.II_1_NIP,dokum.II_2_REGON,dokum.II_3_PESEL,dokum.II_4_RODZDOK,dokum.II_5_SERIANRDOK,dokum.II_6_NAZWASKR ,dokum.II_7_NAZWISKO,dokum.II_8_IMIEPIERW,dokum.II_9_DATAURODZ,dokum.XI_3_DATAWYPEL  ";
                     Polecenie += " FROM miejsce m, ZUSZFA dokum ";
                     Polecenie += " WHERE m.id_blad = " + ID + " AND   ";
                     Polecenie += " \t\tdokum.id_dokument = m.id_dokument\t\t\t ";
-                    Polecenie += "  AND m.typ = " + 14;
+                    Polecenie += "  AND m.typ = " + (int)enTypDokumentuA1.ZFA;
                     Polecenie += " UNION ALL                                                 ";
                     // ZUSZPA supplies NIP, REGON and the short name (II_3_NAZWASKR). The person
                     // positions are filled with '' and the birth date with NULL, keeping the
@@ -1009,73 +1009,73 @@ namespace SYVAFEN.RAPORTER
                     Polecenie += " FROM miejsce m, ZUSZPA dokum ";
                     Polecenie += " WHERE m.id_blad = " + ID + " AND   ";
                     Polecenie += " \t\tdokum.id_dokument = m.id_dokument\t\t\t ";
-                    Polecenie += "  AND m.typ = " + 17;
+                    Polecenie += "  AND m.typ = " + (int)enTypDokumentuA1.ZPA;
                     Polecenie += " UNION ALL                                                 ";
                     Polecenie += " SELECT m.typ AS 'Dokument',m.ID_dokument AS 'ID Dokumentu', m.ID_blok AS 'ID Bloku',dokum.II_1_NIP,dokum.II_2_REGON,dokum.II_3_PESEL,dokum.II_4_RODZDOK,dokum.II_5_SERIANRDOK,dokum.II_6_NAZWASKR ,dokum.II_7_NAZWISKO,dokum.II_8_IMIEPIERW,dokum.II_9_DATAURODZ,dokum.IV_1_DATAWYPEL  ";
                     Polecenie += " FROM miejsce m, ZUSZIPA dokum ";
                     Polecenie += " WHERE m.id_blad = " + ID + " AND   ";
                     Polecenie += " \t\tdokum.id_dokument = m.id_dokument\t\t\t ";
-                    Polecenie += "  AND m.typ = " + 15;
+                    Polecenie += "  AND m.typ = " + (int)enTypDokumentuA1.ZIPA;
                     Polecenie += " UNION ALL                                                 ";
                     Polecenie += " SELECT m.typ AS 'Dokument',m.ID_dokument AS 'ID Dokumentu', m.ID_blok AS 'ID Bloku',dokum.II_1_NIP,dokum.II_2_REGON,dokum.II_3_PESEL,dokum.II_4_RODZDOK,dokum.II_5_SERIANRDOK,dokum.II_6_NAZWASKR ,dokum.II_7_NAZWISKO,dokum.II_8_IMIEPIERW,dokum.II_9_DATAURODZ,dokum.IX_1_DATAWYPEL  ";
                     Polecenie += " FROM miejsce m, ZUSZAA dokum ";
                     Polecenie += " WHERE m.id_blad = " + ID + " AND   ";
                     Polecenie += " \t\tdokum.id_dokument = m.id_dokument\t\t\t ";
-                    Polecenie += "  AND m.typ = " + 10;
+                    Polecenie += "  AND m.typ = " + (int)enTypDokumentuA1.ZAA;
                     Polecenie += " UNION ALL                                                 ";
                     Polecenie += " SELECT m.typ AS 'Dokument',m.ID_dokument AS 'ID Dokumentu', m.ID_blok AS 'ID Bloku',dokum.II_1_NIP,dokum.II_2_REGON,dokum.II_3_PESEL,dokum.II_4_RODZDOK,dokum.II_5_SERIANRDOK,dokum.II_6_NAZWASKR ,dokum.II_7_NAZWISKO,dokum.II_8_IMIEPIERW,dokum.II_9_DATAURODZ,dokum.IX_1_DATAWYPEL  ";
                     Polecenie += " FROM miejsce m, ZUSZBA dokum ";
                     Polecenie += " WHERE m.id_blad = " + ID + " AND   ";
                     Polecenie += " \t\tdokum.id_dokument = m.id_dokument\t\t\t ";
-                    Polecenie += "  AND m.typ = " + 11;
+                    Polecenie += "  AND m.typ = " + (int)enTypDokumentuA1.ZBA;
                     Polecenie += " UNION ALL                                                 ";
                     Polecenie += " SELECT m.typ AS 'Dokument',m.ID_dokument AS 'ID Dokumentu', m.ID_blok AS 'ID Bloku',dokum.II_1_NIP,dokum.II_2_REGON,dokum.II_3_PESEL,dokum.II_4_RODZDOK,dokum.II_5_SERIANRDOK,dokum.II_6_NAZWASKR ,dokum.II_7_NAZWISKO,dokum.II_8_IMIEPIERW,dokum.II_9_DATAURODZ,dokum.IV_1_DATAWYPEL  ";
                     Polecenie += " FROM miejsce m, ZUSZWPA dokum ";
                     Polecenie += " WHERE m.id_blad = " + ID + " AND   ";
                     Polecenie += " \t\tdokum.id_dokument = m.id_dokument\t\t\t ";
-                    Polecenie += "  AND m.typ = " + 19;
+                    Polecenie += "  AND m.typ = " + (int)enTypDokumentuA1.ZWPA;
                     Polecenie += " UNION ALL                                                 ";
                     Polecenie += " SELECT m.typ AS 'Dokument',m.ID_dokument AS 'ID Dokumentu', m.ID_blok AS 'ID Bloku',dokum.II_1_NIP,dokum.II_2_REGON,dokum.II_3_PESEL,dokum.II_4_RODZDOK,dokum.II_5_SERIANRDOK,dokum.II_6_NAZWASKR ,dokum.II_7_NAZWISKO,dokum.II_8_IMIEPIERW,dokum.II_9_DATAURODZ,dokum.VII_1_DATAWYPEL  ";
                     Polecenie += " FROM miejsce m, ZUSRCA dokum ";
                     Polecenie += " WHERE m.id_blad = " + ID + " AND   ";
                     Polecenie += " \t\tdokum.id_dokument = m.id_dokument\t\t\t ";
-                    Polecenie += "  AND m.typ = " + 5;
+                    Polecenie += "  AND m.typ = " + (int)enTypDokumentuA1.RCA;
                     Polecenie += " UNION ALL                                                 ";
                     Polecenie += " SELECT m.typ AS 'Dokument',m.ID_dokument AS 'ID Dokumentu', m.ID_blok AS 'ID Bloku',dokum.II_1_NIP,dokum.II_2_REGON,dokum.II_3_PESEL,dokum.II_4_RODZDOK,dokum.II_5_SERIANRDOK,dokum.II_6_NAZWASKR ,dokum.II_7_NAZWISKO,dokum.II_8_IMIEPIERW,dokum.II_9_DATAURODZ,dokum.V_1_DATAWYPEL  ";
                     Polecenie += " FROM miejsce m, ZUSRNA dokum ";
                     Polecenie += " WHERE m.id_blad = " + ID + " AND   ";
                     Polecenie += " \t\tdokum.id_dokument = m.id_dokument\t\t\t ";
-                    Polecenie += "  AND m.typ = " + 7;
+                    Polecenie += "  AND m.typ = " + (int)enTypDokumentuA1.RNA;
                     Polecenie += " UNION ALL                                                 ";
                     Polecenie += " SELECT m.typ AS 'Dokument',m.ID_dokument AS 'ID Dokumentu', m.ID_blok AS 'ID Bloku',dokum.II_1_NIP,dokum.II_2_REGON,dokum.II_3_PESEL,dokum.II_4_RODZDOK,dokum.II_5_SERIANRDOK,dokum.II_6_NAZWASKR ,dokum.II_7_NAZWISKO,dokum.II_8_IMIEPIERW,dokum.II_9_DATAURODZ,dokum.XI_1_DATAWYPEL  ";
                     Polecenie += " FROM miejsce m, ZUSRSA dokum ";
                     Polecenie += " WHERE m.id_blad = " + ID + " AND   ";
                     Polecenie += " \t\tdokum.id_dokument = m.id_dokument\t\t\t ";
-                    Polecenie += "  AND m.typ = " + 8;
+                    Polecenie += "  AND m.typ = " + (int)enTypDokumentuA1.RSA;
                     Polecenie += " UNION ALL                                                 ";
                     Polecenie += " SELECT m.typ AS 'Dokument',m.ID_dokument AS 'ID Dokumentu', m.ID_blok AS 'ID Bloku',dokum.II_1_NIP,dokum.II_2_REGON,dokum.II_3_PESEL,dokum.II_4_RODZDOK,dokum.II_5_SERIANRDOK,dokum.II_6_NAZWASKR ,dokum.II_7_NAZWISKO,dokum.II_8_IMIEPIERW,dokum.II_9_DATAURODZ,dokum.VII_1_DATAWYPEL  ";
                     Polecenie += " FROM miejsce m, ZUSRGA dokum ";
                     Polecenie += " WHERE m.id_blad = " + ID + " AND   ";
                     Polecenie += " \t\tdokum.id_dokument = m.id_dokument\t\t\t ";
-                    Polecenie += "  AND m.typ = " + 6;
+                    Polecenie += "  AND m.typ = " + (int)enTypDokumentuA1.RGA;
                     Polecenie += " UNION ALL                                                 ";
                     Polecenie += " SELECT m.typ AS 'Dokument',m.ID_dokument AS 'ID Dokumentu', m.ID_blok AS 'ID Bloku',dokum.II_1_NIP,dokum.II_2_REGON,dokum.II_3_PESEL,dokum.II_4_RODZDOK,dokum.II_5_SERIANRDOK,dokum.II_6_NAZWASKR ,dokum.II_7_NAZWISKO,dokum.II_8_IMIEPIERW,dokum.II_9_DATAURODZ,dokum.XII_8_DATAWYPEL  ";
                     Polecenie += " FROM miejsce m, ZUSDRA dokum ";
                     Polecenie += " WHERE m.id_blad = " + ID + " AND   ";
                     Polecenie += " \t\tdokum.id_dokument = m.id_dokument\t\t\t ";
-                    Polecenie += "  AND m.typ = " + 4;
+                    Polecenie += "  AND m.typ = " + (int)enTypDokumentuA1.DRA;
                     Polecenie += " UNION ALL                                                 ";
                     Polecenie += " SELECT m.typ AS 'Dokument',m.ID_dokument AS 'ID Dokumentu', m.ID_blok AS 'ID Bloku',dokum.II_1_NIP,dokum.II_2_REGON,dokum.II_3_PESEL,dokum.II_4_RODZDOK,dokum.II_5_SERIANRDOK,dokum.II_6_NAZWASKR ,dokum.II_7_NAZWISKO,dokum.II_8_IMIEPIERW,dokum.II_9_DATAURODZ,dokum.XIII_1_DATAWYPEL  ";
                     Polecenie += " FROM miejsce m, ZUSRZA dokum ";
                     Polecenie += " WHERE m.id_blad = " + ID + " AND   ";
                     Polecenie += " \t\tdokum.id_dokument = m.id_dokument\t\t\t ";
-                    Polecenie += "  AND m.typ = " + 9;
+                    Polecenie += "  AND m.typ = " + (int)enTypDokumentuA1.RZA;
                     Polecenie += " UNION ALL                                                 ";
                     Polecenie += " SELECT m.typ AS 'Dokument',m.ID_dokument AS 'ID Dokumentu', m.ID_blok AS 'ID Bloku',dokum.II_1_NIP,dokum.II_2_REGON,dokum.II_3_PESEL,dokum.II_4_RODZDOK,dokum.II_5_SERIANRDOK,dokum.II_6_NAZWASKR ,dokum.II_7_NAZWISKO,dokum.II_8_IMIEPIERW,dokum.II_9_DATAURODZ,dokum.VII_1_DATAWYPEL  ";
                     Polecenie += " FROM miejsce m, ZUSZSWA dokum ";
                     Polecenie += " WHERE m.id_blad = " + ID + " AND   ";
                     Polecenie += " \t\tdokum.id_dokument = m.id_dokument\t\t\t ";
-                    Polecenie += "  AND m.typ = " + 25;
+                    Polecenie += "  AND m.typ = " + (int)enTypDokumentuA1.ZSWA;
                     break;
 
                 case 65003003:
@@ -1085,7 +1085,7 @@ namespace SYVAFEN.RAPORTER
                     Polecenie += " FROM miejsce m, Platn_ident pi ";
                     Polecenie += " WHERE m.id_blad = " + ID + " AND   ";
                     Polecenie += " \t\tpi.id_Platnik = m.id_dokument AND\tSTATUS_DANE = 'K' AND";
-                    Polecenie += "  m.typ = " + 1;
+                    Polecenie += "  m.typ = " + (int)enTypDokumentuA1.AKP;
                     Polecenie += " UNION ALL                                                 ";
                     // The same payer columns, but ZUSZIPA is read from section III here and from
                     // section II in the group above.
@@ -1093,7 +1093,7 @@ namespace SYVAFEN.RAPORTER
                     Polecenie += " FROM miejsce m, ZUSZIPA dokum ";
                     Polecenie += " WHERE m.id_blad = " + ID + " AND   ";
                     Polecenie += " \t\tdokum.id_dokument = m.id_dokument\t\t\t ";
-                    Polecenie += "  AND m.typ = " + 15;
+                    Polecenie += "  AND m.typ = " + (int)enTypDokumentuA1.ZIPA;
                     break;
 
                 case 67000502:
@@ -1104,7 +1104,7 @@ namespace SYVAFEN.RAPORTER
                     Polecenie += " FROM miejsce m, SDWI_UBEZPIECZONY ui, SDWI_Naglowek un ";
                     Polecenie += " WHERE m.id_blad = " + ID + " AND   ";
                     Polecenie += " \t     ui.id = m.id_dokument ";
-                    Polecenie += "            AND m.typ = " + 208 + "  And un.ID = ui.ID_SDWINAGLOWEK ";
+                    Polecenie += "            AND m.typ = " + (int)enTypDokumentuA1.AKU_SDWI + "  And un.ID = ui.ID_SDWINAGLOWEK ";
                     break;
 
                 case 67000701:
@@ -1112,7 +1112,7 @@ namespace SYVAFEN.RAPORTER
                     Polecenie += " FROM miejsce m, SDWI_UBEZPIECZONY ui,SDWI_Naglowek un ";
                     Polecenie += " WHERE m.id_blad = " + ID + " AND   ";
                     Polecenie += " \t\tui.id  = m.id_dokument ";
-                    Polecenie += " AND m.typ = " + 208 + " AND un.ID = ui.ID_SDWINAGLOWEK  ";
+                    Polecenie += " AND m.typ = " + (int)enTypDokumentuA1.AKU_SDWI + " AND un.ID = ui.ID_SDWINAGLOWEK  ";
                     Polecenie += " UNION ALL                                                 ";
                     // Columns without an alias take their names from the first SELECT, which is
                     // the SDWI part. The form parts put '' in the period position.
@@ -1120,13 +1120,13 @@ namespace SYVAFEN.RAPORTER
                     Polecenie += " FROM miejsce m, ZUSZUA Zg ";
                     Polecenie += " WHERE m.id_blad = " + ID + " AND   ";
                     Polecenie += " \t     Zg.id_Dokument = m.id_dokument  AND ";
-                    Polecenie += "  m.typ = " + 18;
+                    Polecenie += "  m.typ = " + (int)enTypDokumentuA1.ZUA;
                     Polecenie += " UNION ALL                                                 ";
                     Polecenie += " SELECT distinct m.typ AS 'Dokument' ,m.ID_DOKUMENT AS 'ID Dokumentu', m.ID_blok AS 'ID Bloku','' AS' Okres rozliczeniowy',Zg.III_5_NAZWISKO,Zg.III_6_IMIEPIERW,Zg.III_3_RODZDOK,Zg.III_4_SERIANRDOK,IV_1_IMIEDRUGIE,IV_2_NAZWISKOROD ";
                     Polecenie += " FROM miejsce m, ZUSZZA Zg ";
                     Polecenie += " WHERE m.id_blad = " + ID + " AND   ";
                     Polecenie += " \t     Zg.id_Dokument = m.id_dokument  AND ";
-                    Polecenie += "  m.typ = " + 21;
+                    Polecenie += "  m.typ = " + (int)enTypDokumentuA1.ZZA;
                     break;
 
                 case 67000801:
@@ -1137,7 +1137,7 @@ namespace SYVAFEN.RAPORTER
                     Polecenie += " FROM miejsce m, SDWI_UBEZPIECZONY ui,SDWI_Naglowek un,SDWI_KODTYTUB sk";
                     Polecenie += " WHERE m.id_blad = " + ID + " AND   ";
                     Polecenie += " \t\tui.id  = m.id_dokument  AND  sk.ID_SDWIUbezpieczony = ui.ID and sk.ID_SDWINAGLOWEK = un.ID ";
-                    Polecenie += " AND m.typ = " + 208 + " AND un.ID = ui.ID_SDWINAGLOWEK ";
+                    Polecenie += " AND m.typ = " + (int)enTypDokumentuA1.AKU_SDWI + " AND un.ID = ui.ID_SDWINAGLOWEK ";
                     Polecenie += " UNION ALL                                                 ";
                     // The alias 'Okres rozl' has no effect; the first SELECT has already named
                     // this column.
@@ -1145,7 +1145,7 @@ namespace SYVAFEN.RAPORTER
                     Polecenie += " FROM miejsce m, SDWI_UBEZPIECZONY ui,SDWI_Naglowek un ";
                     Polecenie += " WHERE m.id_blad = " + ID + " AND   ";
                     Polecenie += " \t\tui.id  = m.id_dokument  AND  NOT exists (select sk.id from SDWI_KODTYTUB sk where sk.ID_SDWIUbezpieczony = ui.ID and sk.ID_SDWINAGLOWEK = un.ID) ";
-                    Polecenie += " AND m.typ = " + 208 + " AND un.ID = ui.ID_SDWINAGLOWEK ";
+                    Polecenie += " AND m.typ = " + (int)enTypDokumentuA1.AKU_SDWI + " AND un.ID = ui.ID_SDWINAGLOWEK ";
                     Polecenie += " UNION ALL                                                 ";
                     // The three code parts are joined with + into one code; on SQL Server the
                     // result is NULL if any part is NULL.
@@ -1153,7 +1153,7 @@ namespace SYVAFEN.RAPORTER
                     Polecenie += " FROM miejsce m, ZUSZWUA Zg ";
                     Polecenie += " WHERE m.id_blad = " + ID + " AND   ";
                     Polecenie += " \t     Zg.id_Dokument = m.id_dokument  AND ";
-                    Polecenie += "  m.typ = " + 20;
+                    Polecenie += "  m.typ = " + (int)enTypDokumentuA1.ZWUA;
                     break;
 
                 case 65004501:
@@ -1163,79 +1163,79 @@ namespace SYVAFEN.RAPORTER
                     Polecenie += " FROM miejsce m, Ubezp_ident ui ";
                     Polecenie += " WHERE m.id_blad = " + ID + " AND   ";
                     Polecenie += " \t\tui.id_Ubezpieczony = m.id_dokument AND\tSTATUS_DANE = 'K' AND";
-                    Polecenie += " m.typ = " + 2;
+                    Polecenie += " m.typ = " + (int)enTypDokumentuA1.AKU;
                     Polecenie += " UNION ALL  ";
                     Polecenie += " SELECT m.typ AS 'Dokument' ,m.ID_DOKUMENT AS 'ID Dokumentu', m.ID_blok AS 'ID Bloku',u_r.III_A_4_IDENTYFIK AS 'PESEL',u_r.III_A_1_NAZWISKO AS 'Nazwisko',u_r.III_A_2_IMIEPIERW As 'Imię'";
                     Polecenie += " FROM miejsce m, UBEZP_ZUSRCA u_r ";
                     Polecenie += " WHERE m.id_blad = " + ID + " AND   ";
                     Polecenie += " \t     u_r.id_DOK_NAD = m.id_dokument AND u_r.ID_DOKUMENT = m.ID_BLOK AND";
-                    Polecenie += "  m.typ = " + 5;
+                    Polecenie += "  m.typ = " + (int)enTypDokumentuA1.RCA;
                     Polecenie += " UNION ALL ";
                     Polecenie += " SELECT m.typ AS 'Dokument' ,m.ID_DOKUMENT AS 'ID Dokumentu', m.ID_blok AS 'ID Bloku',u_r.III_A_4_IDENTYFIK AS 'PESEL',u_r.III_A_1_NAZWISKO AS 'Nazwisko',u_r.III_A_2_IMIEPIERW As 'Imię'";
                     Polecenie += " FROM miejsce m, UBEZP_ZUSRNA u_r ";
                     Polecenie += " WHERE m.id_blad = " + ID + " AND   ";
                     Polecenie += " \t     u_r.id_DOK_NAD = m.id_dokument AND u_r.ID_DOKUMENT = m.ID_BLOK AND";
-                    Polecenie += "  m.typ = " + 7;
+                    Polecenie += "  m.typ = " + (int)enTypDokumentuA1.RNA;
                     Polecenie += " UNION ALL  ";
                     Polecenie += " SELECT m.typ AS 'Dokument' ,m.ID_DOKUMENT AS 'ID Dokumentu', m.ID_blok AS 'ID Bloku',u_r.III_A_4_IDENTYFIK AS 'PESEL',u_r.III_A_1_NAZWISKO AS 'Nazwisko',u_r.III_A_2_IMIEPIERW As 'Imię'";
                     Polecenie += " FROM miejsce m, UBEZP_ZUSRSA u_r ";
                     Polecenie += " WHERE m.id_blad = " + ID + " AND   ";
                     Polecenie += " \t     u_r.id_DOK_NAD = m.id_dokument AND u_r.ID_DOKUMENT = m.ID_BLOK AND";
-                    Polecenie += "  m.typ = " + 8;
+                    Polecenie += "  m.typ = " + (int)enTypDokumentuA1.RSA;
                     Polecenie += " UNION ALL ";
                     Polecenie += " SELECT m.typ AS 'Dokument' ,m.ID_DOKUMENT AS 'ID Dokumentu', m.ID_blok AS 'ID Bloku',u_r.III_A_4_IDENTYFIK AS 'PESEL',u_r.III_A_1_NAZWISKO AS 'Nazwisko',u_r.III_A_2_IMIEPIERW As 'Imię'";
                     Polecenie += " FROM miejsce m, UBEZP_ZUSRZA u_r ";
                     Polecenie += " WHERE m.id_blad = " + ID + " AND   ";
                     Polecenie += " \t     u_r.id_DOK_NAD = m.id_dokument AND u_r.ID_DOKUMENT = m.ID_BLOK AND";
-                    Polecenie += "  m.typ = " + 9;
+                    Polecenie += "  m.typ = " + (int)enTypDokumentuA1.RZA;
                     Polecenie += " UNION ALL  ";
                     Polecenie += " SELECT m.typ AS 'Dokument' ,m.ID_DOKUMENT AS 'ID Dokumentu', m.ID_blok AS 'ID Bloku',u_r.III_A_4_IDENTYFIK AS 'PESEL',u_r.III_A_1_NAZWISKO AS 'Nazwisko',u_r.III_A_2_IMIEPIERW As 'Imię'";
                     Polecenie += " FROM miejsce m, UBEZP_ZUSRGA u_r ";
                     Polecenie += " WHERE m.id_blad = " + ID + " AND   ";
                     Polecenie += " \t     u_r.id_DOK_NAD = m.id_dokument AND u_r.ID_DOKUMENT = m.ID_BLOK AND";
-                    Polecenie += "  m.typ = " + 6;
+                    Polecenie += "  m.typ = " + (int)enTypDokumentuA1.RGA;
                     Polecenie += " UNION ALL  ";
                     Polecenie += " SELECT m.typ AS 'Dokument' ,m.ID_DOKUMENT AS 'ID Dokumentu', m.ID_blok AS 'ID Bloku',u_r.III_A_3_PESEL AS 'PESEL',u_r.III_A_7_NAZWISKO AS 'Nazwisko',u_r.III_A_8_IMIEPIERW As 'Imię'";
                     Polecenie += " FROM miejsce m, UBEZP_ZUSZSWA u_r ";
                     Polecenie += " WHERE m.id_blad = " + ID + " AND   ";
                     Polecenie += " \t     u_r.id_DOK_NAD = m.id_dokument AND u_r.ID_DOKUMENT = m.ID_BLOK AND";
-                    Polecenie += "  m.typ = " + 25;
+                    Polecenie += "  m.typ = " + (int)enTypDokumentuA1.ZSWA;
                     Polecenie += " UNION ALL                                                 ";
                     Polecenie += " SELECT m.typ AS 'Dokument' ,m.ID_DOKUMENT AS 'ID Dokumentu', m.ID_blok AS 'ID Bloku',Zg.III_1_PESEL,Zg.III_5_NAZWISKO,Zg.III_6_IMIEPIERW";
                     Polecenie += " FROM miejsce m, ZUSZUA Zg ";
                     Polecenie += " WHERE m.id_blad = " + ID + " AND   ";
                     Polecenie += " \t     Zg.id_Dokument = m.id_dokument  AND ";
-                    Polecenie += "  m.typ = " + 18;
+                    Polecenie += "  m.typ = " + (int)enTypDokumentuA1.ZUA;
                     Polecenie += " UNION ALL                                                 ";
                     Polecenie += " SELECT m.typ AS 'Dokument' ,m.ID_DOKUMENT AS 'ID Dokumentu', m.ID_blok AS 'ID Bloku',Zg.III_1_PESEL,Zg.III_5_NAZWISKO,Zg.III_6_IMIEPIERW";
                     Polecenie += " FROM miejsce m, ZUSZZA Zg ";
                     Polecenie += " WHERE m.id_blad = " + ID + " AND   ";
                     Polecenie += " \t     Zg.id_Dokument = m.id_dokument  AND ";
-                    Polecenie += "  m.typ = " + 21;
+                    Polecenie += "  m.typ = " + (int)enTypDokumentuA1.ZZA;
                     Polecenie += " UNION ALL                                                 ";
                     Polecenie += " SELECT m.typ AS 'Dokument' ,m.ID_DOKUMENT AS 'ID Dokumentu', m.ID_blok AS 'ID Bloku',Zg.III_1_PESEL,Zg.III_5_NAZWISKO,Zg.III_6_IMIEPIERW";
                     Polecenie += " FROM miejsce m, ZUSZIUA Zg ";
                     Polecenie += " WHERE m.id_blad = " + ID + " AND   ";
                     Polecenie += " \t     Zg.id_Dokument = m.id_dokument  AND ";
-                    Polecenie += "  m.typ = " + 16;
+                    Polecenie += "  m.typ = " + (int)enTypDokumentuA1.ZIUA;
                     Polecenie += " UNION ALL                                                 ";
                     Polecenie += " SELECT m.typ AS 'Dokument' ,m.ID_DOKUMENT AS 'ID Dokumentu', m.ID_blok AS 'ID Bloku',Zg.III_1_PESEL,Zg.III_5_NAZWISKO,Zg.III_6_IMIEPIERW";
                     Polecenie += " FROM miejsce m, ZUSZCZA Zg ";
                     Polecenie += " WHERE m.id_blad = " + ID + " AND   ";
                     Polecenie += " \t     Zg.id_Dokument = m.id_dokument  AND ";
-                    Polecenie += "  m.typ = " + 13;
+                    Polecenie += "  m.typ = " + (int)enTypDokumentuA1.ZCZA;
                     Polecenie += " UNION ALL                                                 ";
                     Polecenie += " SELECT m.typ AS 'Dokument' ,m.ID_DOKUMENT AS 'ID Dokumentu', m.ID_blok AS 'ID Bloku',Zg.III_1_PESEL,Zg.III_5_NAZWISKO,Zg.III_6_IMIEPIERW";
                     Polecenie += " FROM miejsce m, ZUSZCNA Zg ";
                     Polecenie += " WHERE m.id_blad = " + ID + " AND   ";
                     Polecenie += " \t     Zg.id_Dokument = m.id_dokument  AND ";
-                    Polecenie += "  m.typ = " + 12;
+                    Polecenie += "  m.typ = " + (int)enTypDokumentuA1.ZCNA;
                     Polecenie += " UNION ALL                                                 ";
                     Polecenie += " SELECT m.typ AS 'Dokument' ,m.ID_DOKUMENT AS 'ID Dokumentu', m.ID_blok AS 'ID Bloku',Zg.III_1_PESEL,Zg.III_5_NAZWISKO,Zg.III_6_IMIEPIERW";
                     Polecenie += " FROM miejsce m, ZUSZWUA Zg ";
                     Polecenie += " WHERE m.id_blad = " + ID + " AND   ";
                     Polecenie += " \t     Zg.id_Dokument = m.id_dokument  AND ";
-                    Polecenie += "  m.typ = " + 20;
+                    Polecenie += "  m.typ = " + (int)enTypDokumentuA1.ZWUA;
                     break;
 
                 case 65004901:
@@ -1246,7 +1246,7 @@ namespace SYVAFEN.RAPORTER
                     Polecenie += " FROM miejsce m, ZUSZSWA A ";
                     Polecenie += " WHERE m.id_blad = " + ID + " AND   ";
                     Polecenie += " \t     A.ID_DOKUMENT = m.ID_DOKUMENT AND";
-                    Polecenie += "  m.typ = " + 25;
+                    Polecenie += "  m.typ = " + (int)enTypDokumentuA1.ZSWA;
                     break;
 
                 case 61000101:
