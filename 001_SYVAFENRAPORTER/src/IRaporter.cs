@@ -1,4 +1,4 @@
-#region U¿ycia ...
+#region Użycia ...
 using System;
 using System.Collections.Generic;
 using System.Text;
@@ -7,7 +7,7 @@ using System.Runtime.InteropServices;
 
 using OfficeOpenXml;
 
-#endregion U¿ycia ...
+#endregion Użycia ...
 
 namespace SYVAFEN.RAPORTER
 {
