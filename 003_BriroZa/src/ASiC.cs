@@ -273,7 +273,11 @@ namespace BriroZa
                         foreach (XmlAttribute attr in xnSigRef.Attributes)
                         {
                             if (attr.Name == "MimeType") sMimeType = attr.Value;
-                            else if (attr.Name == "URI" && IsInsideFolder(System.IO.Path.Combine(sDir, GetNameOnly(attr.Value)), sDir)) sSignatureFile = System.IO.Path.Combine(sDir, GetNameOnly(attr.Value));
+                            else if (attr.Name == "URI")
+                            {
+                                string sCandidate = System.IO.Path.Combine(sDir, GetNameOnly(attr.Value));
+                                if (IsInsideFolder(sCandidate, sDir)) sSignatureFile = sCandidate;
+                            }
                         }
                         XmlNode xnDataObject = xnSigRef.SelectSingleNode("./asic:DataObjectReference", nsmXdoc);
                         if (xnDataObject != null)
