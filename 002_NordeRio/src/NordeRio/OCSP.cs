@@ -149,11 +149,8 @@ namespace NordeRio
                             ValidateCertificateId(issuerCert, eeCert, singleResp.GetCertID(), singleResp.GetCertID().HashAlgOid);
                             DateTime now = DateTime.UtcNow;
                             TimeSpan skew = TimeSpan.FromMilliseconds(MaxClockSkew);
-                            if (!bQIgnoreSkew && singleResp.ThisUpdate > now + skew)
-                            {
-                                throw new Exception("Nieaktualna odpowiedź OCSP.");
-                            }
-                            if (singleResp.NextUpdate != null && singleResp.NextUpdate.Value < now - skew)
+                            if ((!bQIgnoreSkew && singleResp.ThisUpdate > now + skew)
+                                || (singleResp.NextUpdate != null && singleResp.NextUpdate.Value < now - skew))
                             {
                                 throw new Exception("Nieaktualna odpowiedź OCSP.");
                             }
