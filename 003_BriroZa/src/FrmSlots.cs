@@ -599,16 +599,14 @@ namespace BriroZa
                                         byte[] certificateValue = attribute.GetValueAsByteArray();
                                         if (certificateValue != null)
                                         {
-                                            X509Certificate2 parsed;
                                             try
                                             {
-                                                parsed = new X509Certificate2(certificateValue);
+                                                ceros = new X509Certificate2(certificateValue);
                                             }
                                             catch
                                             {
                                                 continue;
                                             }
-                                            ceros = parsed;
                                             if (ceros != null)
                                             {
                                                 try
