@@ -150,10 +150,6 @@ namespace P2Start {
                             m_AdresUslug = obj.ToString();
                         }
                     }
-                    // pobierz domyślny
-                    if (m_AdresUslug == null) {
-                        m_AdresUslug = Settings.Default.OpcjeAdresHttpAutoAlt;
-                    }
                 }
                 finally {
                     if (conn != null) ((IDisposable)conn).Dispose();
@@ -161,10 +157,10 @@ namespace P2Start {
             }
             catch (Exception ew) {
                 log.WriteEntry(ew);
-                // pobierz domyślny
-                if (m_AdresUslug == null) {
-                    m_AdresUslug = Settings.Default.OpcjeAdresHttpAutoAlt;
-                }
+            }
+            // pobierz domyślny
+            if (m_AdresUslug == null) {
+                m_AdresUslug = Settings.Default.OpcjeAdresHttpAutoAlt;
             }
         }
     }
