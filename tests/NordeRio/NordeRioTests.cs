@@ -199,10 +199,7 @@ namespace Security.Tests.NordeRio
         {
             using (var s = new Srodowisko())   // a new PKI: no CRL of its CA is in the store
             {
-                var ca = new X509Store("CA");
-                ca.Open(OpenFlags.ReadWrite);
-                ca.Add(new X509Certificate2(s.W.CA.Der));
-                ca.Close();
+                Srodowisko.Magazyn(new X509Store("CA"), s.W.CA, true);
                 Assert.True(new NordeRioX509(s.Jan.Der) { IncludeCRL = false, IncludeOCSP = true }.VerifyCertificate());
                 Assert.False(new NordeRioX509(s.Odwolany.Der) { IncludeCRL = false, IncludeOCSP = true }.VerifyCertificate());
             }

@@ -48,7 +48,7 @@ namespace Security.Tests.NordeRio
             finally { t.Dispose(); }
         }
 
-        static void Magazyn(X509Store s, Klucz k, bool bDodaj)
+        internal static void Magazyn(X509Store s, Klucz k, bool bDodaj)
         {
             s.Open(OpenFlags.ReadWrite);
             var c = new X509Certificate2(k.Der);
