@@ -67,7 +67,7 @@ namespace BriroZa
         public ASiC()
         {
             CrAlgorithm = CryptAlgorithm.RSA;
-            Algorithm = DigestAlorithms.DigestAlgorithm.SHA1;
+            Algorithm = DigestAlorithms.DigestAlgorithm.SHA256;
             SignatureLevel = ASiCType.Simple_XAdES_B;
             bDetached = true;
             compressionLevel = 9;

@@ -30,7 +30,7 @@ namespace BriroZa {
 
         protected string sFilename;
         protected CryptAlgorithm CrAlgorithm = CryptAlgorithm.RSA;
-        protected DigestAlorithms.DigestAlgorithm MSG_DAlgorithm = DigestAlorithms.DigestAlgorithm.SHA1;
+        protected DigestAlorithms.DigestAlgorithm MSG_DAlgorithm = DigestAlorithms.DigestAlgorithm.SHA256;
         protected KeyAccess SignCertificate = null;
         protected DerSequence Envelope;
 		protected string VerificationStatus = null;

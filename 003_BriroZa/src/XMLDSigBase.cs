@@ -330,7 +330,7 @@ namespace BriroZa
             GenID = System.Guid.NewGuid().ToString("N");
             RefId = "xml_ref_id";
             Id = "Id-id" + GenID;
-            Algorithm = DigestAlorithms.DigestAlgorithm.SHA1;
+            Algorithm = DigestAlorithms.DigestAlgorithm.SHA256;
             SignCertificate = new KeyAccess();
             sltClaimedRoles = new List<string>();
             sltCertRoles = new List<string>();

@@ -1,5 +1,6 @@
 using System.IO;
 using BriroZa;
+using Org.BouncyCastle.Cms;
 using Xunit;
 
 namespace Security.Tests.BriroZa
@@ -59,6 +60,26 @@ namespace Security.Tests.BriroZa
             Assert.False(v.Verify(doc));
             Assert.StartsWith("Upłynął czas ważności certyfikatu", v.GetVerificationStatusInfo());
             File.WriteAllText(doc, "nowa treść");
+        }
+
+        [Fact]
+        public void Signing_with_no_digest_chosen_uses_SHA256()
+        {
+            string doc = s.Plik("dok.xml");
+            var c = new CAdES_B();
+            c.SetSigningCertificate(s.RsaPfx, "1234");
+            c.Load(doc);
+            c.Sign();
+            c.Save(out byte[] p7s);
+            foreach (SignerInformation si in new CmsSignedData(p7s).GetSignerInfos().GetSigners())
+                Assert.Equal("2.16.840.1.101.3.4.2.1", si.DigestAlgOid);
+
+            var x = new XAdES_B();
+            x.SetSigningCertificate(s.RsaPfx, "1234");
+            x.Load(doc);
+            x.Sign();
+            x.Save(doc + ".xades.xml");
+            Assert.Contains("xmldsig-more#rsa-sha256", File.ReadAllText(doc + ".xades.xml"));
         }
     }
 }
