@@ -123,12 +123,15 @@ namespace BriroZa {
 
         public void Load(Stream str) {
             this.m_Stream = str;
+            this.sFilename = null;
             this.VerificationStatus = null;
             this.DataAccessType = AccessType.SpecifiedStream;
         }
 
         public void Load(byte[] dat) {
             this.xData = dat;
+            this.sFilename = null;
+            this.m_Stream = null;
             this.VerificationStatus = null;
             this.DataAccessType = AccessType.SpecifiedMemory;
         }

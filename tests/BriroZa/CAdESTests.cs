@@ -81,5 +81,24 @@ namespace Security.Tests.BriroZa
             x.Save(doc + ".xades.xml");
             Assert.Contains("xmldsig-more#rsa-sha256", File.ReadAllText(doc + ".xades.xml"));
         }
+
+        [Fact]
+        public void Verify_reads_the_signature_loaded_last()
+        {
+            string doc = s.Plik("dok.bin");
+            var c = new CAdES_B();
+            c.SetSigningCertificate(s.RsaPfx, "1234");
+            c.Load(doc);
+            c.Sign();
+            c.Save(out byte[] p7s);
+
+            var v = new CAdES_B();
+            v.Load(doc);
+            Assert.False(v.Verify());
+            v.Load(new MemoryStream(p7s));
+            Assert.True(v.Verify(), v.GetVerificationStatusInfo());
+            v.Load(File.ReadAllBytes(doc));
+            Assert.False(v.Verify());
+        }
     }
 }
