@@ -1095,7 +1095,7 @@ namespace BriroZa
         private bool IsDocRef(string refType, string id, string refURI, out string ExternalDocName)
         {
             ExternalDocName = null;
-            if (string.IsNullOrEmpty(refURI) == true && string.IsNullOrEmpty(id) == false)
+            if (string.IsNullOrEmpty(refURI) == true)
                 return true;
 
             if (refURI.Contains("://") && !refURI.StartsWith("file://"))

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Security.Cryptography.X509Certificates;
+using System.Security.Cryptography.Xml;
 using System.Xml;
 using BriroZa;
 using Xunit;
@@ -41,6 +42,34 @@ namespace Security.Tests.BriroZa
             var v = new XMLDSigBase();
             v.Load(signed);
             Assert.True(v.Verify());
+        }
+
+        [Fact]
+        public void An_enveloped_signature_whose_Reference_has_an_empty_URI_and_no_Id_verifies()
+        {
+            string doc = s.Plik("dok.xml");
+            var xml = new XmlDocument { PreserveWhitespace = true };
+            xml.Load(doc);
+            var cert = new X509Certificate2(s.RsaPfx, "1234", X509KeyStorageFlags.Exportable);
+            var sx = new SignedXml(xml) { SigningKey = cert.PrivateKey };
+            sx.SignedInfo.SignatureMethod = SignedXml.XmlDsigRSASHA256Url;
+            var r = new System.Security.Cryptography.Xml.Reference("") { DigestMethod = SignedXml.XmlDsigSHA256Url };
+            r.AddTransform(new XmlDsigEnvelopedSignatureTransform());
+            sx.AddReference(r);
+            sx.KeyInfo = new System.Security.Cryptography.Xml.KeyInfo();
+            sx.KeyInfo.AddClause(new KeyInfoX509Data(cert));
+            sx.ComputeSignature();
+            xml.DocumentElement.AppendChild(xml.ImportNode(sx.GetXml(), true));
+            xml.Save(doc);
+            // the library's own check, which Verify falls back to where SignedXml cannot check (ECDSA)
+            var v = new XMLDSigBase();
+            v.Load(doc);
+            Assert.True(v.VerifySpc(true));
+
+            File.WriteAllText(doc, File.ReadAllText(doc).Replace("wartość", "wartosc"));
+            v = new XMLDSigBase();
+            v.Load(doc);
+            Assert.Throws<NGCException>(() => v.VerifySpc(true));
         }
 
         [Theory]
