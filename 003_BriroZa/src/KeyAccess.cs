@@ -511,6 +511,7 @@ namespace BriroZa
 						}
 						catch (Pkcs11Exception ex)
 						{
+							ClearSlots(); // also before a rethrow, else the next InitSlots finds the library still initialized
 							string sAlg = "RSA";
 							if (calg == CryptAlgorithm.ECDSA)
 							{
@@ -544,6 +545,7 @@ namespace BriroZa
 						}
 						catch (Exception ex)
 						{
+							ClearSlots();
 							throw new Exception("Wystąpił błąd w czasie dostępu do klucza prywatnego. Wyjątek: " + ex.Message, ex);
 						}
 					}
