@@ -208,6 +208,16 @@ namespace Security.Tests.NUpdater
         }
 
         [Fact]
+        public void DajMetryke_checks_an_unexpired_signer_at_the_current_moment()
+        {
+            var upd = s.Klient();
+            // as a package signed with an expired certificate leaves it: the date of that signature
+            var uzal = (SYVAFEN.UZAL.UZAL)typeof(NUpdater_COM.NUpdater).GetField("m_Uzal", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(upd);
+            uzal.DataWeryfikacjiCertyfikatu = DateTime.Now.AddDays(-10);
+            s.Metryka(upd, out _);
+        }
+
+        [Fact]
         public void DajWynik_reports_a_bad_hash_after_download_and_PrzerwijPobieranie_stops_the_worker()
         {
             var upd = s.Klient();

@@ -1544,13 +1544,14 @@ namespace NUpdater_COM
         /// <summary>
         /// Returns false only for XAdES formats, and only when the certificate's valid-to date is
         /// before now. In that case the verification date on m_Uzal is set to the signing time read
-        /// from the signature. Other formats and unexpired certificates leave m_Uzal untouched and
-        /// return true.
+        /// from the signature. Other formats and unexpired certificates reset it to the current moment
+        /// (DateTime.MinValue) and return true.
         /// </summary>
         private Boolean UstawKontekstCzasowyWeryfikacjiCertyfikatu(SYVAFEN.UZAL.EDokument dok, DateTime dWazanyDoCertyfikat)
         {
             // ustawianie daty weryfikacji na baę z podpisu
             Boolean poprawny_czas_weryfikacji = true;
+            this.m_Uzal.DataWeryfikacjiCertyfikatu = DateTime.MinValue;
 
             NUpdater_COM.eLog.kLog.WriteInfo(eLog.kLog.kTyp.LOCAL, "UstawKontekstCzasowyWeryfikacjiCertyfikatu", "początek");
 
