@@ -2056,32 +2056,37 @@ namespace NUpdater_COM
                     Int64 Nwz = MaxBuff;
                     Int64 Pobrano = 0;
                     byte[] buff = new byte[Nwz];
-                    while (Pobrano < llRozmiar)
+                    try
                     {
-                        // Each read is capped at MaxBuff bytes and the last one at the remainder,
-                        // so a 20000-byte component is read as 8000, 8000 and 4000. Bytes beyond
-                        // the size in the metryka are never read.
-                        if (llRozmiar - Pobrano < Nwz)
-                            Nwz = llRozmiar - Pobrano;
-                        int readed = br.Read(buff, 0, (int)Nwz);
-                        // A stream that ends early leaves a short file, and the item is still
-                        // marked 0. The hash re-check in DajWynik is what turns that into status
-                        // -1.
-                        if (readed == 0)
+                        while (Pobrano < llRozmiar)
                         {
-                            NUpdater_COM.eLog.kLog.WriteWarn(eLog.kLog.kTyp.BACK, "[Wątek przetwarzania]", "Koniec strumienia (rozmiar w metryce nie zgadza się z ilością danych do odbioru).");
-                            NUpdater_COM.eLog.kLog.WriteWarn(eLog.kLog.kTyp.BACK, "[Wątek przetwarzania]", string.Format("Odczytano {0} z oczekiwanych {1}", Pobrano, llRozmiar));
-                            break;
+                            // Each read is capped at MaxBuff bytes and the last one at the remainder,
+                            // so a 20000-byte component is read as 8000, 8000 and 4000. Bytes beyond
+                            // the size in the metryka are never read.
+                            if (llRozmiar - Pobrano < Nwz)
+                                Nwz = llRozmiar - Pobrano;
+                            int readed = br.Read(buff, 0, (int)Nwz);
+                            // A stream that ends early leaves a short file, and the item is still
+                            // marked 0. The hash re-check in DajWynik is what turns that into status
+                            // -1.
+                            if (readed == 0)
+                            {
+                                NUpdater_COM.eLog.kLog.WriteWarn(eLog.kLog.kTyp.BACK, "[Wątek przetwarzania]", "Koniec strumienia (rozmiar w metryce nie zgadza się z ilością danych do odbioru).");
+                                NUpdater_COM.eLog.kLog.WriteWarn(eLog.kLog.kTyp.BACK, "[Wątek przetwarzania]", string.Format("Odczytano {0} z oczekiwanych {1}", Pobrano, llRozmiar));
+                                break;
+                            }
+                            Pobrano += readed;
+                            m_PostepRozmiary += readed;
+                            m_PostepProcKomponentu = System.Convert.ToInt32((Pobrano * 100) / llRozmiar);
+                            m_PostepProcWszystkich = System.Convert.ToInt32((m_PostepRozmiary * 100) / m_Rozmiary);
+                            bw.Write(buff, 0, readed);
                         }
-                        Pobrano += readed;
-                        m_PostepRozmiary += readed;
-                        m_PostepProcKomponentu = System.Convert.ToInt32((Pobrano * 100) / llRozmiar);
-                        m_PostepProcWszystkich = System.Convert.ToInt32((m_PostepRozmiary * 100) / m_Rozmiary);
-                        bw.Write(buff, 0, readed);
                     }
-
-                    br.Close();
-                    bw.Close();
+                    finally
+                    {
+                        br.Close();
+                        bw.Close();
+                    }
 
                     eLog.kLog.WriteInfoPar(eLog.kLog.kTyp.BACK, "[Wątek przetwarzania]", "Zamknięcie pliku", "Ok");
 
