@@ -232,13 +232,12 @@ namespace SYVAFEN.RAPORTER
             System.Data.DataTable dtZestaw1 = dtZestaw.DefaultView.ToTable(true, oddzialy);
             System.Data.DataTable dtDokum1 = dtDokument.DefaultView.ToTable(true, oddzialy);
 
-            System.Data.DataTable ilosc;
-            // The list with more distinct branches drives the per-branch loop. For example, with 3
-            // branches in set errors and 5 in document errors, the document list is used.
-            if (dtZestaw1.Rows.Count > dtDokum1.Rows.Count)
-                ilosc = dtZestaw1;
-            else
-                ilosc = dtDokum1;
+            // Both lists together drive the per-branch loop, so a branch found only in the set
+            // errors or only in the document errors still gets its sheet.
+            System.Data.DataTable ilosc = dtDokum1.Copy();
+            foreach (DataRow r in dtZestaw1.Rows)
+                ilosc.Rows.Add(r.ItemArray);
+            ilosc = ilosc.DefaultView.ToTable(true, oddzialy);
 
             ilosc.DefaultView.Sort = " ODDZIAL ASC";
 

@@ -43,6 +43,14 @@ namespace Security.Tests.Raporter
                 Sql(c, "INSERT INTO Platn_ident(ID_PLATNIK,NIP,STATUS_DANE) VALUES (1,@p0,'K')", "5250001009");
                 Sql(c, "INSERT INTO BLAD_MIEDZY(ID,ID_ZESTAW,ID_PLATNIK,NUMER,KLASA,TYP,INSERT_TMP) VALUES (3,8,1,65009901,1,0,0),(4,8,1,65009903,1,0,0)");
                 Sql(c, "INSERT INTO miejsce(ID_DOKUMENT,ID_BLOK,ID_BLAD,TYP) VALUES (101,0,3,5),(1,0,4,1)");
+                // Set 9: document errors in branches 1 and 2, its one cross-form error in branch 3 alone.
+                Sql(c, "INSERT INTO Lista_Oddzial(ID,NAZWAODDZIAL) VALUES (3,@p0)", "Kraków");
+                Sql(c, "INSERT INTO Zestaw(ID,NAZWA) VALUES (9,@p0)", "Zestaw 03/2024");
+                Sql(c, "INSERT INTO DOKUMENT(ID_DOKUMENT,TYP,ID_ODDZIAL,ID_PLATNIK,ID_DOK_NAD,Data) VALUES (103,5,3,1,0,@p0)", "2024-03-10");
+                Sql(c, "INSERT INTO ZESTAW_DOKUM(ID_DOKUMENT,ID_ZESTAW) VALUES (101,9),(102,9),(103,9)");
+                Sql(c, "INSERT INTO ZUSRCA(ID_DOKUMENT,I_1_1IDRAPS,II_7_NAZWISKO) VALUES (103,@p0,@p1)", "01", "WIŚNIEWSKI");
+                Sql(c, "INSERT INTO BLAD_MIEDZY(ID,ID_ZESTAW,ID_PLATNIK,NUMER,KLASA,TYP,INSERT_TMP) VALUES (5,9,1,65009901,1,0,0)");
+                Sql(c, "INSERT INTO miejsce(ID_DOKUMENT,ID_BLOK,ID_BLAD,TYP) VALUES (103,0,5,5)");
             }
             string slowniki = Path.Combine(Katalog, "Slowniki");
             Directory.CreateDirectory(slowniki);
@@ -120,6 +128,20 @@ namespace Security.Tests.Raporter
                 Assert.Contains("KOWALSKI", oddzial);
                 Assert.DoesNotContain("KARTOTEKA PL", oddzial);
                 Assert.Contains("ZUS RCA", Teksty(pck.Workbook.Worksheets.Last()));
+            }
+        }
+
+        [Fact]
+        public void A_branch_with_set_errors_alone_gets_its_sheet_beside_more_branches_with_document_errors()
+        {
+            string plik;
+            Assert.Equal("", b.Raport("raport.xlsx", 9, out plik));
+            using (var pck = new ExcelPackage(new FileInfo(plik)))
+            {
+                var arkusze = pck.Workbook.Worksheets.Select(w => w.Name).ToList();
+                Assert.Contains("Dokumenty Warszawa", arkusze);
+                Assert.Contains("Dokumenty Gdańsk", arkusze);
+                Assert.Contains("WIŚNIEWSKI", Teksty(pck.Workbook.Worksheets["Zestaw Kraków"]));
             }
         }
 
