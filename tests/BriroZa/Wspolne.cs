@@ -20,7 +20,7 @@ namespace Security.Tests.BriroZa
         public readonly Zaslepki.SerwerTSP Tsa = new Zaslepki.SerwerTSP();
         Karta karta;
 
-        /// One token for the whole run (a library left loaded after a failed login keeps its first SOFTHSM2_CONF):
+        /// One token for the whole run (a library left loaded keeps its first SOFTHSM2_CONF):
         /// the RSA key under CKA_ID 01, with public-key objects beside it, and the EC key under 02.
         public Karta Karta
         {
